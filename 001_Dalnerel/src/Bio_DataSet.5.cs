@@ -72,7 +72,7 @@ public partial class Bio_DataSet
     // logo is swallowed, so the page still prints.
     if (RchLogo.Width/RchLogo.Height<seitenverhaeltnis)
      { RchLogo.Height = (int)(RchLogo.Width / seitenverhaeltnis); }
-    if (!aktchip.Is_ZaldeVio) pg.DrawImage(Logobild, RchLogo);
+    if (!aktchip.Is_EuroBio) pg.DrawImage(Logobild, RchLogo);
    }
   catch
   { }

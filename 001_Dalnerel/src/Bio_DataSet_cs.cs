@@ -206,7 +206,7 @@ namespace Dalnerel
             gr.DrawString(w, pfettfont, XBrushes.Black, arect, Linksbuendig);
             arect.Y += rowheight;
 
-            if (chip.Is_ZaldeVio){}
+            if (chip.Is_EuroBio){}
             else
             {
                 gr.DrawString(Bio_Frame.Ini.m_Printtext[0], pfettfont, XBrushes.Black, arect, Linksbuendig);
@@ -222,7 +222,7 @@ namespace Dalnerel
 
             // Replaces the label's final character with " (assay):" so the label keeps its
             // trailing colon; this assumes the text is not empty.
-            if (!chip.Is_ZaldeVio)
+            if (!chip.Is_EuroBio)
             {
                 w = w.Substring(0, w.Length - 1);
                 w += " (" + assaystr + "):";
@@ -289,7 +289,7 @@ namespace Dalnerel
             // Long file names keep their last 31 characters behind "...", 34 characters in total.
             if (w.Length > 32) w = "..." + w.Substring(w.Length-31);
 
-            if (chip.Is_ZaldeVio) { }
+            if (chip.Is_EuroBio) { }
             else
             {
                 gr.DrawString(w, pkleinfont, XBrushes.Black, arect, Linksbuendig);
@@ -307,7 +307,7 @@ namespace Dalnerel
             w += string.Format(", cass. # {0:D}", chip.LfdNr);
             w += " (V" + chip.ProgrammVersion + ") ";
 
-            if (chip.Is_ZaldeVio) { }
+            if (chip.Is_EuroBio) { }
             else
             {
                 gr.DrawString(w, pkleinfont, XBrushes.Black, arect, Linksbuendig);
@@ -340,7 +340,7 @@ namespace Dalnerel
             arect.X = (double)xmitte2;
             arect.Width = mrect.Right - xmitte2;
 
-            if (chip.Is_ZaldeVio) { }
+            if (chip.Is_EuroBio) { }
             else
             {
                 gr.DrawString(chip.BitmapFilename, pkleinfont, XBrushes.Black, arect, Linksbuendig);
@@ -354,7 +354,7 @@ namespace Dalnerel
             else if (Globals.AutoImmunPanelsIGATotal.Contains(chip.TestKit))
                 PDFPrintSchleifeIGATotal(chip, gr, xrect, MainRect);
             else if (chip.Is_AutoimmunOrInfectology) PrintSchleifeAutoimmun(chip, gr, xrect, MainRect);
-            else if (ZaldeVio6Classes) PDFPrintSchleifeZaldeVioClasse6(chip, gr, xrect, MainRect);
+            else if (ZaldeVio6Classes) PDFPrintSchleifeEuroBioClasse6(chip, gr, xrect, MainRect);
             else PDFPrintSchleifeStd(chip, gr, xrect, MainRect);
 
             //***** PDF-Dok speichern *****

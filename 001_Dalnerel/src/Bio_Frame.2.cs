@@ -11,8 +11,6 @@ namespace Dalnerel
 {
     public partial class Bio_Frame : System.Windows.Forms.Form
     {
-        public static Bio_Ini Ini = null;
-        public static Bio_DataSet Data_Set;
 
         /********************************************************************/
         private void Bio_Frame_Load(object sender, System.EventArgs e)
@@ -84,11 +82,11 @@ namespace Dalnerel
 
             if (Ini.m_Sprache == "EUR")
             {
-                mnuPDFZaldeVioClasse6.Visible = true;
+                mnuPDFEuroBioClasse6.Visible = true;
             }
             else
             {
-                mnuPDFZaldeVioClasse6.Visible = false;
+                mnuPDFEuroBioClasse6.Visible = false;
             }
 
             // A missing DPI entry shows as 0 in the menu text rather than failing.

@@ -7,8 +7,6 @@ namespace Dalnerel
 {
 	public partial class Bio_Frame : Form
 	{
-		public static Bio_Ini Ini = new Bio_Ini();                  //initialisierung fuer die Parameterdatei (Behealter fuer die Inidateien der Testuebersicht inkl. Kalibrationskurven)
-		public static Bio_DataSet Data_Set = new Bio_DataSet();
 
 
 		/// <summary>

@@ -13,8 +13,6 @@ namespace Dalnerel
 {
     public partial class Bio_Frame : Form
     {
-        public static Bio_Ini Ini;
-        public static Bio_DataSet Data_Set;
 
         ///////////////////////////////////////////////////////////////////////////
         //

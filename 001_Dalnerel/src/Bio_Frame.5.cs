@@ -15,8 +15,6 @@ namespace Dalnerel
     //*******************************************************************
     public partial class Bio_Frame : Form
     {
-        public static Bio_Ini Ini;                 // Zugriff auf Ini-Datei
-        public static Bio_DataSet Data_Set;// Zugriff auf Datensatz im Speicher.
 
         private void OnPaintGrafikSchleifeInfectology(Rectangle Rahmen_rc, Graphics pg, int Zeilenabstand, int Zeilenhoehe)
         {
@@ -116,7 +114,7 @@ namespace Dalnerel
             SolidBrush GrayBrush = new SolidBrush(Color.LightGray);
             int ErsteZeile = Rahmen_rc.Top + Zeilenhoehe;
 
-            if (!probendaten.Is_ZaldeVio)
+            if (!probendaten.Is_EuroBio)
                 pg.FillRectangle(GrayBrush, spalte_y, Rahmen_rc.Top, Rahmen_rc.Right - spalte_y, Zeilenhoehe);
             pg.DrawLine(BlackPen, Rahmen_rc.Left, Rahmen_rc.Top, Rahmen_rc.Right, Rahmen_rc.Top);
 
@@ -148,7 +146,7 @@ namespace Dalnerel
             pg.DrawString(msg, subfont, Ini.m_Brush, Mess_rc, Zentriert);
             int SkalenZeile = ErsteZeile + Zeilenhoehe;
 
-            if (!probendaten.Is_ZaldeVio)
+            if (!probendaten.Is_EuroBio)
                 pg.FillRectangle(GrayBrush, spalte_y, ErsteZeile, Intervall_y - spalte_y, SkalenZeile - ErsteZeile);
             pg.DrawLine(BlackPen, Intervall_y, Mess_rc.Top, Rahmen_rc.Right, Mess_rc.Top);
 
@@ -208,7 +206,7 @@ namespace Dalnerel
                     lastZeile = SkalenZeile + 1;
                 else
                     lastZeile = Mess_rc.Top - 4;
-                if (!probendaten.Is_ZaldeVio)
+                if (!probendaten.Is_EuroBio)
                 {
                     pg.FillRectangle(GrayBrush, Mess_rc.Left, lastZeile, Mess_rc.Width, Mess_rc.Bottom - lastZeile);
                 }

@@ -9,8 +9,6 @@ namespace Dalnerel
 {
 	public partial class Bio_Frame:System.Windows.Forms.Form
 	{
-        public static Bio_Ini Ini;
-        public static Bio_DataSet Data_Set;
 
         /// <summary>
         /// druckt die angegebene Seite

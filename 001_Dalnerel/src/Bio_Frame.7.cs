@@ -7,8 +7,6 @@ namespace Dalnerel
 {
     public partial class Bio_Frame : System.Windows.Forms.Form
 	{
-		public static Bio_Ini Ini;
-		public static Bio_DataSet Data_Set;
 
 		/// <summary>
 		/// Draws the infectology results page: kit header and logo, one row per strip index with
@@ -312,7 +310,7 @@ namespace Dalnerel
 			//
 			int baro = 10;
 			// besitzt die Demo nicht 
-			if (chip.Is_ZaldeVio) baro = 10;
+			if (chip.Is_EuroBio) baro = 10;
 			System.Drawing.Rectangle ogroundrect = new System.Drawing.Rectangle(druckrahmen.Left, ergebnisrahmen.Bottom + baro + 5, druckrahmen.Width, 20);
 			pg.DrawString(Ini.m_Printtext[30], pfettfont, BlackBrush, ogroundrect, Linksbuendig);
 			//

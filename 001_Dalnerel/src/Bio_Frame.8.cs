@@ -20,8 +20,6 @@ namespace Dalnerel
     {
 
         #region globals
-        public static Bio_Ini Ini;
-        public static Bio_DataSet Data_Set;
 
 
         #endregion
@@ -927,9 +925,7 @@ namespace Dalnerel
         #region kamera-code
 
 
-        public delegate int MyCallback(IntPtr pBuf, int lBufferSize, int pCBContext);
 
-        private static bool bSaveRaw = false;
 
         private static int MyCallbackFunc(IntPtr pBuf, int lBufferSize, int pCBContext)
         {

@@ -11,8 +11,6 @@ namespace Dalnerel
 	public partial class Bio_Frame : System.Windows.Forms.Form
 	{
 		#region Variablen deklaration
-		private static StoppUhr ScanZeitUhr;
-		public static Bio_Ini Ini;
 		#endregion
 
 		private void InitPolyCube()

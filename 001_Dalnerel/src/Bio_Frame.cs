@@ -171,7 +171,7 @@ namespace Dalnerel
 		private ToolStripMenuItem mnuStatusTestversion;
 		private ToolStripMenuItem mnuAllowImageLoad;
 		private ToolStripMenuItem mnuShowDebugInformation;
-		private ToolStripMenuItem mnuPDFZaldeVioClasse6;
+		private ToolStripMenuItem mnuPDFEuroBioClasse6;
 		private ToolStripMenuItem mnExpertDPI;
 		private ToolStripMenuItem scannerCorrectionToolStripMenuItem;
 		private ToolStripMenuItem tsmScanner4;
@@ -222,10 +222,7 @@ namespace Dalnerel
 
 		// --------------------------------------Ende Menueentscheidungen-------------------------------------------------------------
 		//**********************************************2. Listenansicht*******************************************************
-		private static System.Windows.Forms.ColumnHeader[] Spaltenkopf;
 
-		public static Bio_Ini Ini;
-		public static Bio_DataSet Data_Set;
 
 		// Sortierrichtung je Spalte der Listensicht
 		private int SortRichtung_Name = 0;

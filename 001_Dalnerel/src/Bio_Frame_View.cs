@@ -9,8 +9,6 @@ namespace Dalnerel
 {
     public partial class Bio_Frame : Form
     {
-        public static Bio_Ini Ini;
-        public static Bio_DataSet Data_Set;
 
         private void OnPaintGrafikSchleifeVet(Rectangle Rahmen_rc, Graphics pg, int Zeilenabstand, int Zeilenhoehe)
         {

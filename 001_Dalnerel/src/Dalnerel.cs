@@ -34,7 +34,7 @@ namespace Dalnerel
             #region no OCR 48-Panel ID found - we don't DISPLAY A RECORD WHICH CHIP_TEST 
             // In normal mode a strip with no kit and no readable panel ID shows only a warning;
             // the bitmap and text boxes stay hidden.
-            if (bc.TestKit == -1 && bc.OCRNoPIDFound && Dalnerel.Ini.m_Testversion == false)
+            if (bc.TestKit == -1 && bc.OCRNoPIDFound && Ini.m_Testversion == false)
             {
                 string casc1, cas2;
                 if (bc.OCRBitmap_source == "APEX48" || bc.OCRBitmap_source == "APEX")
@@ -70,7 +70,7 @@ namespace Dalnerel
             #region no OCR 48-Panel ID found - but we DO DISPLAY A RECORD WHICH CHIP_TEST 
                 // In test mode the same case still draws the record; the warning is shown only for
                 // sources other than APEX/APEX48.
-                if ((bc.TestKit == -1 && bc.OCRNoPIDFound) && Dalnerel.Ini.m_Testversion == true)
+                if ((bc.TestKit == -1 && bc.OCRNoPIDFound) && Ini.m_Testversion == true)
                 {
                     if (!(bc.OCRBitmap_source == "APEX48" || bc.OCRBitmap_source == "APEX"))
                     {
@@ -92,6 +92,7 @@ namespace Dalnerel
                 string kitcas = string.Empty;
                 int kit = bc.TestKit;
                 bool bContinue = true;
+                string PanelIDText = string.Empty;
                 if (kit != -1)
                 {
                     kitcas = Ini.m_Kits[kit].Bezeichnung;
@@ -120,7 +121,7 @@ namespace Dalnerel
 
                     string panel_ID = bc.OCRPanelID;
                     string kit_ID = panels.MapKitNr2PanelID(bc.TestKit);
-                    string PanelIDText = Ini.m_Meldungen[6];
+                    PanelIDText = Ini.m_Meldungen[6];
 
                     // OCR48   -  48-panel kit
 
@@ -279,7 +280,7 @@ namespace Dalnerel
                 r.X = r.X + (w30 / 30);                               // make area smaller on the left by one spot width
                 r.Width = r.Width - (w30 / 4);                      // make area narrower on the right for Hinterground
 
-                if (Dalnerel.Ini.m_Testversion)
+                if (Ini.m_Testversion)
                     m_maxZeilenZahl = ntestspots;
                 else
                 {
@@ -329,7 +330,7 @@ namespace Dalnerel
                     kitCas = Ini.m_Kits[kit].Bezeichnung;
 
             #endregion
-                if (Dalnerel.Ini.Version_Vet)
+                if (Ini.Version_Vet)
                 #region Vet Grafik OnPaint
                 {
                     OnPaintGrafikSchleifeVet(r, g, grayfield, n_Zeilenhoehe);
@@ -407,7 +408,7 @@ namespace Dalnerel
                 }
                 // In normal mode bContinue alone decides whether the bitmap shows, even if loading
                 // it just failed.
-                if (Dalnerel.Ini.m_Testversion == false)
+                if (Ini.m_Testversion == false)
                 {
                     if (bContinue)                      // prevent from displaying 
                         BitmapGrafik.Visible = true;
@@ -477,7 +478,7 @@ namespace Dalnerel
 
                         Rectangle rText = new Rectangle();
 
-                        if (Dalnerel.Ini.m_Testversion)
+                        if (Ini.m_Testversion)
                         {
                             // Test mode prints gray value, corrected gray value, background and
                             // correction beside every band. Lines whose band is marked deutlich
@@ -498,13 +499,13 @@ namespace Dalnerel
                                 rText.Width = m_MainFrame.ClientRectangle.Right - rText.Left;
 
                                 g.DrawString(string.Format("{0:F1} / {1:F1} / {2:F1} / {3:N0}", bc.GetGrauwert(no), bc.GetKorrGrauwert(no), bc.GetHintwert(no), bc.MessStreifen[no].korrektur),
-                                            Dalnerel.Ini.m_Font, Dalnerel.Ini.m_Brush, rText, Linksbuendig);
+                                            Ini.m_Font, Ini.m_Brush, rText, Linksbuendig);
                             }
                             rText.Y = R_BMP.Top;
                             rText.X = R_BMP.Right + rText.Height * 2;
                             rText.Width = m_MainFrame.ClientRectangle.Right - rText.Left;
                             g.DrawString(string.Format("{0:F1} / {1:F1} ", bc.hintergrund, bc.korrigierterHintergrund),
-                                        Dalnerel.Ini.m_Font, Dalnerel.Ini.m_Brush, rText, Linksbuendig);
+                                        Ini.m_Font, Ini.m_Brush, rText, Linksbuendig);
                         }
                     }
 
@@ -561,7 +562,7 @@ namespace Dalnerel
             Label_Name.Visible = on;
             Box_Vorname.Visible = on;
             Label_Vorname.Visible = on;
-            if (Dalnerel.Ini.Version_Vet)
+            if (Ini.Version_Vet)
             {
                 checkBoxMale.Visible = on;
                 checkBoxFemale.Visible = on;            

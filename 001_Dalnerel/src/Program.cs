@@ -3,6 +3,23 @@ using System.Windows.Forms;
 
 namespace Dalnerel
 {
+    static class Program
+    {
+        /// <summary>
+        /// Der Haupteinstiegspunkt für die Anwendung.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            // PDFsharp findet unter Linux keine Schriften von selbst.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                PdfSharp.Fonts.GlobalFontSettings.FallbackFontResolver = new PdfSharp.Snippets.Font.FailsafeFontResolver();
+            Application.Run(new Bio_Frame());
+        }
+    }
+
     // Color structure
     public struct BISColor
     {
