@@ -72,7 +72,7 @@ public partial class Bio_DataSet
     // logo is swallowed, so the page still prints.
     if (RchLogo.Width/RchLogo.Height<seitenverhaeltnis)
      { RchLogo.Height = (int)(RchLogo.Width / seitenverhaeltnis); }
-    if (!aktchip.Is_EuroBio) pg.DrawImage(Logobild, RchLogo);
+    if (!aktchip.Is_EuroBio) pg.DrawImage(XBild(Logobild), RchLogo);
    }
   catch
   { }
@@ -81,7 +81,7 @@ public partial class Bio_DataSet
 // *************************************
 
 
-  System.Drawing.SolidBrush luueberg = new System.Drawing.SolidBrush(System.Drawing.Color.LightGray);
+  XBrush luueberg = XPinsel(new System.Drawing.SolidBrush(System.Drawing.Color.LightGray));
   pg.DrawRectangle(luueberg, einfteil, ergebnisrahmen.Top, ergebnisrahmen.Right-einfteil, RchHilfstxt.Height+2);
 
 
@@ -310,7 +310,7 @@ public partial class Bio_DataSet
         RchBalkens.Width = (int)(allergieabstand*uwert/Math.Log10(100.0/x1));
 
         if (uwert>0.0)
-          { pg.DrawRectangle(m401_1, RchBalkens);
+          { pg.DrawRectangle(XPinsel(m401_1), RchBalkens);
             pg.DrawRectangle(Stift, RchBalkens);
             // Drawing the outline a second time, shifted by one unit, thickens the bar border.
             RchBalkens.Y++;RchBalkens.X++;

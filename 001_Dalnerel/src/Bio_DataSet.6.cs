@@ -71,12 +71,12 @@ namespace Dalnerel
                     img_rec.Height = (int)(img_rec.Width / ratio);
                 }
                 // EuroBio reports never show the logo or the grey shading.
-                if (!aktchip.Is_EuroBio) pg.DrawImage(logo, img_rec);
+                if (!aktchip.Is_EuroBio) pg.DrawImage(XBild(logo), img_rec);
             }
             catch { }
 
 
-            Brush lGray = new System.Drawing.SolidBrush(Color.LightGray);
+            XBrush lGray = XPinsel(new System.Drawing.SolidBrush(Color.LightGray));
 
             if (!aktchip.Is_EuroBio) pg.DrawRectangle(lGray, linie0, ergebnisrahmen.Top, ergebnisrahmen.Right - linie0, textrahmen.Height + 2.0);
             
@@ -325,7 +325,7 @@ namespace Dalnerel
                 // (240,1,1), because Math.Max keeps each channel at 1 or more.
                 cLine = Color.FromArgb(Math.Max(1, (240 - (int)((255 - cLine.R) * colorRatio))), Math.Max(1, (240 - (int)((256 - cLine.G) * colorRatio))), Math.Max(1, (240 - (int)((255 - cLine.B) * colorRatio))));
                 Brush cBrush = new System.Drawing.SolidBrush(cLine);
-                XBrush xBrush = cBrush;
+                XBrush xBrush = XPinsel(cBrush);
 
                                                //Evaluate for ">100", "IgE", "CCD"
                 ustr = string.Empty;

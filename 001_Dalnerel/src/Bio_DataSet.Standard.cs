@@ -63,11 +63,11 @@ namespace Dalnerel
 				// Keeps the image aspect ratio inside the 25x25 box. A wide logo (rx = 2) gets a
 				// height of 12.
 				if ((logoRahmen.Width / logoRahmen.Height) < rx) logoRahmen.Height = (int)(logoRahmen.Width / rx);
-				if (!aktchip.Is_EuroBio) pg.DrawImage(LogoBild, logoRahmen);
+				if (!aktchip.Is_EuroBio) pg.DrawImage(XBild(LogoBild), logoRahmen);
 		    }
 			catch { }
 
-		    SolidBrush KastenBrush = new SolidBrush(Color.LightGray);
+		    XBrush KastenBrush = XPinsel(new SolidBrush(Color.LightGray));
 			if (!aktchip.Is_EuroBio) pg.DrawRectangle(KastenBrush, frame1stResultBoundary, ergebnisrahmen.Top, ergebnisrahmen.Right - frame1stResultBoundary, r.Height+2);
 
 		    r.X = frame1stResultBoundary + 2;
@@ -281,7 +281,7 @@ namespace Dalnerel
 					System.Math.Max(1, 240 - (int)((255 - farbe.B) * farbeAnteilWeiß))
 				);
 				SolidBrush balkenfg = new SolidBrush(farbe);
-				XBrush balken = balkenfg;
+				XBrush balken = XPinsel(balkenfg);
 
 				var allergen = string.Empty;
 				if(kit >= 0) allergen= Bio_Frame.Ini.m_Kits[kit].Allergen[si];

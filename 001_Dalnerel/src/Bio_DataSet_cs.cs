@@ -36,14 +36,14 @@ namespace Dalnerel
 
             // Every other font is derived from this base height, so changing it rescales the whole
             // report consistently.
-            pstdfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), (float)(2.7 * mmhoehe), XFontStyle.Regular);
-            pfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), pstdfont.GetHeight(), XFontStyle.Bold);
-            pgrossfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), 1.5 * pstdfont.GetHeight(), XFontStyle.Regular);
-            pgrossfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), pgrossfont.GetHeight(), XFontStyle.Bold);
-            pkleinfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), 0.7 * pstdfont.GetHeight(), XFontStyle.Regular);
-            pkleinfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), pkleinfont.GetHeight(), XFontStyle.Bold);
-            perklfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), 0.85 * pstdfont.GetHeight(), XFontStyle.Regular);
-            perklfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), perklfont.GetHeight(), XFontStyle.Bold);
+            pstdfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), (float)(2.7 * mmhoehe), XFontStyleEx.Regular);
+            pfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), pstdfont.GetHeight(), XFontStyleEx.Bold);
+            pgrossfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), 1.5 * pstdfont.GetHeight(), XFontStyleEx.Regular);
+            pgrossfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), pgrossfont.GetHeight(), XFontStyleEx.Bold);
+            pkleinfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), 0.7 * pstdfont.GetHeight(), XFontStyleEx.Regular);
+            pkleinfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), pkleinfont.GetHeight(), XFontStyleEx.Bold);
+            perklfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), 0.85 * pstdfont.GetHeight(), XFontStyleEx.Regular);
+            perklfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), perklfont.GetHeight(), XFontStyleEx.Bold);
 
 
             Rechtsbuendig = new XStringFormat();
@@ -96,7 +96,7 @@ namespace Dalnerel
                 // An address image, when configured, replaces the eight text lines completely.
                 Bitmap bm = new Bitmap(Bio_Frame.Ini.m_AdrGrafik);
 
-                gr.DrawImage(bm, crect);
+                gr.DrawImage(XBild(bm), crect);
             }
             else
             {
@@ -162,7 +162,7 @@ namespace Dalnerel
                 brect.Height = brect.Width / scale;
             }
 
-            gr.DrawImage(lb, brect);
+            gr.DrawImage(XBild(lb), brect);
 
             //***** Rahmen 1 gefuellt *****
 
@@ -401,6 +401,17 @@ namespace Dalnerel
             {
                 Bio_Frame.m_MainFrame.Abort("couldn't save pdf-file " + filename);
             }
+        }
+
+        // PDFsharp 6 nimmt keine System.Drawing-Objekte mehr an: Pinsel und Bilder werden hier umgesetzt.
+        private static XBrush XPinsel(Brush pinsel) { return new XSolidBrush(XColor.FromArgb(((SolidBrush)pinsel).Color.ToArgb())); }
+
+        private static XImage XBild(Image bild)
+        {
+            MemoryStream ms = new MemoryStream();
+            bild.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+            ms.Position = 0;
+            return XImage.FromStream(ms);
         }
     }
 }

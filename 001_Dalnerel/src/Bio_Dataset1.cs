@@ -69,12 +69,12 @@ namespace Dalnerel
                 }
                 // The bitmap is still loaded for EuroBio chips but not drawn. Any failure while
                 // loading or drawing the logo is swallowed, so the report prints without it.
-                if (!aktchip.Is_EuroBio) pg.DrawImage(img, rect);
+                if (!aktchip.Is_EuroBio) pg.DrawImage(XBild(img), rect);
             }
             catch { }
 
 
-            SolidBrush grau = new SolidBrush(Color.LightGray);
+            XBrush grau = XPinsel(new SolidBrush(Color.LightGray));
 
             pg.DrawRectangle(grau, messwertx, ergebnisrahmen.Top, ergebnisrahmen.Right - messwertx, leftrahmen.Height + 2);
             leftrahmen.X = messwertx;
@@ -320,7 +320,7 @@ namespace Dalnerel
                     xrect.Width = (int)(allergena0 * wert / Math.Log10(100 / IgAnormal));
                     if (wert > 0)
                     {
-                        pg.DrawRectangle(barbe, xrect);
+                        pg.DrawRectangle(XPinsel(barbe), xrect);
                         pg.DrawRectangle(Stift, xrect);
                         xrect.Y++;
                         xrect.X++;

@@ -109,14 +109,14 @@ namespace Dalnerel
                 {
                     string XOutFullFilename = DASExpertDialog.XOutFilename;
                     string imageDirectory = DASExpertDialog.imageDirectory;
-                    DAS_Import import = new DAS_Import(XOutFullFilename, imageDirectory);
+                    DAS_Import48 import = new DAS_Import48(XOutFullFilename, imageDirectory);
                     bool changeFilename = DASExpertDialog.changeFilename;
                     // A result of 0 means the import produced nothing. The method then returns
                     // early and skips the DPI label refresh below.
                     if (import.result == 0)
                         return;
 
-                    ImportDAS(import, changeFilename);
+                    ImportDAS48(import, changeFilename);
                 }
             }
 
@@ -248,7 +248,7 @@ namespace Dalnerel
 
         public void ActivateWarning()
         {
-            if (DAS_Import.writeTempResults || DAS_Import48.writeTempResults || Globals.allowLoadingOfImagesInUserVersion)
+            if (DAS_Import48.writeTempResults || Globals.allowLoadingOfImagesInUserVersion)
                 this.lblVersion.ForeColor = Color.Red;
         }
 

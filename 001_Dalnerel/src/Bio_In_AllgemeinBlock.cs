@@ -31,5 +31,9 @@ namespace Dalnerel
         {
             kitStreifenStart.Add(token, value); ;
         }
+
+        // Lesezugriffe für Bio_Ini, Schlüssel ist das Kit-Token.
+        public Dictionary<String, int> GetAllKitStreifen() { return kitStreifen; }
+        public Dictionary<String, int> GetAllKitStreifenStart() { return kitStreifenStart; }
     }
 }

@@ -235,5 +235,21 @@ namespace Dalnerel
 
 			newKit.Farbe = value;
 		}
+
+        // Lesezugriffe für Bio_Ini: jeweils das Wörterbuch einer Textart, Schlüssel ist das Token.
+        public Dictionary<String, String> GetCommands() { return commands; }
+        public Dictionary<String, String> GetFormTexts() { return formTexts; }
+        public Dictionary<String, String> GetListTexts() { return listTexts; }
+        public Dictionary<String, String> GetQualTexts() { return qualTexts; }
+        public Dictionary<String, String> GetPrintTexts() { return printTexts; }
+        public Dictionary<String, String> GetErklaerTexts() { return erklaerTexts; }
+        public Dictionary<String, String> GetErklaerTextsAutoImmun() { return erklaerTextsAutoImmun; }
+        public Dictionary<String, String> GetErklaerTextsInfectology() { return erklaerTextsInfectology; }
+        public Dictionary<String, String> GetKommentarTextsInfectology() { return kommentarTextsInfectology; }
+        public Dictionary<String, String> GetKalibTexts() { return kalibTexts; }
+        public Dictionary<String, String> GetMixTexts() { return mixTexts; }
+        public Dictionary<String, char> GetAscii2UniCharacters() { return ascii2UniCharacters; }
+        public Dictionary<String, String> GetMeldungen() { return meldungen; }
+        public Dictionary<String, String> GetMsgBoxTexte() { return msgBoxTexte; }
     }
 }

@@ -39,6 +39,22 @@ namespace Dalnerel
         }
 
         /// <summary>
+        /// Lesezugriff für Bio_Ini: der Block einer Sprache, null für eine nicht registrierte.
+        /// </summary>
+        public Bio_Ini_Sprachblock GetSprachblock(String language)
+        {
+            return getLanguageBlock(language);
+        }
+
+        /// <summary>
+        /// Die registrierten Sprachkürzel in der Reihenfolge ihrer Registrierung.
+        /// </summary>
+        public List<string> GetAllLanguages()
+        {
+            return allLanguages;
+        }
+
+        /// <summary>
         /// Registering the same code twice is a no-op, so the first full name is kept. The code
         /// goes into allLanguages last, after both dictionary adds have succeeded.
         /// </summary>

@@ -92,7 +92,7 @@ namespace Dalnerel
                 int l=Inputfile.FileName.LastIndexOf("\\")+1;                           // Zwischenspeichern Dir.
                 d         =Inputfile.FileName.Substring(0, l);                          //  Abtrennen.
 
-                Bio_Frame.Ini.rkDalnerel.SetValue("DAS_Import_Dir", d);                 // Save directory for next import
+                Bio_Frame.rkDalnerel.SetValue("DAS_Import_Dir", d);                 // Save directory for next import
                 import_file = Inputfile.FileName;
  
 
