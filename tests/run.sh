@@ -6,8 +6,10 @@ cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
 dotnet build tests/Tests.csproj -nologo -v q -clp:NoSummary || { echo "0 passed, 1 failed"; exit 1; }
 out=tests/bin/Debug/net48
+gcc -shared -fPIC -o 001_Dalnerel/bin/Debug/net48/libICubeSDK64.so stubs/icube/icube.c && cp 001_Dalnerel/bin/Debug/net48/libICubeSDK64.so $out/ || { echo "0 passed, 1 failed"; exit 1; }
+export PATH="$PWD/stubs/explorer:$PATH"
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
-xvfb-run -a -s "-screen 0 1600x1200x24" mono "$runner" "$out/Dalnerel.Tests.dll" -noshadow -parallel none 2>&1 | tee /tmp/xunit.$$.log
+HOME=$(mktemp -d) xvfb-run -a -s "-screen 0 1600x1200x24" mono "$runner" "$out/Dalnerel.Tests.dll" -noshadow -parallel none 2>&1 | tee /tmp/xunit.$$.log
 rc=${PIPESTATUS[0]}
 sum=$(grep -E "Total: [0-9]+" /tmp/xunit.$$.log | tail -1)
 total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$sum"); errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$sum")
