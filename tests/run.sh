@@ -8,6 +8,11 @@ dotnet build tests/Tests.csproj -nologo -v q -clp:NoSummary || { echo "0 passed,
 out=tests/bin/Debug/net48
 gcc -shared -fPIC -o 001_Dalnerel/bin/Debug/net48/libICubeSDK64.so stubs/icube/icube.c && cp 001_Dalnerel/bin/Debug/net48/libICubeSDK64.so $out/ || { echo "0 passed, 1 failed"; exit 1; }
 export PATH="$PWD/stubs/explorer:$PATH"
+# the printer: CUPS with the cups-pdf queue as the default printer (Mono's printing and print preview need one)
+if command -v lpadmin >/dev/null; then
+  pgrep -x cupsd >/dev/null || { /usr/sbin/cupsd; sleep 1; }
+  lpstat -p PDF >/dev/null 2>&1 || { lpadmin -p PDF -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd -E 2>/dev/null && lpadmin -d PDF; }
+fi
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 HOME=$(mktemp -d) xvfb-run -a -s "-screen 0 1600x1200x24" mono "$runner" "$out/Dalnerel.Tests.dll" -noshadow -parallel none 2>&1 | tee /tmp/xunit.$$.log
 rc=${PIPESTATUS[0]}
