@@ -730,15 +730,16 @@ namespace Dalnerel
         // Pfade der Datei gelten relativ zu ProgramRoot, absolute ("\..", "/..", "C:..") wie sie sind
         private string Pfad(string wert)
         {
+            // mit dem Trenner des Systems: Bitmap-Dateien öffnet Mono nur so
             if (wert == null) wert = string.Empty;
-            if (wert.StartsWith("\\") || wert.StartsWith("/") || (wert.Length > 1 && wert[1] == ':')) return wert;
-            return ProgramRoot + wert;
+            if (!(wert.StartsWith("\\") || wert.StartsWith("/") || (wert.Length > 1 && wert[1] == ':'))) wert = ProgramRoot + wert;
+            return wert.Replace('\\', Path.DirectorySeparatorChar);
         }
 
         private static string MitTrenner(string pfad)
         {
             if (pfad.EndsWith("\\") || pfad.EndsWith("/")) return pfad;
-            return pfad + "\\";
+            return pfad + Path.DirectorySeparatorChar;
         }
 
         private static bool JaNein(string wert)
