@@ -15,6 +15,7 @@ namespace Dalnerel.Tests
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Dalnerel.ini"), Path.Combine(ordner, "Dalnerel.ini"));
             Bio_Ini ini = new Bio_Ini();
             ini.ProgramRoot = ordner + "\\";
+            ini.rkDalnerel.DeleteValue("Streifenabstand", false);   // the spacing a scan tuned goes before the file's
             ini.Initialize();
             return ini;
         }

@@ -895,9 +895,9 @@ namespace Dalnerel
 			int hoehe = 80;
 			Rectangle quelle = new Rectangle(links, oben, breite, hoehe);
 			Bitmap panelBMP = new Bitmap(breite, hoehe);
-			panelBMP.SetResolution(srcBitmap.HorizontalResolution, srcBitmap.VerticalResolution);
 			Graphics grafik = Graphics.FromImage(panelBMP);
-			grafik.DrawImage(srcBitmap, 0, 0, quelle, GraphicsUnit.Pixel);
+			// 1:1 in pixels whatever the scan's resolution (libgdiplus loads it as 0 dpi)
+			grafik.DrawImage(srcBitmap, new Rectangle(0, 0, breite, hoehe), quelle, GraphicsUnit.Pixel);
 			grafik.Dispose();
 			panelBMP.SetResolution(600f, 600f);
 			OCR ocr = new OCR(panelBMP, ChipIndex, AktChip, correctionValue);

@@ -2166,9 +2166,10 @@ namespace Dalnerel
         }
 
         /// <summary>
-        /// Picks the test kit from OCRKitID, or for APEX sources from the first DAS short name that
-        /// is a prefix of the assay name. It then sets the stripe count; 28 is used when no kit is
-        /// found. Convert.ToInt32 throws on an OCR id that is not numeric.
+        /// Picks the test kit from OCRKitID, or for APEX sources with "Use DAS Assay" on
+        /// (dasOverwriteAssayType) from the first DAS short name that is a prefix of the assay
+        /// name. It then sets the stripe count; 28 is used when no kit is found. Convert.ToInt32
+        /// throws on an OCR id that is not numeric.
         /// </summary>
         public void SetTestfromColor(string bmp_source, bool dasOverwriteAssayType)
         {
@@ -2180,7 +2181,7 @@ namespace Dalnerel
             {
                 testkit = -1;
                 if (OCRKitID != "-01" && OCRKitID != String.Empty) testkit = Convert.ToInt32(OCRKitID);
-                if (bmp_source == "APEX" || bmp_source == "APEX48")
+                if ((bmp_source == "APEX" || bmp_source == "APEX48") && dasOverwriteAssayType)
                 {
                     das_assayname = das_assayname.ToUpper();
                     if (das_assayname != String.Empty)

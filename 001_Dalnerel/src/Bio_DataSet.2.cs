@@ -113,9 +113,9 @@ namespace Dalnerel
             }
 
 
-            // m_CurrentFilename has to contain a backslash here. Without one, LastIndexOf returns
-            // -1 and Substring throws.
-            Verzeichnis = m_CurrentFilename.Substring(0, m_CurrentFilename.LastIndexOf("\\"));
+            // The folder ends at the last backslash, or at the last slash of a name from the file
+            // dialog under Mono.
+            Verzeichnis = m_CurrentFilename.Substring(0, m_CurrentFilename.LastIndexOfAny(new char[] { '\\', '/' }));
             Directory.CreateDirectory(Verzeichnis);
 
             // Get extension of filename
@@ -165,9 +165,8 @@ namespace Dalnerel
                     {
                         m_aktChip = (Bio_Chip)ChipArray[m_CurRecIndex];
 
-                        // Records whose TestKit is -1 are skipped and never reach the .bio file.
-                        // The XML branch above does not filter them.
-                        if (m_aktChip.TestKit != -1) // Nur Patienten Abspeicherung finden
+                        // Records without a kit (a typed patient list) are written too, with kit
+                        // column 0; Read_from_File opens them again as a half-finished list.
                         {
                             m_Zeile = string.Empty;
                             m_Version = m_aktChip.ProgrammVersion;

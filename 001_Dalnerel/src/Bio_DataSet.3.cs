@@ -182,7 +182,8 @@ namespace Dalnerel
 		}
 		/// <summary>
 		/// Reads tab-separated lines of order number, first name and last name, one line per
-		/// record. The first line goes into the first existing record. Each later line moves to the
+		/// record. The first line goes into the first existing record, or into a new one when the set
+		/// is empty. Each later line moves to the
 		/// next record and appends a new one once the end is reached.
 		/// </summary>
 		public bool Datei_Import()
@@ -210,7 +211,7 @@ namespace Dalnerel
           while ((m_Zeile = readSpecFile.ReadLine()) != null)
           {
 								 
-            if(!first)
+            if(!first || m_aktChip == null)
             {
               // GetNextRecord leaves m_CurRecNr unchanged at the last record, which is how the end
               // is detected.

@@ -103,7 +103,7 @@ namespace Dalnerel
       this.xml_header = "dalnerel_image_software_export";
       this.xml_softwareinfo = "softwareinfo";
       this.xml_timestamp = "timestamp";
-      this.xml_timestampformat = "yyyyMMddhhmmss";
+      this.xml_timestampformat = "yyyyMMddHHmmss";
       this.xml_assay = "assay";
       this.xml_patient = "patient";
       this.xml_name = "name";

@@ -432,7 +432,6 @@ namespace Dalnerel
             Menu_Ansicht_Seite_Vor.Name = "Menu_Ansicht_Seite_Vor";
             Menu_Ansicht_Seite_Vor.Size = new System.Drawing.Size(147, 22);
             Menu_Ansicht_Seite_Vor.Text = "Seite vor";
-            Menu_Ansicht_Seite_Vor.Visible = false;
             Menu_Ansicht_Seite_Vor.Click += Menu_Ansicht_Seite_Vor_Click;
             // 
             // Menu_Ansicht_SeiteZurueck
@@ -440,7 +439,6 @@ namespace Dalnerel
             Menu_Ansicht_SeiteZurueck.Name = "Menu_Ansicht_SeiteZurueck";
             Menu_Ansicht_SeiteZurueck.Size = new System.Drawing.Size(147, 22);
             Menu_Ansicht_SeiteZurueck.Text = "Seite zurück";
-            Menu_Ansicht_SeiteZurueck.Visible = false;
             Menu_Ansicht_SeiteZurueck.Click += Menu_Ansicht_SeiteZurueck_Click;
             // 
             // Menu_Sortieren

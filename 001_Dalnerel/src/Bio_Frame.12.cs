@@ -127,8 +127,8 @@ namespace Dalnerel
                 if (Data_Set.CurrentFilename == string.Empty)
                     Data_Set.SetCurrentFilename(Ini.FileRoot + "Datenbanken\\Temp." + Ini.m_DefaultExtension);
                 NewDataSet();
-                Data_Set.GetFirstRecord();
                 SetFormularsicht(true);
+                Data_Set.GetFirstRecord();                           // erst in der Formularsicht füllt sie die Felder
             }
             else
                 NewDataSet();
@@ -382,6 +382,8 @@ namespace Dalnerel
             Data_Set.AddNewRecord();
             NewDataSet();
             SetFormularsicht(true);
+            // SetFormularsicht setzt m_Formularsicht erst danach; die Felder wie beim Doppelklick füllen
+            OnChangeAktRecord();
         }
 
         private void Menu_Datei_Anfuegen_Click(object sender, System.EventArgs e)

@@ -15,9 +15,9 @@ namespace Dalnerel
         /********************************************************************/
         private void Bio_Frame_Load(object sender, System.EventArgs e)
         {
-            // Maximales Fenster, wenn es noch im Ursprungszustand ist
-            if ((m_MainFrame.WindowState == FormWindowState.Minimized) ||
-                 (m_MainFrame.WindowState == FormWindowState.Normal))
+            // Maximales Fenster, wenn es noch im Ursprungszustand ist, d.h. Beenden noch keine
+            // Maße in der Registry gemerkt hat (das Fenster selbst ist beim Laden immer Normal)
+            if (rkDalnerel.GetValue("Fullscreen") == null)
             {
 			m_MainFrame.WindowState = FormWindowState.Maximized;
             }

@@ -580,14 +580,16 @@ namespace Dalnerel
             printDialog.AllowCurrentPage = true;
             printDialog.AllowSomePages = true;
             PrinterSettings settings = printDialog.PrinterSettings;
-            settings.PrintRange = PrintRange.CurrentPage;
+            // Mono's PrinterSettings refuses PrintRange.CurrentPage, so the current record is
+            // preset as the page range (from = to = current record) instead.
+            settings.PrintRange = PrintRange.SomePages;
             RecordNrBeforePrinting = Data_Set.GetCurRecordNbr();
             LastPrintPage = FirstPrintPage = RecordNrBeforePrinting;
 
-            // The page numbers used here are record numbers: CurrentPage prints only the current
-            // record, and AllPages is limited by both the record count and the printer's
+            // The page numbers used here are record numbers: the preset range prints only the
+            // current record, and AllPages is limited by both the record count and the printer's
             // MaximumPage.
-            settings.FromPage = settings.ToPage = 0;
+            settings.FromPage = settings.ToPage = RecordNrBeforePrinting;
             if (printDialog.ShowDialog() != DialogResult.OK) return;
 
             settings = printDialog.PrinterSettings;
@@ -639,9 +641,10 @@ namespace Dalnerel
             else if (panelNr != -1 && (Ini.m_Kits[panelNr].Streifenzahl == 18 || Globals.PanelsToPrintIn2x5Mode.Contains(panelNr)))
             {
 
-                // Print2x5 values: 0 means ask, 1 means Yes (halbseite stays 0, one pass), 2 means
-                // No (halbseite counts 1, then 2). Cancel prints this time without storing a
-                // choice.
+                // Print2x5 values: 0 means ask, 1 means off (halbseite stays 0, one pass), 2 means
+                // on (halbseite counts 1, then 2), as the Expert menu sets them. Yes to the question
+                // (two blocks of 5) stores 2, No stores 1; Cancel prints this time without storing
+                // a choice.
                 int s2x5 = (int)rkDalnerel.GetValue("Print2x5", 0);
                 if (s2x5 == 0)
                 {
@@ -654,12 +657,12 @@ namespace Dalnerel
                                                     btn,
                                                     MessageBoxIcon.Question,
                                                     mBox);
-                    if (dialogResult == DialogResult.No)
+                    if (dialogResult == DialogResult.Yes)
                     {
                         rkDalnerel.SetValue("Print2x5", 2);
                         halbseite = 1;
                     }
-                    else if (dialogResult == DialogResult.Yes)
+                    else if (dialogResult == DialogResult.No)
                     {
                         rkDalnerel.SetValue("Print2x5", 1);
                         halbseite = 0;

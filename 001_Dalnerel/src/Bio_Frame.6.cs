@@ -16,6 +16,14 @@ namespace Dalnerel
         private void printDocument_Print_one_Page(object sender, PrintPageEventArgs e)
         {
             Graphics pg = e.Graphics;
+            // On a printer page (PostScript) libgdiplus lays text out in the wrong unit and clips
+            // it away; laid out in points (1/100 inch = 0.72 pt) it prints as the preview shows
+            // it. Mono hands the same Graphics to every page, hence the check.
+            if (!printDocument.PrintController.IsPreview && pg.PageUnit != GraphicsUnit.Point)
+            {
+                pg.PageUnit = GraphicsUnit.Point;
+                pg.ScaleTransform(0.72f, 0.72f);
+            }
             Rectangle pbounds =  e.PageBounds;
             // Device units per millimetre on A4 (210 x 297 mm). Every later offset is given in mm
             // and scaled by these factors, e.g. the margins of 20 mm left, 15 mm right and 10 mm
@@ -340,7 +348,11 @@ namespace Dalnerel
             LastPrintPage = FirstPrintPage;
             CurrentPrintPage = FirstPrintPage;
             isPreview = true;
+            // Mono's preview leaves its own print controller on the document; it is put back so
+            // that Drucken prints to the printer again.
+            PrintController druckController = printDocument.PrintController;
             PreviewDialog.ShowDialog();
+            printDocument.PrintController = druckController;
             isPreview = false;
         }
 

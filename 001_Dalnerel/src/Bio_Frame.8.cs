@@ -656,6 +656,14 @@ namespace Dalnerel
                 Globals.allowLoadingOfImagesInUserVersion = true;
             else
                 Globals.allowLoadingOfImagesInUserVersion = false;
+
+            // The image imports follow the switch at once, by the rule Bio_Frame_Load applies at
+            // start; the size handler sets the version colour (red while loading is allowed).
+            bool bilder = Ini.m_Testversion || Globals.allowLoadingOfImagesInUserVersion;
+            Menu_Datei_Import_DAS_Expert.Visible = bilder;
+            mnFileDAS48Expert.Visible = bilder;
+            mnFileOpenArchive.Visible = bilder;
+            Bio_Frame_SizeChanged(null, null);
         }
 
         private void BitmapGrafik_Click(object sender, EventArgs e)
@@ -747,9 +755,19 @@ namespace Dalnerel
         {
             if (!Data_Set.DataSetExists())
                 return;
+            SaveFileDialog fd = new SaveFileDialog();
+            fd.Filter = "CSV-File(*.csv)|*.csv";
+            fd.FileName = "Export";
+            fd.InitialDirectory = Ini.FileRoot + "Exports\\";
+            Directory.CreateDirectory(fd.InitialDirectory);
+            fd.OverwritePrompt = true;
+            if (fd.ShowDialog() != DialogResult.OK) return;
+
             int numberOfRecords = Data_Set.Count;
-            // Records are read 1-based, from 1 to Count. The fields are read but not yet written
-            // anywhere.
+            System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
+            // Records are read 1-based, from 1 to Count. Each record gives one line: its fields
+            // separated by ';', then the grey value of each of its strips.
+            using (StreamWriter csv = new StreamWriter(fd.FileName, false, System.Text.Encoding.UTF8))
             for (int Index = 1; Index <= numberOfRecords; Index++)
             {
                 Bio_Chip strip = Data_Set.ReadSpecRecord(Index);
@@ -762,6 +780,10 @@ namespace Dalnerel
                 bool k = strip.Is_Chip33;
                 Bio_Chip.Graustreifen[] stripes = strip.MessStreifen;
 
+                string zeile = string.Join(";", background.ToString(inv), overrideBackground.ToString(inv), x, y, z, k);
+                for (int i = 0; i < strip.StreifenZahl; i++)
+                    zeile += ";" + stripes[i].Grauwert.ToString(inv);
+                csv.WriteLine(zeile);
             }
         }
         #endregion

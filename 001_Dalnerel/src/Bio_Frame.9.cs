@@ -560,17 +560,18 @@ namespace Dalnerel
 
 		private void Menu_Polycube_MessungSpeichern_Click(object sender, EventArgs e)
 		{
-			if (!Directory.Exists(@"c:\tempICube"))
-				Directory.CreateDirectory(@"c:\tempICube");
+			// mit dem Trenner des Systems: Mono legt sonst den Ordner "c:\tempICube" an, kopiert aber nach "c:/tempICube"
+			string archiv = @"c:\tempICube\".Replace('\\', Path.DirectorySeparatorChar);
+			if (!Directory.Exists(archiv))
+				Directory.CreateDirectory(archiv);
 
 			int brightness = (int)ICubeBrightness;
 			int contrast = (int)ICubeContrast;
 			int exposure = (int)ICubeExposure;
-			// The archive name is built from the date and the parameters. ToShortDateString
-			// depends on the culture and may contain '/', which cannot appear in a file name. A
-			// second save in the same minute with the same values makes File.Copy throw, because
-			// the file already exists.
-			string date = DateTime.Now.ToShortDateString() + "_"
+			// The archive name is built from the date and the parameters. A second save in the
+			// same minute with the same values makes File.Copy throw, because the file already
+			// exists.
+			string date = DateTime.Now.ToString("dd.MM.yyyy") + "_"
 				+ Convert.ToString(DateTime.Now.Hour) + "-"
 				+ Convert.ToString(DateTime.Now.Minute);
 			date += " (" + Convert.ToString(brightness)
@@ -578,11 +579,11 @@ namespace Dalnerel
 				+ "," + Convert.ToString(exposure) + ")";
 
 			if(File.Exists("ICubeImage.bmp"))
-				File.Copy("ICubeImage.bmp",@"c:\tempICube\ICubeImage_"+date+".bmp");
+				File.Copy("ICubeImage.bmp",archiv + "ICubeImage_"+date+".bmp");
 			if(File.Exists("ICubeRotated.bmp"))
-				File.Copy("ICubeRotated.bmp",@"c:\tempICube\ICubeRotated_"+date+".bmp");
+				File.Copy("ICubeRotated.bmp",archiv + "ICubeRotated_"+date+".bmp");
 			if(File.Exists("ICube.bmp"))
-                File.Copy("ICube.bmp",@"c:\tempICube\ICube_"+date+".bmp");
+                File.Copy("ICube.bmp",archiv + "ICube_"+date+".bmp");
 
 			MessageBox.Show("Polycube Messung gespeichert","Bestätigung",MessageBoxButtons.OK);
 		}

@@ -53,6 +53,7 @@ namespace Dalnerel
             try
             {
                 archivBlots = di.GetFiles("HostOut????????-??????.xml");
+                Array.Sort(archivBlots, (a, b) => string.CompareOrdinal(a.Name, b.Name));   // Mono liefert ungeordnet; der letzte ist der neueste
                 foreach (FileInfo fi in archivBlots)
                 {
                     FileInfo[] importAlreadyDone = di.GetFiles(fi.Name.Substring(0, 22) + "*processed*.xml");
@@ -89,7 +90,7 @@ namespace Dalnerel
 
                 archiveImages(input_file_name);
 
-                int l=Inputfile.FileName.LastIndexOf("\\")+1;                           // Zwischenspeichern Dir.
+                int l=Inputfile.FileName.LastIndexOf(Path.DirectorySeparatorChar)+1;      // Zwischenspeichern Dir.
                 d         =Inputfile.FileName.Substring(0, l);                          //  Abtrennen.
 
                 Bio_Frame.rkDalnerel.SetValue("DAS_Import_Dir", d);                 // Save directory for next import

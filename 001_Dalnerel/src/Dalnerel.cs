@@ -403,12 +403,14 @@ namespace Dalnerel
                             bc.Chip_BMP = null;
                     }
                     BitmapGrafik.Image = (Image)bc.Chip_BMP;                    // noch mal, weil nun ein Bild vorhanden sein knnte
-                    if (bContinue)                      // prevent from displaying 
+                    if (bContinue && Ini.m_Testversion)                      // prevent from displaying 
                         BitmapGrafik.Visible = BitmapGrafik.Image != null;
                 }
                 // In normal mode bContinue alone decides whether the bitmap shows, even if loading
-                // it just failed.
-                if (Ini.m_Testversion == false)
+                // it just failed. A record without a kit is left to the branch below, which hides
+                // the bitmap. Visible is set once per paint: hiding and showing it again within one
+                // paint would repaint the form without end.
+                if (Ini.m_Testversion == false && kit != -1)
                 {
                     if (bContinue)                      // prevent from displaying 
                         BitmapGrafik.Visible = true;

@@ -1,0 +1,383 @@
+using System;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.Content;
+using PdfSharp.Pdf.Content.Objects;
+using PdfSharp.Pdf.IO;
+using Xunit;
+
+namespace Dalnerel.Tests
+{
+    /// <summary>
+    /// Exporte (TXT, ASTM, XML, XLS, PDF, CSV), Seitenansicht und Drucken mit einem geöffneten Datensatz
+    /// ausgewerteter Befunde der mitgelieferten Kits.
+    /// </summary>
+    public class ExportTests
+    {
+        // Konzentration eines Analysebands für Klasse 0..6; die Bänder gehen reihum durch die Klassen
+        static readonly double[] Konz = { 0.12, 0.55, 1.7, 5.5, 22, 60, 130 };
+
+        /// <summary>Ein Datensatz im XML-Format des Programms, ein ausgewerteter Befund je Kit.</summary>
+        static string Datensatz(params int[] kits)
+        {
+            StringBuilder x = new StringBuilder("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<dalnerel_image_software_export>\n<softwareinfo>6.03.01</softwareinfo>\n");
+            for (int nr = 1; nr <= kits.Length; nr++)
+            {
+                Kit k = Bio_Frame.Ini.m_Kits[kits[nr - 1]];
+                bool chip33 = k.Streifenzahl == 33;
+                int start = chip33 ? 1 : (k.StreifenStart != 0 ? k.StreifenStart : 8), ende = chip33 ? 31 : k.Streifenzahl;
+                x.AppendFormat("<patient ID=\"\"><name>Muster{0}</name><firstname>Anna</firstname><from>Praxis</from><ordernumber>A{0}</ordernumber><date_of_order>20240105</date_of_order>\n", nr);
+                x.AppendFormat("<assay kit=\"{0}\" values=\"{1}\"><timestamp>20240105103000</timestamp><softwareinfo>6.03.01</softwareinfo><source>Scanner</source><bardistance>301</bardistance><backgnd>20</backgnd><backgnd_c>20</backgnd_c><feed>30</feed>\n", kits[nr - 1], ende - start);
+                foreach (int s in chip33 ? new[] { 3, 4, 5 } : Enumerable.Range(1, start).ToArray())
+                    x.AppendFormat("<standard number=\"{0}\"><gray>{1}</gray><gray_c>{1}</gray_c><backgnd>20</backgnd><concentration>1.0</concentration></standard>\n", s, 60 + 20 * s);
+                for (int b = start; b < ende; b++)
+                {
+                    int kl = (b + nr) % 7;
+                    x.AppendFormat("<allergen location=\"{0}\"><gray>{1}</gray><gray_c>{1}</gray_c><backgnd>20</backgnd><concentration>{2}</concentration><class>{3}</class></allergen>\n",
+                        b - start + 1, 20 + 30 * kl, Konz[kl].ToString(CultureInfo.InvariantCulture), kl);
+                }
+                x.Append("</assay></patient>\n");
+            }
+            return x.Append("</dalnerel_image_software_export>\n").ToString();
+        }
+
+        /// <summary>Startet das Programm und öffnet den Datensatz über Datei > Öffnen.</summary>
+        static Bio_Frame Starten(params int[] kits)
+        {
+            Bio_Frame frame = Programm.Starten();
+            string datei = Bio_Frame.Ini.FileRoot + "Datenbanken\\satz.xml";
+            File.WriteAllText(datei, Datensatz(kits));
+            Oeffnen(frame, datei);
+            Assert.Equal(kits.Length, Bio_Frame.Data_Set.Count);
+            return frame;
+        }
+
+        static void Oeffnen(Bio_Frame frame, string datei)
+        {
+            using (new Dateiwahl(datei))
+                Programm.Klick(frame, "Menu_Datei_Oeffnen_Click");
+        }
+
+        static string Export(string name) { return Bio_Frame.Ini.FileRoot + "Exports\\" + name; }
+
+        /// <summary>
+        /// Beantwortet Datei-, Ordner- und Druckdialoge wie ein Benutzer: gibt den Dateinamen ein (falls
+        /// einer gegeben ist) und drückt Öffnen, Speichern oder OK.
+        /// </summary>
+        sealed class Dateiwahl : IDisposable
+        {
+            readonly Timer timer = new Timer { Interval = 200 };
+
+            public Dateiwahl(string name = null)
+            {
+                timer.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+                    {
+                        var alle = Alle(f).ToList();
+                        ComboBox feld = alle.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox));
+                        if (name != null && feld != null) feld.Text = name;
+                        Button b = alle.OfType<Button>().FirstOrDefault(c => c.Text == "Open" || c.Text == "Save" || c.Text == "OK");
+                        if (b != null) b.PerformClick();
+                    }
+                };
+                timer.Start();
+            }
+
+            static System.Collections.Generic.IEnumerable<Control> Alle(Control c)
+            {
+                foreach (Control k in c.Controls) { yield return k; foreach (Control kk in Alle(k)) yield return kk; }
+            }
+
+            public void Dispose() { timer.Stop(); timer.Dispose(); }
+        }
+
+        /// <summary>Der Text einer PDF-Seite, aus den Zeichenketten ihres Inhalts.</summary>
+        static string Text(PdfPage seite)
+        {
+            StringBuilder sb = new StringBuilder();
+            Sammle(ContentReader.ReadContent(seite), sb);
+            return sb.ToString();
+        }
+
+        static void Sammle(CObject o, StringBuilder sb)
+        {
+            if (o is CString) sb.Append(((CString)o).Value).Append(' ');
+            else if (o is COperator) Sammle(((COperator)o).Operands, sb);
+            else if (o is CSequence) foreach (CObject k in (CSequence)o) Sammle(k, sb);
+        }
+
+        /// <summary>
+        /// Die Druckseiten eines Befunds, gezeichnet durch den PrintPage-Handler des Programms wie in der
+        /// Seitenansicht (PreviewPrintController), als Bilder.
+        /// </summary>
+        static Image[] Seiten(Bio_Frame frame, int satz)
+        {
+            foreach (string feld in new[] { "CurrentPrintPage", "LastPrintPage" })
+                typeof(Bio_Frame).GetField(feld, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(frame, satz);
+            PrintDocument doc = Programm.Feld<PrintDocument>(frame, "printDocument");
+            PrintController drucker = doc.PrintController;
+            PreviewPrintController vorschau = new PreviewPrintController();
+            doc.PrintController = vorschau;
+            doc.Print();
+            doc.PrintController = drucker;
+            return vorschau.GetPreviewPageInfo().Select(p => p.Image).ToArray();
+        }
+
+        /// <summary>Anteil dunkler Bildpunkte zwischen zwei Höhen (Anteile der Seitenhöhe).</summary>
+        static double Tinte(Image seite, double oben, double unten)
+        {
+            Bitmap bmp = (Bitmap)seite;
+            int n = 0, alle = 0;
+            for (int y = (int)(oben * bmp.Height); y < unten * bmp.Height; y += 2)
+                for (int x = 0; x < bmp.Width; x += 2, alle++)
+                    if (bmp.GetPixel(x, y).GetBrightness() < 0.5f) n++;
+            return (double)n / alle;
+        }
+
+        /// <summary>Kit, Name und Konzentration/Klasse jedes Bands aller Befunde des geöffneten Datensatzes.</summary>
+        static string[] Werte()
+        {
+            return Enumerable.Range(1, Bio_Frame.Data_Set.Count).Select(r => Bio_Frame.Data_Set.ReadSpecRecord(r)).Select(c => c.TestKit + " " + c.Name + ": " +
+                string.Join(" ", Enumerable.Range(0, c.StreifenZahl).Select(b => c.GetUwert(b).ToString("R") + "/" + c.GetKlasse(b)))).ToArray();
+        }
+
+        [Fact]
+        public void Export_TXT_ASTM_XML_schreiben_die_Werte_und_XML_oeffnet_wieder()
+        {
+            Bio_Frame frame = Starten(0, 1, 5, 6, 7, 10, 12, 21, 26);
+            try
+            {
+                string[] vorher = Werte();
+                using (new Dateiwahl())
+                    foreach (string handler in new[] { "Click_Export_TXT", "Click_Export_ASTM", "Click_Export_XML" })
+                        Programm.Klick(frame, handler);
+                // TXT: je Kit eine Kopfzeile, dann je Befund eine Zeile mit Patient, Kit und Werten (Band 1: Klasse 2)
+                string[] txt = File.ReadAllLines(Export("Export.txt"));
+                Assert.Equal(18, txt.Length);
+                Assert.Contains("\tMuster1\tAnna\t", txt[9]);
+                Assert.Contains("\tAllergy Inhalation 33 IgE\t1.7\t5.5\t22\t60\t", txt[9]);
+                // ASTM: Patient, Auftrag und ein Ergebnissatz je Band
+                string astm = File.ReadAllText(Export("Export.dat"));
+                Assert.Contains("P|1||||Muster1^Anna||", astm);
+                Assert.Contains("O|1|A1|1^01|^^^Allergy Inhalation 33 IgE|R|20240105", astm);
+                Assert.Contains("R|1|^^^" + Bio_Frame.Ini.m_Kits[0].Allergen[1] + "|1.7|kU/l", astm);
+                // XML: schließen und über Datei > Öffnen wieder lesen gibt dieselben Befunde
+                Programm.Klick(frame, "Menu_Datei_Schliessen_Click");
+                Assert.Equal(0, Bio_Frame.Data_Set.Count);
+                Oeffnen(frame, Export("Export.xml"));
+                Assert.Equal(vorher, Werte());
+            }
+            finally { Programm.Beenden(frame); }
+        }
+
+        [Fact]
+        public void Export_XLS_schreibt_die_Werte_durch_Excel()
+        {
+            Bio_Frame frame = Starten(0, 5, 10);
+            try
+            {
+                using (new Dateiwahl())
+                    Programm.Klick(frame, "Click_Export_XLS");
+                using (FileStream fs = File.OpenRead(Export("Export.xls")))
+                {
+                    NPOI.SS.UserModel.ISheet blatt = new NPOI.HSSF.UserModel.HSSFWorkbook(fs).GetSheetAt(0);
+                    // drei Kopfzeilen, dann je Befund eine Zeile
+                    Assert.Equal("ANA Profile IgG", blatt.GetRow(1).GetCell(7).StringCellValue);
+                    NPOI.SS.UserModel.IRow zeile = blatt.GetRow(3);
+                    Assert.Equal("Muster1", zeile.GetCell(2).StringCellValue);
+                    Assert.Equal("Allergy Inhalation 33 IgE", zeile.GetCell(7).StringCellValue);
+                    Assert.Equal(new[] { "1.7", "5.5", "22", "60" }, Enumerable.Range(8, 4).Select(i => zeile.GetCell(i).StringCellValue));
+                    Assert.Equal("Borrelia IgG", blatt.GetRow(5).GetCell(7).StringCellValue);
+                }
+            }
+            finally { Programm.Beenden(frame); }
+        }
+
+        [Fact]
+        public void Export_PDF_eine_Seite_je_Befund_nur_mit_Sprache_EUR()
+        {
+            Bio_Frame frame = Starten(0, 5, 7, 10);
+            try
+            {
+                // andere Sprache: der Hinweis des Programms, keine Datei
+                using (Dialoge d = new Dialoge())
+                {
+                    Programm.Klick(frame, "Click_Export_PDF");
+                    Assert.Contains(d.Texte, t => t.Contains("The pdf-export function has been removed"));
+                }
+                Assert.Empty(Directory.GetFiles(Export(""), "*.pdf"));
+
+                Bio_Frame.Ini.rkDalnerel.SetValue("Sprache", "EUR");
+                Bio_Frame.Ini.Initialize();
+                // wie Program.Main unter Linux
+                if (PdfSharp.Fonts.GlobalFontSettings.FallbackFontResolver == null)
+                    PdfSharp.Fonts.GlobalFontSettings.FallbackFontResolver = new PdfSharp.Snippets.Font.FailsafeFontResolver();
+                foreach (string handler in new[] { "Click_Export_PDF", "mnuPDFEuroBioClasse6_Click" })
+                {
+                    foreach (string alt in Directory.GetFiles(Export(""), "*.pdf")) File.Delete(alt);
+                    using (new Dateiwahl())
+                        Programm.Klick(frame, handler);
+                    string[] pdfs = Directory.GetFiles(Export(""), "*.pdf").OrderBy(p => Path.GetFileName(p).Split('_')[1]).ToArray();
+                    Assert.Equal(4, pdfs.Length);
+                    for (int r = 1; r <= 4; r++)
+                    {
+                        PdfDocument pdf = PdfReader.Open(pdfs[r - 1], PdfDocumentOpenMode.Import);
+                        Assert.Equal(1, pdf.PageCount);
+                        string text = Text(pdf.Pages[0]);
+                        Bio_Chip befund = Bio_Frame.Data_Set.ReadSpecRecord(r);
+                        Assert.Contains("Laboratory for Allergy and Immunology", text);
+                        Assert.Contains("Muster" + r, text);
+                        Assert.Contains(Bio_Frame.Ini.m_Kits[befund.TestKit].Bezeichnung, text);
+                        Assert.Contains(Bio_Frame.Ini.m_Kits[befund.TestKit].Allergen[8], text);
+                        // das Logo ist als Bild eingebettet
+                        Assert.NotEmpty(pdf.Pages[0].Resources.Elements.GetDictionary("/XObject").Elements);
+                    }
+                    // die Allergieseite: Klassen 4 und 5 zusammen, EuroBio classe 6 einzeln
+                    Assert.Equal(handler == "Click_Export_PDF", Text(PdfReader.Open(pdfs[0], PdfDocumentOpenMode.Import).Pages[0]).Contains("4 + 5"));
+                }
+            }
+            finally
+            {
+                Bio_Frame.Ini.rkDalnerel.DeleteValue("Sprache", false);
+                Programm.Beenden(frame);
+            }
+        }
+
+        [Fact]
+        public void Export_csv_schreibt_eine_Zeile_je_Befund()
+        {
+            Bio_Frame frame = Starten(0, 5, 26);
+            try
+            {
+                using (new Dateiwahl())
+                    Programm.Klick(frame, "exportCurrentDataSetToCsvToolStripMenuItem_Click");
+                string[] zeilen = File.ReadAllLines(Export("Export.csv"));
+                Assert.Equal(3, zeilen.Length);
+                // Hintergrund, korrigierter Hintergrund, Kassette, Qualität, Kit, 33er-Chip, dann die Grauwerte der Streifen
+                Assert.Equal("20;20;1;0;0;True;120;80;110", string.Join(";", zeilen[0].Split(';').Take(9)));
+                Assert.Equal(6 + 33, zeilen[0].Split(';').Length);
+                Assert.Equal("20;20;2;0;5;False;80;100", string.Join(";", zeilen[1].Split(';').Take(8)));
+                Assert.Equal(6 + 28, zeilen[2].Split(';').Length);
+            }
+            finally { Programm.Beenden(frame); }
+        }
+
+        [Fact]
+        public void Druckseite_jeder_Panelart_hat_Kopf_und_Ergebnisse()
+        {
+            // Standard, IgA total, Autoimmun, Infektiologie, Systemcheck/Kalibration
+            Bio_Frame frame = Starten(0, 7, 5, 10, 26);
+            try
+            {
+                for (int r = 1; r <= 5; r++)
+                {
+                    Image seite = Seiten(frame, r).Single();
+                    Assert.True(Tinte(seite, 0.03, 0.17) > 0.01, "Adresse, Satz " + r);
+                    Assert.True(Tinte(seite, 0.26, 0.94) > 0.02, "Ergebnisse, Satz " + r);
+                }
+            }
+            finally { Programm.Beenden(frame); }
+
+            // Veterinärversion: eine Kopie der Einstellungen mit Version_Vet=ja
+            frame = Programm.Starten();
+            try
+            {
+                string ini = Path.Combine(Programm.Ordner, "Dalnerel.ini");
+                File.WriteAllText(ini, File.ReadAllText(ini).Replace("Version_Vet=nein", "Version_Vet=ja"));
+                Bio_Frame.Ini.Initialize();
+                string datei = Bio_Frame.Ini.FileRoot + "Datenbanken\\vet.xml";
+                File.WriteAllText(datei, Datensatz(40));
+                Oeffnen(frame, datei);
+                Assert.True(Bio_Frame.Ini.Version_Vet);
+                Image seite = Seiten(frame, 1).Single();
+                Assert.True(Tinte(seite, 0.26, 0.94) > 0.02);
+            }
+            finally { Programm.Beenden(frame); }
+        }
+
+        [Fact]
+        public void Seitenansicht_zeigt_die_Seite_des_aktuellen_Befunds()
+        {
+            Bio_Frame frame = Starten(0, 5, 10);
+            try
+            {
+                PrintDocument doc = Programm.Feld<PrintDocument>(frame, "printDocument");
+                int seiten = 0;
+                doc.PrintPage += (s, e) => { Assert.True(doc.PrintController.IsPreview); Assert.Equal(2, Bio_Frame.Data_Set.GetCurRecordNbr()); seiten++; };
+                Bio_Frame.Data_Set.GetSpecRecord(2);
+                using (Dialoge d = new Dialoge())
+                {
+                    Programm.Klick(frame, "Menu_Datei_Seitenansicht_Click");
+                    Assert.DoesNotContain(d.Texte, t => t.Contains("No printers"));
+                }
+                Assert.Equal(1, seiten);
+            }
+            finally { Programm.Beenden(frame); }
+        }
+
+        [Fact]
+        public void Drucken_nach_der_Seitenansicht_druckt_die_Seite_mit_Text()
+        {
+            Bio_Frame frame = Starten(0, 5, 10);
+            try
+            {
+                Bio_Frame.Data_Set.GetSpecRecord(3);
+                using (new Dialoge())
+                    Programm.Klick(frame, "Menu_Datei_Seitenansicht_Click");
+                // der Drucker (Standard: die CUPS-Warteschlange PDF) schreibt seine PostScript-Seite mit "Print to file" in eine Datei
+                PrintDialog dialog = Programm.Feld<PrintDialog>(frame, "printDialog");
+                Programm.Feld<CheckBox>(dialog, "chkbox_print").Checked = true;
+                dialog.PrinterSettings.PrintFileName = Path.Combine(Programm.Ordner, "druck.ps");
+                using (new Dateiwahl(dialog.PrinterSettings.PrintFileName))
+                    Programm.Klick(frame, "Menu_Datei_Drucken_Click");
+                Assert.Equal("PDF", dialog.PrinterSettings.PrinterName);
+                // der Text der Seite steht in den Zeichenketten des PostScript
+                string ps = File.ReadAllText(dialog.PrinterSettings.PrintFileName);
+                string text = string.Concat(System.Text.RegularExpressions.Regex.Matches(ps, @"\((.*?)\)").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
+                foreach (string t in new[] { "Dr. med. Anna Example", "Muster3", "Borrelia IgG", "p100", "Lipid B. burgdorferi", "Remarks:" })
+                    Assert.Contains(t, text);
+                Assert.Contains("%%Pages: 1", ps);
+            }
+            finally { Programm.Beenden(frame); }
+        }
+
+        [Fact]
+        public void Zwei_mal_fuenf_und_einfacher_Bericht_wirken_auf_den_Druck()
+        {
+            // Kit 1 druckt auf Wunsch in zwei Blöcken zu je 5 Streifen, je Block eine Seite
+            Bio_Frame frame = Starten(1, 0);
+            try
+            {
+                Programm.Klick(frame, "mnuEnable2x5_Click");
+                Assert.Equal(2, Seiten(frame, 1).Length);
+                Programm.Klick(frame, "mnuDisable2x5_Click");
+                Assert.Single(Seiten(frame, 1));
+                // ohne Einstellung fragt der Druck; Ja heißt zwei Blöcke und gilt weiter
+                Programm.Klick(frame, "mnuReset2x5_Click");
+                using (new Dialoge { Antwort = DialogResult.Yes })
+                    Assert.Equal(2, Seiten(frame, 1).Length);
+                Assert.Equal(2, Bio_Frame.Ini.rkDalnerel.GetValue("Print2x5"));
+
+                // der einfache Bericht lässt Vorname, Datei und Herkunft weg
+                Programm.Klick(frame, "mnuDisableSimpleReport_Click");
+                double voll = Tinte(Seiten(frame, 2).Single(), 0.18, 0.28);
+                Programm.Klick(frame, "mnuEnableSimpleReport_Click");
+                double einfach = Tinte(Seiten(frame, 2).Single(), 0.18, 0.28);
+                Assert.True(einfach < voll * 0.8, einfach + " / " + voll);
+            }
+            finally
+            {
+                Bio_Frame.Ini.rkDalnerel.DeleteValue("Print2x5", false);
+                Bio_Frame.Ini.rkDalnerel.DeleteValue("SimpleReport", false);
+                Programm.Beenden(frame);
+            }
+        }
+    }
+}
