@@ -359,9 +359,9 @@ namespace Dalnerel.Tests
                 Assert.Equal(2, Seiten(frame, 1).Length);
                 Programm.Klick(frame, "mnuDisable2x5_Click");
                 Assert.Single(Seiten(frame, 1));
-                // ohne Einstellung fragt der Druck; Ja heißt zwei Blöcke und gilt weiter
+                // ohne Einstellung fragt der Druck ("alles auf einer Seite?"); Nein heißt zwei Blöcke und gilt weiter
                 Programm.Klick(frame, "mnuReset2x5_Click");
-                using (new Dialoge { Antwort = DialogResult.Yes })
+                using (new Dialoge { Antwort = DialogResult.No })
                     Assert.Equal(2, Seiten(frame, 1).Length);
                 Assert.Equal(2, Bio_Frame.Ini.rkDalnerel.GetValue("Print2x5"));
 

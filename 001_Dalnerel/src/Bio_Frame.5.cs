@@ -641,10 +641,9 @@ namespace Dalnerel
             else if (panelNr != -1 && (Ini.m_Kits[panelNr].Streifenzahl == 18 || Globals.PanelsToPrintIn2x5Mode.Contains(panelNr)))
             {
 
-                // Print2x5 values: 0 means ask, 1 means off (halbseite stays 0, one pass), 2 means
-                // on (halbseite counts 1, then 2), as the Expert menu sets them. Yes to the question
-                // (two blocks of 5) stores 2, No stores 1; Cancel prints this time without storing
-                // a choice.
+                // Print2x5 values: 0 means ask, 1 means Yes (halbseite stays 0, one pass), 2 means
+                // No (halbseite counts 1, then 2). Cancel prints this time without storing a
+                // choice.
                 int s2x5 = (int)rkDalnerel.GetValue("Print2x5", 0);
                 if (s2x5 == 0)
                 {
@@ -657,12 +656,12 @@ namespace Dalnerel
                                                     btn,
                                                     MessageBoxIcon.Question,
                                                     mBox);
-                    if (dialogResult == DialogResult.Yes)
+                    if (dialogResult == DialogResult.No)
                     {
                         rkDalnerel.SetValue("Print2x5", 2);
                         halbseite = 1;
                     }
-                    else if (dialogResult == DialogResult.No)
+                    else if (dialogResult == DialogResult.Yes)
                     {
                         rkDalnerel.SetValue("Print2x5", 1);
                         halbseite = 0;
