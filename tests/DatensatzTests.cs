@@ -34,7 +34,7 @@ namespace Dalnerel.Tests
                 if (datum) x.AppendFormat("<d.o.b.>{0}</d.o.b.>", f[3]);
                 x.AppendFormat("<from>{0}</from><ordernumber>{1}</ordernumber><date_of_order>20261201</date_of_order>\n", f[1], f[2]);
                 x.AppendFormat("<assay kit=\"1\" values=\"20\"><timestamp>{0}</timestamp><softwareinfo>6.03.03</softwareinfo><source>unknown</source>", f[4]);
-                x.AppendFormat("<bardistance>301</bardistance><quality>{0}</quality><backgnd>30</backgnd><backgnd_c>20</backgnd_c><feed>30</feed>\n", f[5]);
+                x.AppendFormat("<bardistance>301</bardistance><quality>{0}</quality><comment>erste Zeile\nzweite</comment><backgnd>30</backgnd><backgnd_c>20</backgnd_c><feed>30</feed>\n", f[5]);
                 x.Append("<standard number=\"1\"><gray>200</gray><gray_c>200</gray_c><backgnd>30</backgnd><concentration>70</concentration></standard>\n");
                 x.AppendFormat("<allergen location=\"1\"><gray>120</gray><gray_c>118</gray_c><backgnd>31</backgnd><concentration>{0}</concentration></allergen>\n", f[6]);
                 x.Append("</assay></patient>\n");
@@ -75,7 +75,7 @@ namespace Dalnerel.Tests
         static string Werte(Bio_Chip c)
         {
             return string.Join("|", c.Name, c.Vorname, c.GeburtsDatum.ToString("s"), c.PatID, c.Herkunft, c.AuftragsNummer, c.AuftragsDatum.ToString("d"),
-                c.TestKit, c.StreifenZahl, c.ZeitStempel.ToString("s"), c.Invalid, c.GetUwert(8), c.GetGrauwert(8), c.GetKorrGrauwert(8), c.GetHintwert(8), c.GetKlasse(8), c.GetGrauwert(0));
+                c.TestKit, c.StreifenZahl, c.ZeitStempel.ToString("s"), c.Invalid, c.GetUwert(8), c.GetGrauwert(8), c.GetKorrGrauwert(8), c.GetHintwert(8), c.GetKlasse(8), c.GetGrauwert(0), c.Comment.Text);
         }
 
         [Fact]

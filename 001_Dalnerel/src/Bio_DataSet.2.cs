@@ -241,8 +241,8 @@ namespace Dalnerel
                             String check2 = string.Empty;
                             // Line breaks in the comment become tabs so the whole record stays on
                             // one line. The comment therefore spreads over the trailing tab
-                            // columns.
-                            check2 = (m_aktChip.Comment.Text.Replace("\r\n", "\t"));
+                            // columns. Under Mono a line break is "\n" alone.
+                            check2 = (m_aktChip.Comment.Text.Replace("\r\n", "\t").Replace("\n", "\t"));
                             SchreibeTextmitTab(check2);
 
                             writer.WriteLine(m_Zeile);
