@@ -18,32 +18,6 @@ namespace Dalnerel.Tests
     {
         const string Geraet = "1.2.3.0007";
 
-        /// <summary>
-        /// Answers the dialogs of the menu import as the user does: the file dialog with its Open button (the
-        /// offered file), every other dialog with its first button. Dialoge would press Cancel, the first button
-        /// of Mono's file dialog.
-        /// </summary>
-        sealed class Oeffnen : IDisposable
-        {
-            readonly Timer timer = new Timer { Interval = 200 };
-
-            public Oeffnen()
-            {
-                timer.Tick += delegate
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
-                    {
-                        Button b = f.AcceptButton as Button;
-                        if (b == null || b.Text != "Open") b = f.Controls.OfType<Button>().FirstOrDefault(k => k.Visible);
-                        if (b != null) b.PerformClick(); else f.Close();
-                    }
-                };
-                timer.Start();
-            }
-
-            public void Dispose() { timer.Stop(); timer.Dispose(); }
-        }
-
         // Blot photo of the APEX camera: 1741x859, four strips of a 33-band panel on an orange frame.
         // Strip j lies in rows 90+212j..165+212j, band 0 at the left (columns 500..514), pitch 30.1875.
         static void Blot(string pfad)
@@ -136,7 +110,7 @@ namespace Dalnerel.Tests
                 File.WriteAllText(aus + "HostOut20240103-100000_processed.xml", "");
                 Bio_Frame.rkDalnerel.SetValue("DAS_Import_Dir", aus);
 
-                using (new Oeffnen())
+                using (new Dialoge())
                     Programm.Klick(frame, "mnFileDAS48_Click");
 
                 Assert.Equal("Nach", Programm.Feld<TextBox>(frame, "Box_Name").Text);     // the form shows record 1
@@ -187,7 +161,7 @@ namespace Dalnerel.Tests
                 string blot, aus = Ausgabe(out blot);
                 HostOut(aus + "HostOut20240102-090000.xml", blot);
                 Bio_Frame.rkDalnerel.SetValue("DAS_Import_Dir", aus);
-                using (new Oeffnen())
+                using (new Dialoge())
                     Programm.Klick(frame, "Menu_Datei_Import_DAS_Click");
                 PruefeDatensaetze();
                 Assert.True(File.Exists(aus + "HostOut20240102-090000_processed.xml"));

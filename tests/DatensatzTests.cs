@@ -53,9 +53,9 @@ namespace Dalnerel.Tests
         }
 
         /// <summary>Ein Menüpunkt, dessen Dateidialog der Benutzer mit dem Namen beantwortet.</summary>
-        static Benutzer Menue(Bio_Frame frame, string handler, string datei, DialogResult antwort = DialogResult.Yes)
+        static Dialoge Menue(Bio_Frame frame, string handler, string datei, DialogResult antwort = DialogResult.Yes)
         {
-            using (Benutzer b = new Benutzer(datei, antwort))
+            using (Dialoge b = new Dialoge { Datei = datei, Antwort = antwort })
             {
                 Programm.Klick(frame, handler);
                 return b;
@@ -197,8 +197,8 @@ namespace Dalnerel.Tests
                 Feld(frame, "Box_Name").Text = "Muster";
                 Feld(frame, "Box_AuftrNr").Text = "A7";
 
-                Benutzer b = Menue(frame, "Menu_Datei_Schliessen_Click", null, DialogResult.Cancel);
-                Assert.Contains(b.Meldungen, m => m.Contains("save"));
+                Dialoge b = Menue(frame, "Menu_Datei_Schliessen_Click", null, DialogResult.Cancel);
+                Assert.Contains(b.Texte, m => m.Contains("save"));
                 Assert.True(Satz.DataSetExists());
 
                 // Ja: der Temp-Name lässt nach einem neuen Namen fragen
@@ -369,47 +369,6 @@ namespace Dalnerel.Tests
                 }
             }
             finally { Programm.Beenden(frame); }
-        }
-
-        /// <summary>
-        /// Beantwortet Mono's Dateidialog mit einem Dateinamen und seinem Öffnen- bzw. Speichern-Knopf und
-        /// jede andere Meldung mit der gegebenen Antwort, wie ein Benutzer; die Meldungstexte werden gesammelt.
-        /// </summary>
-        sealed class Benutzer : IDisposable
-        {
-            readonly Timer timer = new Timer { Interval = 150 };
-            public readonly List<string> Meldungen = new List<string>();
-            public int Dateidialoge;
-
-            public Benutzer(string datei, DialogResult antwort)
-            {
-                timer.Tick += delegate
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
-                    {
-                        List<Control> alle = Alle(f).ToList();
-                        Button knopf = alle.OfType<Button>().FirstOrDefault(k => k.Text == "Open" || k.Text == "Save");
-                        if (knopf != null && datei != null)
-                        {
-                            Dateidialoge++;
-                            alle.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox)).Text = datei;
-                            knopf.PerformClick();
-                            continue;
-                        }
-                        var text = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                        Meldungen.Add(text != null ? (string)text.GetValue(f) : f.Text);
-                        f.DialogResult = antwort;
-                    }
-                };
-                timer.Start();
-            }
-
-            static IEnumerable<Control> Alle(Control c)
-            {
-                foreach (Control k in c.Controls) { yield return k; foreach (Control kk in Alle(k)) yield return kk; }
-            }
-
-            public void Dispose() { timer.Stop(); timer.Dispose(); }
         }
     }
 }

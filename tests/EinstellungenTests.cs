@@ -70,11 +70,6 @@ namespace Dalnerel.Tests
             foreach (string n in namen.Concat(Fensterwerte)) Bio_Frame.Ini.rkDalnerel.DeleteValue(n, false);
         }
 
-        static System.Collections.Generic.IEnumerable<Control> Alle(Control c)
-        {
-            foreach (Control k in c.Controls) { yield return k; foreach (Control kk in Alle(k)) yield return kk; }
-        }
-
         static string DebugText(Bio_Frame frame)
         {
             return Programm.Feld<RichTextBox>(Programm.Feld<DebugInformation>(frame, "debugForm"), "rtbDebugInformation").Text;
@@ -181,7 +176,7 @@ namespace Dalnerel.Tests
                     using (new Bediene<Form>(f =>
                     {
                         // Monos Dateidialog: Name eintragen, Öffnen drücken
-                        var alle = Alle(f).ToList();
+                        var alle = Dialoge.Alle(f).ToList();
                         alle.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = datei;
                         alle.OfType<Button>().First(b => b.Text == "Open").PerformClick();
                     }))

@@ -60,43 +60,11 @@ namespace Dalnerel.Tests
 
         static void Oeffnen(Bio_Frame frame, string datei)
         {
-            using (new Dateiwahl(datei))
+            using (new Dialoge { Datei = datei })
                 Programm.Klick(frame, "Menu_Datei_Oeffnen_Click");
         }
 
         static string Export(string name) { return Bio_Frame.Ini.FileRoot + "Exports\\" + name; }
-
-        /// <summary>
-        /// Beantwortet Datei-, Ordner- und Druckdialoge wie ein Benutzer: gibt den Dateinamen ein (falls
-        /// einer gegeben ist) und drückt Öffnen, Speichern oder OK.
-        /// </summary>
-        sealed class Dateiwahl : IDisposable
-        {
-            readonly Timer timer = new Timer { Interval = 200 };
-
-            public Dateiwahl(string name = null)
-            {
-                timer.Tick += delegate
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
-                    {
-                        var alle = Alle(f).ToList();
-                        ComboBox feld = alle.OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox));
-                        if (name != null && feld != null) feld.Text = name;
-                        Button b = alle.OfType<Button>().FirstOrDefault(c => c.Text == "Open" || c.Text == "Save" || c.Text == "OK");
-                        if (b != null) b.PerformClick();
-                    }
-                };
-                timer.Start();
-            }
-
-            static System.Collections.Generic.IEnumerable<Control> Alle(Control c)
-            {
-                foreach (Control k in c.Controls) { yield return k; foreach (Control kk in Alle(k)) yield return kk; }
-            }
-
-            public void Dispose() { timer.Stop(); timer.Dispose(); }
-        }
 
         /// <summary>Der Text einer PDF-Seite, aus den Zeichenketten ihres Inhalts.</summary>
         static string Text(PdfPage seite)
@@ -155,7 +123,7 @@ namespace Dalnerel.Tests
             try
             {
                 string[] vorher = Werte();
-                using (new Dateiwahl())
+                using (new Dialoge())
                     foreach (string handler in new[] { "Click_Export_TXT", "Click_Export_ASTM", "Click_Export_XML" })
                         Programm.Klick(frame, handler);
                 // TXT: je Kit eine Kopfzeile, dann je Befund eine Zeile mit Patient, Kit und Werten (Band 1: Klasse 2)
@@ -183,7 +151,7 @@ namespace Dalnerel.Tests
             Bio_Frame frame = Starten(0, 5, 10);
             try
             {
-                using (new Dateiwahl())
+                using (new Dialoge())
                     Programm.Klick(frame, "Click_Export_XLS");
                 using (FileStream fs = File.OpenRead(Export("Export.xls")))
                 {
@@ -222,7 +190,7 @@ namespace Dalnerel.Tests
                 foreach (string handler in new[] { "Click_Export_PDF", "mnuPDFEuroBioClasse6_Click" })
                 {
                     foreach (string alt in Directory.GetFiles(Export(""), "*.pdf")) File.Delete(alt);
-                    using (new Dateiwahl())
+                    using (new Dialoge())
                         Programm.Klick(frame, handler);
                     string[] pdfs = Directory.GetFiles(Export(""), "*.pdf").OrderBy(p => Path.GetFileName(p).Split('_')[1]).ToArray();
                     Assert.Equal(4, pdfs.Length);
@@ -256,7 +224,7 @@ namespace Dalnerel.Tests
             Bio_Frame frame = Starten(0, 5, 26);
             try
             {
-                using (new Dateiwahl())
+                using (new Dialoge())
                     Programm.Klick(frame, "exportCurrentDataSetToCsvToolStripMenuItem_Click");
                 string[] zeilen = File.ReadAllLines(Export("Export.csv"));
                 Assert.Equal(3, zeilen.Length);
@@ -335,7 +303,7 @@ namespace Dalnerel.Tests
                 PrintDialog dialog = Programm.Feld<PrintDialog>(frame, "printDialog");
                 Programm.Feld<CheckBox>(dialog, "chkbox_print").Checked = true;
                 dialog.PrinterSettings.PrintFileName = Path.Combine(Programm.Ordner, "druck.ps");
-                using (new Dateiwahl(dialog.PrinterSettings.PrintFileName))
+                using (new Dialoge { Datei = dialog.PrinterSettings.PrintFileName })
                     Programm.Klick(frame, "Menu_Datei_Drucken_Click");
                 Assert.Equal("PDF", dialog.PrinterSettings.PrinterName);
                 // der Text der Seite steht in den Zeichenketten des PostScript

@@ -61,13 +61,16 @@ namespace Dalnerel.Tests
 
     /// <summary>
     /// Answers the modal message boxes and dialogs that a job opens, as a user would, and keeps their
-    /// texts. The answer is the dialog result given for the next dialogs (default: the first button).
+    /// texts: a file dialog with its Open or Save button (after typing Datei into it, if given), any other
+    /// dialog with the given DialogResult, else with its OK or first button.
     /// </summary>
     sealed class Dialoge : IDisposable
     {
         readonly Timer timer = new Timer { Interval = 200 };
         public readonly List<string> Texte = new List<string>();
         public DialogResult Antwort = DialogResult.None;
+        public string Datei;
+        public int Dateidialoge;
 
         public Dialoge()
         {
@@ -76,18 +79,28 @@ namespace Dalnerel.Tests
                 foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 {
                     if (!f.Modal || !f.Visible) continue;
+                    List<Control> alle = Alle(f).ToList();
+                    Button waehlen = alle.OfType<Button>().FirstOrDefault(k => k.Text == "Open" || k.Text == "Save");
+                    if (waehlen != null)
+                    {
+                        Dateidialoge++;
+                        if (Datei != null)
+                            alle.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox)).Text = Datei;
+                        waehlen.PerformClick();
+                        continue;
+                    }
                     // Mono's message box draws its text itself and keeps it in a field
                     var feld = f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                    Texte.Add(f.Text + ": " + (feld != null ? feld.GetValue(f) + " " : "") + string.Join(" ", Alle(f).Select(c => c.Text)));
+                    Texte.Add(f.Text + ": " + (feld != null ? feld.GetValue(f) + " " : "") + string.Join(" ", alle.Select(c => c.Text)));
                     if (Antwort != DialogResult.None) { f.DialogResult = Antwort; continue; }
-                    Button b = Alle(f).OfType<Button>().FirstOrDefault();
+                    Button b = alle.OfType<Button>().FirstOrDefault(k => k.Text == "OK") ?? alle.OfType<Button>().FirstOrDefault();
                     if (b != null) b.PerformClick(); else f.Close();
                 }
             };
             timer.Start();
         }
 
-        static IEnumerable<Control> Alle(Control c)
+        public static IEnumerable<Control> Alle(Control c)
         {
             foreach (Control k in c.Controls)
             {
