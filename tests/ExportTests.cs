@@ -252,22 +252,40 @@ namespace Dalnerel.Tests
                 }
             }
             finally { Programm.Beenden(frame); }
+        }
 
-            // Veterinärversion: eine Kopie der Einstellungen mit Version_Vet=ja
-            frame = Programm.Starten();
+        [Fact]
+        public void Veterinaerversion_startet_zeigt_druckt_und_exportiert_PDF_mit_Ergebnissen()
+        {
+            Bio_Frame frame = Programm.Starten("Version_Vet=ja");
             try
             {
-                string ini = Path.Combine(Programm.Ordner, "Dalnerel.ini");
-                File.WriteAllText(ini, File.ReadAllText(ini).Replace("Version_Vet=nein", "Version_Vet=ja"));
-                Bio_Frame.Ini.Initialize();
+                Assert.True(Bio_Frame.Ini.Version_Vet);
+                Assert.EndsWith("Startgrafik3Vet.bmp", Programm.Feld<PictureBox>(frame, "Startgrafik").ImageLocation);
                 string datei = Bio_Frame.Ini.FileRoot + "Datenbanken\\vet.xml";
                 File.WriteAllText(datei, Datensatz(40));
                 Oeffnen(frame, datei);
-                Assert.True(Bio_Frame.Ini.Version_Vet);
-                Image seite = Seiten(frame, 1).Single();
-                Assert.True(Tinte(seite, 0.26, 0.94) > 0.02);
+                Programm.Klick(frame, "Menu_Ansicht_Formularsicht_Click");
+                Assert.True(Programm.Feld<CheckBox>(frame, "checkBoxMale").Visible);
+                Assert.True(Tinte(Seiten(frame, 1).Single(), 0.26, 0.94) > 0.02);
+
+                Bio_Frame.Ini.rkDalnerel.SetValue("Sprache", "EUR");
+                Bio_Frame.Ini.Initialize();
+                if (PdfSharp.Fonts.GlobalFontSettings.FallbackFontResolver == null)
+                    PdfSharp.Fonts.GlobalFontSettings.FallbackFontResolver = new PdfSharp.Snippets.Font.FailsafeFontResolver();
+                using (new Dialoge())
+                    Programm.Klick(frame, "Click_Export_PDF");
+                string text = Text(PdfReader.Open(Directory.GetFiles(Export(""), "*.pdf").Single(), PdfDocumentOpenMode.Import).Pages[0]);
+                // Zeilen aus Allergen, Klasse und Wert: Band 8 hat 1.7 kU/l, Band 26 130 kU/l
+                Kit vet = Bio_Frame.Ini.m_Kits[40];
+                Assert.Contains(vet.Allergen[8] + " 1 1.7 ", text);
+                Assert.Contains(vet.Allergen[26] + " 4 >100 ", text);
             }
-            finally { Programm.Beenden(frame); }
+            finally
+            {
+                Bio_Frame.Ini.rkDalnerel.DeleteValue("Sprache", false);
+                Programm.Beenden(frame);
+            }
         }
 
         [Fact]

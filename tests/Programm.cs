@@ -15,15 +15,19 @@ namespace Dalnerel.Tests
     {
         public static string Ordner;
 
-        public static Bio_Frame Starten()
+        public static Bio_Frame Starten(params string[] einstellungen)
         {
             Ordner = Path.Combine(Path.GetTempPath(), "dalnerel-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Ordner);
-            foreach (string datei in new[] { "Dalnerel.ini", "Logo.bmp" })
+            foreach (string datei in new[] { "Dalnerel.ini", "Logo.bmp", "Startgrafik3Vet.bmp" })
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, datei), Path.Combine(Ordner, datei));
+            // geänderte Zeilen der Einstellungsdatei, etwa "Version_Vet=ja"
+            string ini = Path.Combine(Ordner, "Dalnerel.ini");
+            foreach (string e in einstellungen)
+                File.WriteAllText(ini, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(ini), "(?m)^" + e.Split('=')[0] + "=.*$", e));
             Bio_Frame.Data_Set = new Bio_DataSet();
             Bio_Frame frame = new Bio_Frame();
-            Bio_Frame.Ini.ProgramRoot = Ordner + "\\";
+            Bio_Frame.Ini.ProgramRoot = Ordner + Path.DirectorySeparatorChar;
             frame.Show();
             Application.DoEvents();
             return frame;

@@ -555,9 +555,105 @@ namespace Dalnerel
             double bottom = textrahmen.Bottom;
         }
 
-        void PrintSchleifeVet(XGraphics graph, XRect ergebnisrahmen, XRect druckrahmen)
+        /// <summary>
+        /// PDF counterpart of Bio_Frame.PrintSchleifeVet: the same columns, the same log scale from
+        /// 0.15 to 100 kU/l and rows of 4.8 mm, one row per strip of the exported chip.
+        /// </summary>
+        void PrintSchleifeVet(Bio_Chip aktchip, XGraphics graph, XRect ergebnisrahmen, XRect druckrahmen)
         {
+            int kit = aktchip.TestKit;
+            if (kit == -1) return;
 
+            double Zeilenhoehe = 4.8 * mmhoehe;
+            double Zeilenabstand = 1;
+
+            // Positionen innerhalb des Grafiktestfeldes: Allergen 28 %, Klasse 4 %, Wert 8 %, Rest Grafik
+            double b_Allergen = ergebnisrahmen.Left;
+            double b_Saeule = b_Allergen + 0.28 * ergebnisrahmen.Width;
+            double b_Menge = b_Saeule + 0.04 * ergebnisrahmen.Width;
+            double b_Test = b_Menge + 0.08 * ergebnisrahmen.Width;
+            double myright = ergebnisrahmen.Right - b_Test;
+            double logbereich = Math.Log10(100 / 0.15);
+
+            // Rows 0..7 are skipped in normal mode, as on screen.
+            int AllerCount = 8;
+            if (Bio_Frame.Ini.m_Testversion) AllerCount = 0;
+
+            bool VetDilution = kit == 3;					// Haben wir das EuroVet-Testkit ???
+            double x_3i = b_Test + myright * Math.Log10(0.5 / 0.15) / logbereich;
+            double x_7i = b_Test + myright * Math.Log10(1.0 / 0.15) / logbereich;
+            double x_13i = b_Test + myright * Math.Log10(2.0 / 0.15) / logbereich;
+            double x_133i = b_Test + myright * Math.Log10(20 / 0.15) / logbereich;
+
+            // Beschriftung der Grafikspalte
+            XRect rc = ergebnisrahmen;
+            rc.Y += Zeilenabstand;
+            rc.Height = 1.5 * Zeilenhoehe;
+            rc.Width = b_Saeule - b_Allergen;
+            graph.DrawString(Bio_Frame.Ini.m_Formtext[12], pfettfont, XBrushes.Black, rc, Linksbuendig);
+            rc.Width = 2 * (b_Menge - b_Saeule);
+            rc.X = b_Saeule - rc.Width / 2;
+            graph.DrawString(Bio_Frame.Ini.m_Formtext[13], pfettfont, XBrushes.Black, rc, Zentriert);
+            rc.X = b_Menge;
+            rc.Width = b_Test - b_Allergen;
+            graph.DrawString("[kU/l]", pfettfont, XBrushes.Black, rc, Linksbuendig);
+
+            // Werte in der Flipline ausgeben
+            rc.Y += Zeilenhoehe;
+            rc.Height = Zeilenhoehe;
+            string[] skala = { "0.15", VetDilution ? "1.0" : "0.5", "2.0", "20", "100" };
+            double[] skalaX = { b_Test, VetDilution ? x_7i : x_3i, x_13i, x_133i, ergebnisrahmen.Right };
+            for (int s = 0; s < skala.Length; s++)
+            {
+                rc.Width = 2 * graph.MeasureString(skala[s], pkleinfont).Width;
+                rc.X = Math.Min(Math.Max(skalaX[s] - rc.Width / 2, b_Test - rc.Width / 3), ergebnisrahmen.Right - rc.Width);
+                graph.DrawString(skala[s], pkleinfont, XBrushes.Black, rc, Zentriert);
+            }
+
+            // Schleife über alle Allergene
+            rc.Y = rc.Bottom;
+            rc.Height = Zeilenabstand;
+            double tempTop = rc.Top;
+            for (int i = AllerCount; i < Bio_Frame.Ini.m_Kits[kit].Streifenzahl; i++)
+            {
+                rc.Y = rc.Bottom + Zeilenabstand;				// Aktuelle Zeile
+                rc.Height = Zeilenhoehe;
+
+                rc.X = b_Allergen;									// Allergen ausgeben
+                rc.Width = b_Saeule - b_Allergen;
+                graph.DrawString(Bio_Frame.Ini.m_Kits[kit].Allergen[i], pstdfont, XBrushes.Black, rc, Linksbuendig);
+
+                rc.X = b_Saeule;									// Klasse ausgeben
+                rc.Width = b_Menge - b_Saeule;
+                double dw = aktchip.GetUwert(i);
+                string oTxt = "0";
+                if (dw >= 1.00 || (dw >= 0.50 && !VetDilution)) oTxt = "1";
+                if (dw >= 2.00) oTxt = "2";
+                if (dw >= 20.00) oTxt = "3";
+                if (dw >= 100.00) oTxt = "4";
+                graph.DrawString(oTxt, pstdfont, XBrushes.Black, rc, Linksbuendig);
+
+                rc.X = b_Menge;										// Werte ausgeben
+                rc.Width = b_Test - b_Menge;
+                string sTxt;
+                if (dw > 100.00) sTxt = ">100";
+                else if (dw >= 10.00) sTxt = string.Format("{0:F0}", dw);
+                else if (dw >= 1.00) sTxt = string.Format("{0:f1}", dw);
+                else if (dw < 0.15) sTxt = "<0.15";
+                else sTxt = string.Format("{0:f2}", dw);
+                graph.DrawString(sTxt.Replace(',', '.'), pstdfont, XBrushes.Black, rc, Zentriert);
+
+                // Balken auf 0.15 bis 100 kU/l abgeschnitten, von Grau nach Orangerot jenseits der 2.0-Marke
+                dw = Math.Log10(Math.Min(100.0, Math.Max(0.15, dw)) / 0.15);
+                XRect fl_rc = new XRect(b_Test, rc.Top + 1, myright * dw / logbereich, rc.Height - 2);
+                int iw = (int)(63 * Math.Max(0, fl_rc.Right - x_13i) / (ergebnisrahmen.Right - x_13i));
+                graph.DrawRectangle(Stift, XPinsel(new SolidBrush(Color.FromArgb(192 + iw, 192 - iw * 2, 192 - iw * 3))), fl_rc);
+            }
+
+            // Vertical lines of the flipline
+            graph.DrawLine(Stift, VetDilution ? x_7i : x_3i, tempTop, VetDilution ? x_7i : x_3i, rc.Bottom);
+            graph.DrawLine(Stift, x_13i, tempTop, x_13i, rc.Bottom);
+            graph.DrawLine(Stift, x_133i, tempTop, x_133i, rc.Bottom);
         }
 
         //Export interm ASTM E1394 Format

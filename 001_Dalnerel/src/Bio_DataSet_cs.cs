@@ -349,7 +349,7 @@ namespace Dalnerel
             // Results section selection; the order matters, since the veterinary setting and the
             // IgA-total panels take precedence over the autoimmune/infectology and ZaldeVio
             // checks.
-            if (Bio_Frame.Ini.Version_Vet) PrintSchleifeVet(gr, xrect, MainRect);
+            if (Bio_Frame.Ini.Version_Vet) PrintSchleifeVet(chip, gr, xrect, MainRect);
 
             else if (Globals.AutoImmunPanelsIGATotal.Contains(chip.TestKit))
                 PDFPrintSchleifeIGATotal(chip, gr, xrect, MainRect);

@@ -304,7 +304,7 @@ namespace Dalnerel
 		{
 			m_MainFrame = this;
 
-			Ini.ProgramRoot = System.Windows.Forms.Application.StartupPath + "\\";
+			Ini.ProgramRoot = System.Windows.Forms.Application.StartupPath + System.IO.Path.DirectorySeparatorChar;
 			// Opens HKCU\Software\<Ini.RegSubkey>\Dalnerel for writing. CreateSubKey opens the key
 			// if it exists and creates it if not, so the first run needs no prepared registry.
 			Microsoft.Win32.RegistryKey neuKey = Microsoft.Win32.Registry.CurrentUser;

@@ -25,7 +25,7 @@ namespace Dalnerel
         private const int KitAnzahl = 180;
 
         //------------------- Pfade, Registry, Schalter -------------------
-        public string ProgramRoot = string.Empty;   // Programmverzeichnis mit '\' am Ende, setzt Bio_Frame
+        public string ProgramRoot = string.Empty;   // Programmverzeichnis mit dem Trenner des Systems am Ende, setzt Bio_Frame
         public string FileRoot;                     // Datenverzeichnis mit '\' am Ende
         public string TempRoot;                     // Verzeichnis der Scan-Zwischendateien mit '\' am Ende
         public string RegSubkey;
