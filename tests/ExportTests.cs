@@ -288,12 +288,34 @@ namespace Dalnerel.Tests
             }
         }
 
+        /// <summary>
+        /// Datei > Drucken mit dem Drucker des Dialogs (Standard: die CUPS-Warteschlange PDF), der seine PostScript-Seiten
+        /// mit "Print to file" in eine Datei schreibt; gibt das PostScript und seine Zeichenketten zurück.
+        /// </summary>
+        static string Drucke(Bio_Frame frame, out string text)
+        {
+            PrintDialog dialog = Programm.Feld<PrintDialog>(frame, "printDialog");
+            Programm.Feld<CheckBox>(dialog, "chkbox_print").Checked = true;
+            dialog.PrinterSettings.PrintFileName = Path.Combine(Programm.Ordner, "druck.ps");
+            File.Delete(dialog.PrinterSettings.PrintFileName);
+            using (new Dialoge { Datei = dialog.PrinterSettings.PrintFileName })
+                Programm.Klick(frame, "Menu_Datei_Drucken_Click");
+            Assert.Equal("PDF", dialog.PrinterSettings.PrinterName);
+            dialog.PrinterSettings.PrintToFile = false;
+            string ps = File.ReadAllText(dialog.PrinterSettings.PrintFileName);
+            text = string.Concat(System.Text.RegularExpressions.Regex.Matches(ps, @"\((.*?)\)").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
+            return ps;
+        }
+
         [Fact]
-        public void Seitenansicht_zeigt_die_Seite_des_aktuellen_Befunds()
+        public void Seitenansicht_zeigt_die_Seite_des_aktuellen_Befunds_und_laesst_ihn_aktuell()
         {
             Bio_Frame frame = Starten(0, 5, 10);
             try
             {
+                // zuvor ein Druck des ersten Befunds
+                string text;
+                Drucke(frame, out text);
                 PrintDocument doc = Programm.Feld<PrintDocument>(frame, "printDocument");
                 int seiten = 0;
                 doc.PrintPage += (s, e) => { Assert.True(doc.PrintController.IsPreview); Assert.Equal(2, Bio_Frame.Data_Set.GetCurRecordNbr()); seiten++; };
@@ -304,6 +326,7 @@ namespace Dalnerel.Tests
                     Assert.DoesNotContain(d.Texte, t => t.Contains("No printers"));
                 }
                 Assert.Equal(1, seiten);
+                Assert.Equal(2, Bio_Frame.Data_Set.GetCurRecordNbr());
             }
             finally { Programm.Beenden(frame); }
         }
@@ -317,16 +340,8 @@ namespace Dalnerel.Tests
                 Bio_Frame.Data_Set.GetSpecRecord(3);
                 using (new Dialoge())
                     Programm.Klick(frame, "Menu_Datei_Seitenansicht_Click");
-                // der Drucker (Standard: die CUPS-Warteschlange PDF) schreibt seine PostScript-Seite mit "Print to file" in eine Datei
-                PrintDialog dialog = Programm.Feld<PrintDialog>(frame, "printDialog");
-                Programm.Feld<CheckBox>(dialog, "chkbox_print").Checked = true;
-                dialog.PrinterSettings.PrintFileName = Path.Combine(Programm.Ordner, "druck.ps");
-                using (new Dialoge { Datei = dialog.PrinterSettings.PrintFileName })
-                    Programm.Klick(frame, "Menu_Datei_Drucken_Click");
-                Assert.Equal("PDF", dialog.PrinterSettings.PrinterName);
-                // der Text der Seite steht in den Zeichenketten des PostScript
-                string ps = File.ReadAllText(dialog.PrinterSettings.PrintFileName);
-                string text = string.Concat(System.Text.RegularExpressions.Regex.Matches(ps, @"\((.*?)\)").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
+                string text;
+                string ps = Drucke(frame, out text);
                 foreach (string t in new[] { "Dr. med. Anna Example", "Muster3", "Borrelia IgG", "p100", "Lipid B. burgdorferi", "Remarks:" })
                     Assert.Contains(t, text);
                 Assert.Contains("%%Pages: 1", ps);
@@ -337,12 +352,19 @@ namespace Dalnerel.Tests
         [Fact]
         public void Zwei_mal_fuenf_und_einfacher_Bericht_wirken_auf_den_Druck()
         {
-            // Kit 1 druckt auf Wunsch in zwei Blöcken zu je 5 Streifen, je Block eine Seite
-            Bio_Frame frame = Starten(1, 0);
+            // Kit 2 (18 Streifen) druckt auf Wunsch in zwei Blöcken zu je 5 Streifen, je Block eine Seite
+            Bio_Frame frame = Starten(2, 1);
             try
             {
                 Programm.Klick(frame, "mnuEnable2x5_Click");
                 Assert.Equal(2, Seiten(frame, 1).Length);
+                string text;
+                Bio_Frame.Data_Set.GetSpecRecord(1);
+                Assert.Contains("%%Pages: 2", Drucke(frame, out text));
+                foreach (int band in Enumerable.Range(8, 10))
+                    Assert.Contains(Bio_Frame.Ini.m_Kits[2].Allergen[band], text);
+                // Kit 1 (28 Streifen) druckt alle Ergebnisse auf einer Seite
+                Assert.Single(Seiten(frame, 2));
                 Programm.Klick(frame, "mnuDisable2x5_Click");
                 Assert.Single(Seiten(frame, 1));
                 // ohne Einstellung fragt der Druck ("alles auf einer Seite?"); Nein heißt zwei Blöcke und gilt weiter

@@ -344,7 +344,7 @@ namespace Dalnerel
         {
             // The preview covers only the current record as a single page. isPreview is true only
             // while the modal dialog is open.
-            FirstPrintPage = Data_Set.GetCurRecordNbr();
+            FirstPrintPage = RecordNrBeforePrinting = Data_Set.GetCurRecordNbr();
             LastPrintPage = FirstPrintPage;
             CurrentPrintPage = FirstPrintPage;
             isPreview = true;

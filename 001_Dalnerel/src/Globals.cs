@@ -18,7 +18,8 @@ namespace Dalnerel
         public static readonly List<int> AutoImmunPanelsIGATotal = new List<int> { 7 };
         public static readonly List<int> InfectologyPanels = new List<int> { 10 };
         public static readonly List<int> DrugPanels = new List<int> { 12 };
-        public static readonly List<int> PanelsToPrintIn2x5Mode = new List<int> { 1 };
+        // Kits ohne 18 Streifen, deren Ergebnisse auf den Streifen der Halbseiten (6, 8..17) liegen; keins der mitgelieferten
+        public static readonly List<int> PanelsToPrintIn2x5Mode = new List<int>();
 
         // Kit des Systemchecks: 9999 heißt kein Systemcheck, enableSystemcheck() setzt 21.
         public static int b_KalibIndex1 = 9999;

@@ -25,6 +25,7 @@ namespace Dalnerel
             {
                 Add(0, "1001");         // Allergie 33 (Inhalation)
                 Add(1, "1002");         // Allergie 28 (Nahrung)
+                Add(2, "1003");         // Allergie 18 (Screening, Druck 2x5)
                 Add(5, "2005");         // Autoimmun
                 Add(6, "2006");         // Autoimmun IgA
                 Add(7, "2007");         // Autoimmun IgA total
