@@ -97,13 +97,13 @@ namespace Dalnerel.Tests
                 Feld(frame, "Box_Name").Text = "Muster ";
                 Programm.Rufe(frame, "Box_Name_Leave", frame, EventArgs.Empty);
                 Feld(frame, "Box_AuftrNr").Text = "A7";
-                Feld(frame, "tbComment").Text = "<eilig>";
+                foreach (char c in "eilig <pruefen> Probe") Feld(frame, "tbComment").SelectedText = c.ToString();   // getippt
                 Feld(frame, "Box_GebDatum").Text = "1980-02-03";
                 Programm.Rufe(frame, "Box_GebDatum_Leave", frame, EventArgs.Empty);
                 Bio_Chip satz = Satz.GetCurRecord();
                 Assert.Equal("Muster", satz.Name);
                 Assert.Equal("A7", satz.AuftragsNummer);
-                Assert.Equal("(eilig>", satz.Comment.Text);
+                Assert.Equal("eilig (pruefen> Probe", satz.Comment.Text);
                 Assert.Equal(new DateTime(1980, 2, 3), satz.GeburtsDatum);
 
                 // ein falsches Geburts- und Auftragsdatum wird nicht übernommen, der Text bleibt als Patienten-ID
@@ -276,6 +276,14 @@ namespace Dalnerel.Tests
                 Programm.Klick(frame, "Menu_Datensatz_Loeschen_Click");   // der letzte Satz
                 Assert.Equal(new[] { "Adam" }, Namen());
                 Assert.Equal("Adam", Feld(frame, "Box_Name").Text);
+
+                // der einzige Satz, dann Abbrechen beim Schließen: die leere Liste bleibt offen, ohne Formular
+                using (new Dialoge { Antwort = DialogResult.Cancel })
+                    Programm.Klick(frame, "Menu_Datensatz_Loeschen_Click");
+                Assert.True(Satz.DataSetExists());
+                Assert.Equal(0, Satz.Count);
+                Assert.False(Programm.Feld<bool>(frame, "m_Formularsicht"));
+                Programm.Rufe(frame, "Box_Name_Leave", frame, EventArgs.Empty);
             }
             finally { Programm.Beenden(frame); }
         }
@@ -343,6 +351,14 @@ namespace Dalnerel.Tests
                 Programm.Rufe(frame, "Tabelle_Listensicht_MouseDoubleClick", liste, new MouseEventArgs(MouseButtons.Left, 2, 5, 5, 0));
                 Assert.True(Programm.Feld<bool>(frame, "m_Formularsicht"));
                 Assert.Equal("Adam", Feld(frame, "Box_Name").Text);
+
+                // eine Taste in der Listensicht zeigt den gewählten Satz; das Verlassen des Namens ändert ihn nicht
+                Programm.Klick(frame, "Menu_Ansicht_Listensicht_Click");
+                liste.Items[0].Selected = true;
+                Programm.Rufe(frame, "Tabelle_Listensicht_KeyPress", liste, new KeyPressEventArgs('x'));
+                Assert.Equal("Berg", Feld(frame, "Box_Name").Text);
+                Programm.Rufe(frame, "Box_Name_Leave", frame, EventArgs.Empty);
+                Assert.Equal("Berg", Satz.GetCurRecord().Name);
             }
             finally { Programm.Beenden(frame); }
         }

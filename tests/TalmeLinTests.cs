@@ -37,20 +37,29 @@ namespace Dalnerel.Tests
                 k.SetValue("DesktopLink", desktop);
                 k.SetValue("StartLink", start);
             }
-            using (RegistryKey k = Registry.CurrentUser.CreateSubKey(@"Software\Dalnerel Image Software Version 3\Dalnerel"))
-                k.SetValue("Window_Left", "10");
+            // die Einstellungen eines Dalnerel-Laufs, als Testversion
+            Bio_Frame frame = Programm.Starten();
+            Programm.Klick(frame, "mnuActivateTestversion_Click");
+            Programm.Beenden(frame);
 
             var form = new Dalnerel_Unistall_Form();
             form.Show();
             Application.DoEvents();
-            Feld<Button>(form, "UninstallButton").PerformClick();
+            // die Testversion fragt, ob ihre Einstellungen auch gelöscht werden sollen
+            using (Dialoge d = new Dialoge { Antwort = DialogResult.Yes })
+            {
+                Feld<Button>(form, "UninstallButton").PerformClick();
+                Assert.Contains(d.Texte, t => t.StartsWith("Testversion!"));
+            }
             Application.DoEvents();
 
             Assert.False(Directory.Exists(install));
             Assert.False(File.Exists(desktop));
             Assert.False(File.Exists(start));
             Assert.Null(Registry.LocalMachine.OpenSubKey(UninstallKey));
-            Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\Dalnerel Image Software Version 3\Dalnerel"));
+            Assert.Null(Registry.CurrentUser.OpenSubKey(@"Software\" + Bio_Frame.Ini.RegSubkey));
+            // wie ein neuer Start von Dalnerel: der Schlüssel der Einstellungen wird neu angelegt
+            Bio_Frame.Ini.rkDalnerel = Registry.CurrentUser.CreateSubKey(@"Software\" + Bio_Frame.Ini.RegSubkey + @"\Dalnerel");
             Assert.Equal("Finish", Feld<Button>(form, "UninstallButton").Text);
             Assert.Equal("Dalnerel Image Software successfully uninstalled", Feld<Label>(form, "UninstallText2").Text);
             Assert.False(Feld<Button>(form, "CancelButtom").Visible);

@@ -430,6 +430,8 @@ namespace Dalnerel
             if (Data_Set.GetTotalRecords() == 0)
             {
                 Menu_Datei_Schliessen_Click(sender, e);
+                // Cancel keeps the empty data set open; its empty list replaces the form fields.
+                if (Data_Set.DataSetExists()) SetListensicht(true);
                 return;
             }
 

@@ -437,6 +437,7 @@ namespace Dalnerel
 			if ( !m_Listensicht )
 				return;
 			SetFormularsicht( true );
+			Data_Set.GetSpecRecord( Data_Set.GetCurRecordNbr() );
 		}
 
 		public void SetListensicht( bool on )

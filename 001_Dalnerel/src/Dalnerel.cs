@@ -1024,7 +1024,10 @@ namespace Dalnerel
         {
             // Assigning Text raises TextChanged once more; with no '<' left, the second pass only
             // stores the text again.
+            // Assigning Text puts the caret at the start; the replacement keeps the length, so it goes back where it was.
+            int caret = tbComment.SelectionStart;
             tbComment.Text = tbComment.Text.Replace("<", "(");
+            tbComment.SelectionStart = caret;
             Data_Set.GetCurRecord().Comment.SetText(tbComment.Text);
             Data_Set.m_modified = true;
         }

@@ -172,7 +172,7 @@ namespace TalmeLin
                 string fehlercode3 = Fehlercode;
                 RegistryKey Software = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software", true);
                 // CreateSubKey opens the key, or creates it if absent.
-                RegistryKey Dalnerel = Software.CreateSubKey(@"Dalnerel Image Software Version 3");
+                RegistryKey Dalnerel = Software.CreateSubKey(@"Dalnerel Image Software Version 4");
                 Fehlercode += "6";
                 rkDalnerel = Dalnerel.CreateSubKey(@"Dalnerel");
                 Fehlercode += "7";
@@ -196,7 +196,7 @@ namespace TalmeLin
 
                     // DeleteSubKey rejects keys with subkeys, so the inner key goes first.
                     Dalnerel.DeleteSubKey("Dalnerel");
-                    Software.DeleteSubKey(@"Dalnerel Image Software Version 3");
+                    Software.DeleteSubKey(@"Dalnerel Image Software Version 4");
 
                 }
 
