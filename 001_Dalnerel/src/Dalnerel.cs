@@ -1023,8 +1023,8 @@ namespace Dalnerel
         private void tbComment_TextChanged(object sender, EventArgs e)
         {
             // Assigning Text raises TextChanged once more; with no '<' left, the second pass only
-            // stores the text again.
-            // Assigning Text puts the caret at the start; the replacement keeps the length, so it goes back where it was.
+            // stores the text again. It also puts the caret at the start; the replacement keeps
+            // the length, so the caret goes back where it was.
             int caret = tbComment.SelectionStart;
             tbComment.Text = tbComment.Text.Replace("<", "(");
             tbComment.SelectionStart = caret;
