@@ -137,8 +137,9 @@ namespace Dalnerel
                 {
                     Datei_Export_XML(m_CurrentFilename);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    MessageBox.Show("Error Writing File: " + ex.Message, "Abort Writing", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return DialogResult.Abort;
                 }
 
@@ -412,9 +413,9 @@ namespace Dalnerel
                 {
                     // A file named Temp has no chosen name yet, so Save As is forced.
                     bool select_new = CurrentFilename.EndsWith("Temp.bio") || CurrentFilename.EndsWith("Temp.xml");
-                    // If saving is cancelled, the user's record is restored and the data set stays
-                    // open. An Abort result from a failed XML save still closes the data set.
-                    if (Write_to_File(select_new, saveAsSystemcheck) == DialogResult.Cancel)
+                    // If saving is cancelled or fails, the user's record is restored and the data set
+                    // stays open.
+                    if (Write_to_File(select_new, saveAsSystemcheck) != DialogResult.OK)
                     {
                         GetSpecRecord(old_CurRecNr);
                         return;

@@ -93,6 +93,8 @@ namespace Dalnerel
 			  for(int rec_idx = 0; rec_idx < m_TotalRecords; rec_idx++)
 				{
 					Bio_Chip chip =(Bio_Chip)ChipArray[rec_idx];
+					// Chips without a kit are left out, as in the XML export.
+					if (chip.TestKit < 0) continue;
 
 					this.m_Zeile = String.Empty;
 					SchreibeDatumUhrzeitVersion(chip.ZeitStempel, chip.ProgrammVersion);
@@ -162,8 +164,8 @@ namespace Dalnerel
 					if(Bio_Frame.Ini.m_Kits[chip.TestKit].Streifenzahl == 33)
 					{
 						SchreibeTextmitTab(String.Format("{0:F1}", chip.hintergrund));
-						SchreibeTextmitTab(String.Format("{0:F1}", chip.GetGrauwert(31)));
 						SchreibeTextmitTab(String.Format("{0:F1}", chip.GetGrauwert(32)));
+						SchreibeTextmitTab(String.Format("{0:F1}", chip.GetGrauwert(31)));
 						SchreibeTextmitTab(String.Format("{0:F1}", chip.GetGrauwert(0)));
 					}
 					else
@@ -493,6 +495,7 @@ namespace Dalnerel
 				for(int idx = 0; idx < m_TotalRecords; idx++)
 				{
 					Bio_Chip chip =(Bio_Chip)ChipArray[idx];
+					if (chip.TestKit < 0) continue;
 					m_Zeile = "P|";
 					// Patient sequence numbers are 1-based in export order.
 					m_Zeile+=string.Format("{0:d}||||",(idx + 1));
@@ -679,6 +682,7 @@ namespace Dalnerel
 			for(int idx = 0; idx < m_TotalRecords; idx++)
 			{
 				Bio_Chip chip =(Bio_Chip)ChipArray[idx];
+				if (chip.TestKit < 0) continue;
 
 				// line_index already points past the last header row, so data rows start directly
 				// below the headers.

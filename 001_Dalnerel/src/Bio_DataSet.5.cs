@@ -281,13 +281,16 @@ public partial class Bio_DataSet
         else graduWert2 = string.Format("{0:F2}", uwert);
 
         // The culture may produce a comma as the decimal separator. The text is split at the
-        // separator and rebuilt with a dot, so the report always shows a dot. This assumes the
-        // formatted string always holds a separator, which the F1, F2 and "0.00" formats give.
+        // separator and rebuilt with a dot, so the report always shows a dot. A NaN value is
+        // formatted without a separator and printed as it is.
         int teilstrich1 = graduWert2.IndexOf('.');
         if (teilstrich1 < 0) teilstrich1 = graduWert2.IndexOf(',');
-        string vor1 = graduWert2.Substring(0, teilstrich1);
+        if (teilstrich1 >= 0)
+        {
+          string vor1 = graduWert2.Substring(0, teilstrich1);
 
-        graduWert2 = vor1 + "." + graduWert2.Substring(teilstrich1 + 1);
+          graduWert2 = vor1 + "." + graduWert2.Substring(teilstrich1 + 1);
+        }
         RchHilfstxt.Width = 3 * RchHilfstxt.Width / 5;
         pg.DrawString(graduWert2, pstdfont, XBrushes.Black, RchHilfstxt, Rechtsbuendig);
       }

@@ -508,21 +508,22 @@ namespace Dalnerel
 			else
 			{
 				int vorhandzeilen = aktchip.Comment.Lines.GetLength(0);
-				// When the comment lines do not fit, the row height and font shrink by the same
-				// factor. The spacing between lines stays at faktorhoehe, though.
+				// When the comment lines do not fit, the row height, the font and the spacing
+				// between lines shrink by the same factor.
+				double skal = 1;
 				if (r4.Height / vorhandzeilen < r.Height)
 				{
-					double skal = (double)r4.Height / vorhandzeilen / r.Height;
+					skal = (double)r4.Height / vorhandzeilen / r.Height;
 					r.Height = (int)(r.Height * skal);
 					// This replaces the shared field font, so every later use of pgrossfont keeps
 					// the smaller size.
-					pgrossfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), skal*pgrossfont.GetHeight());
+					pgrossfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.Name, skal*pgrossfont.GetHeight());
 				}
 
 				for (int si = 0; si < vorhandzeilen; ++si)
 				{
 					pg.DrawString(aktchip.Comment.Lines[si] , pgrossfont, XBrushes.Black, r, LinksObenbuendig);
-					r.Y += (int)(faktorhoehe);
+					r.Y += (int)(skal * faktorhoehe);
 				}
 			}
 

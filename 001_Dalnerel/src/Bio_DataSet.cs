@@ -439,9 +439,8 @@ namespace Dalnerel
                 // is left unset, so the record keeps whatever TestKit AddNewRecord gave it.
                 int testkit = this.LeseInt() - 1;
                 // Only version strings starting with "3.3", other than exactly "3.3.05", use the
-                // old kit numbering and are remapped. The table lookup runs before the range
-                // check, so the index must already lie within 0..179 here.
-                if (this.m_Version != string.Empty && this.m_Version.Substring(0, 3) == "3.3" && this.m_Version != "3.3.05")
+                // old kit numbering and are remapped; a record without a kit (-1) is not.
+                if (testkit >= 0 && this.m_Version != string.Empty && this.m_Version.Substring(0, 3) == "3.3" && this.m_Version != "3.3.05")
                   testkit = this.Kit_3_3_Kombatibel[testkit];
                 if (testkit >= 0 && testkit < 180)
                 {
@@ -571,12 +570,18 @@ namespace Dalnerel
             Bio_Frame.m_MainFrame.NewDataSet();
           }
         }
-        catch
+        catch (Exception ex)
         {
-          // On an exception only the record being parsed is removed. Records read earlier stay
-          // loaded, but the set's state and current position are not updated.
+          // A failed read removes every record it managed to add, as a failed XML read does,
+          // and says why.
           if (this.m_aktChip != null)
             this.DeleteLastRecord();
+          while (this.m_TotalRecords > 0)
+            this.DeleteLastRecord();
+          this.m_CurrentFilename = string.Empty;
+          this.Zustand = 0;
+          Bio_Frame.m_MainFrame.NewDataSet();
+          MessageBox.Show("Error Reading File: " + ex.Message, "Abort Reading", MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
       }
     }
@@ -655,9 +660,8 @@ namespace Dalnerel
               text = this.LeseText();
             else
               flag1 = true;
-            // Unlike Read_from_File, this check also runs after EOR, so an empty path can be set
-            // as the bitmap filename.
-            if (!text.Contains("\\tmp\\Chip"))
+            // As in Read_from_File, a record that ended before this field keeps no bitmap filename.
+            if (!this.EOR && !text.Contains("\\tmp\\Chip"))
               ((Bio_Chip) this.ChipArray[this.m_CurRecIndex]).SetBitmapFilename(text);
             if (!this.EOR)
               this.m_aktChip.SetName(this.LeseText());
@@ -699,9 +703,8 @@ namespace Dalnerel
             if (!this.EOR)
             {
               int testkit = this.LeseInt() - 1;
-              // Any negative kit ends the record, which is then discarded. There is no upper bound
-              // check before m_Kits is indexed.
-              if (testkit >= 0)
+              // A kit outside the kit table ends the record, which is then discarded.
+              if (testkit >= 0 && testkit < 180)
               {
                 this.m_aktChip.SetTestKit(testkit);
                 val_Streifenzahl = Bio_Frame.Ini.m_Kits[testkit].Streifenzahl;
@@ -781,8 +784,12 @@ namespace Dalnerel
           streamReader.Close();
         }
       }
-      catch
+      catch (Exception ex)
       {
+        // The record being parsed is removed, and the user is told why the rest was not appended.
+        if (this.m_aktChip != null)
+          this.DeleteLastRecord();
+        MessageBox.Show("Error Reading File: " + ex.Message, "Abort Reading", MessageBoxButtons.OK, MessageBoxIcon.Warning);
       }
       // Newly appended records sit at the end of ChipArray. The three branches below rotate them
       // to the front so that they come before the old ones. Example: 3 old records and 2 new ones,

@@ -36,14 +36,14 @@ namespace Dalnerel
 
             // Every other font is derived from this base height, so changing it rescales the whole
             // report consistently.
-            pstdfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), (float)(2.7 * mmhoehe), XFontStyleEx.Regular);
-            pfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), pstdfont.GetHeight(), XFontStyleEx.Bold);
-            pgrossfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), 1.5 * pstdfont.GetHeight(), XFontStyleEx.Regular);
-            pgrossfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), pgrossfont.GetHeight(), XFontStyleEx.Bold);
-            pkleinfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), 0.7 * pstdfont.GetHeight(), XFontStyleEx.Regular);
-            pkleinfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), pkleinfont.GetHeight(), XFontStyleEx.Bold);
-            perklfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), 0.85 * pstdfont.GetHeight(), XFontStyleEx.Regular);
-            perklfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.ToString(), perklfont.GetHeight(), XFontStyleEx.Bold);
+            pstdfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.Name, (float)(2.7 * mmhoehe), XFontStyleEx.Regular);
+            pfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.Name, pstdfont.GetHeight(), XFontStyleEx.Bold);
+            pgrossfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.Name, 1.5 * pstdfont.GetHeight(), XFontStyleEx.Regular);
+            pgrossfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.Name, pgrossfont.GetHeight(), XFontStyleEx.Bold);
+            pkleinfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.Name, 0.7 * pstdfont.GetHeight(), XFontStyleEx.Regular);
+            pkleinfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.Name, pkleinfont.GetHeight(), XFontStyleEx.Bold);
+            perklfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.Name, 0.85 * pstdfont.GetHeight(), XFontStyleEx.Regular);
+            perklfettfont = new XFont(Bio_Frame.Ini.m_Font.FontFamily.Name, perklfont.GetHeight(), XFontStyleEx.Bold);
 
 
             Rechtsbuendig = new XStringFormat();

@@ -245,10 +245,11 @@ namespace Dalnerel
 				try
 				{
 					// The tag is read up to and including '>'; a '>' inside an attribute value
-					// would end the tag early.
+					// would end the tag early. A file that ends inside the tag ends the reading.
 					while (zchn != '>')
 					{	
 						zchn = (char)sr.Read();
+						if (zchn == EOF_CHAR) return false;
 						m_XMLnextItem += zchn.ToString();
 					}
 				}

@@ -340,7 +340,7 @@ namespace Dalnerel
             zeile_rc.Height = Zeilenhoehe;
             zeile_rc.Width = legende_rc.Right - spalte_x;
             int spalteKommentar = (spalte_y - spalte_x) / 2 + spalte_x;
-            int spalteBereich = spalteKommentar / 2;
+            int spalteBereich = (spalteKommentar - spalte_x) / 2 + spalte_x;
 
             string[] legendeBereich = { "<0.35", "0.35 - <0.70", ">=0.70" };
             for (int kl = 0; kl < legendeBereich.Length; kl++)

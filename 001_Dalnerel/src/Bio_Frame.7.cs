@@ -432,9 +432,10 @@ namespace Dalnerel
 				fruleRechteck.Y += (int)(1.5 * dy);
 				int temp_Anz_kommentar_zeilen = chip.Comment.Lines.GetLength(0);
 				// falls soviele Zeilen vorliegen, daß der Kommentar Rahmen überschritten wird, werden die Zeilen einfach ineinander laufen gelassen! 
+				double temp_hoehe_line_factor = 1;
 				if (kommentarrahmen.Height / temp_Anz_kommentar_zeilen < fruleRechteck.Height)
 				{
-					double temp_hoehe_line_factor = (double)kommentarrahmen.Height / temp_Anz_kommentar_zeilen / fruleRechteck.Height;
+					temp_hoehe_line_factor = (double)kommentarrahmen.Height / temp_Anz_kommentar_zeilen / fruleRechteck.Height;
 					fruleRechteck.Height = (int)(fruleRechteck.Height * temp_hoehe_line_factor);
 					// The font size is scaled from pgrossfont but built on pstdfont's family.
 					// Replacing the field also changes it for any later drawing.
@@ -445,10 +446,8 @@ namespace Dalnerel
 				for (int i = 0; i < temp_Anz_kommentar_zeilen; i++)
 				{
 					pg.DrawString(chip.Comment.Lines[i], pgrossfont, BlackBrush, fruleRechteck, LinksObenbuendig);
-					// Lines advance by the unscaled dy even after shrinking, so a long comment can
-					// run past the frame. This matches the note above that lines are allowed to
-					// overlap.
-					fruleRechteck.Y += (int)dy;
+					// Lines advance by dy scaled as the row height, so a long comment stays in the frame.
+					fruleRechteck.Y += (int)(temp_hoehe_line_factor * dy);
 				}
 			}
 			pg.DrawRectangle(BlackPen, kommentarrahmen);

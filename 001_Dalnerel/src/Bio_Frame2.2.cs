@@ -487,20 +487,20 @@ namespace Dalnerel
 			{
 				r.Y = rb.Top + (i - 2) * rb.Height / 4;
 
-				r.X = mitte;
-				r.Width = rmitte1 - r.Left;
+				r.X = rbmitte;
+				r.Width = mitte - r.Left;
 				pg.DrawString(String.Format("{0:D}", i), perklfont, BlackBrush, r, Zentriert);
 
-				r.X = rmitte1;
-				r.Width = rbmitte - rmitte1;
+				r.X = mitte;
+				r.Width = rmitte1 - mitte;
 
 				if (i == 3)
 					pg.DrawString("4.50 - <10", perklfont, BlackBrush, r, Zentriert);
 				else
 					pg.DrawString(" >= 10", perklfont, BlackBrush, r, Zentriert);
 
-				r.X = rbmitte;
-				r.Width = rb.Right - rbmitte;
+				r.X = rmitte1;
+				r.Width = rb.Right - rmitte1;
 				if (Ini.m_ErklaertextAutoimmun[i].Length > 38)
 					pg.DrawString(Ini.m_ErklaertextAutoimmun[i].Substring(0, 38), perklfont, BlackBrush, r, Linksbuendig);
 				else
@@ -589,19 +589,20 @@ namespace Dalnerel
 			else
 			{
 				int li = chp.Comment.Lines.GetLength(0);
-				// If the comment lines do not fit at their normal height, line height and font are
-				// scaled by the space available per line. For example, 100 px for 10 lines of 15
-				// px gives a factor of 0.67. li is at least 1 here because the text is non-empty.
+				// If the comment lines do not fit at their normal height, line height, font and line
+				// step are scaled by the space available per line. For example, 100 px for 10 lines
+				// of 15 px gives a factor of 0.67. li is at least 1 here because the text is non-empty.
+				double size = 1;
 				if (ar.Height / li < r.Height)
 				{
-					double size = ((double)ar.Height / (double)(li) / r.Height);
+					size = ((double)ar.Height / (double)(li) / r.Height);
 					r.Height = (int)(r.Height * size);
 					pgrossfont = new Font(pstdfont.FontFamily, (float)(pgrossfont.Size * size));
 				}
 				for (int i = 0; i < li; i++)
 				{
 					pg.DrawString(chp.Comment.Lines[i], pgrossfont, BlackBrush, r, LinksObenbuendig);
-					r.Y += (int)vs;
+					r.Y += (int)(size * vs);
 				}
 
 			}

@@ -394,12 +394,13 @@ namespace Dalnerel
             else
             {
                 int cnt = rec.Comment.Lines.GetLength(0);
-                // When the comment lines do not fit into the remaining box height, the row height
-                // and font are shrunk by the same factor. The rows still advance by cursh, though.
+                // When the comment lines do not fit into the remaining box height, the row height,
+                // the font and the row step are shrunk by the same factor.
+                double faktor = 1;
                 if (drucknotiz.Height / cnt < rc.Height)
                 {
                     // change Commentrowheight to get all rows printed
-                    double faktor = (double)drucknotiz.Height / cnt / rc.Height;
+                    faktor = (double)drucknotiz.Height / cnt / rc.Height;
                     rc.Height = (int)(rc.Height * faktor);
                     // pgrossfont is a field, so the shrunken font stays in effect after this call.
                     pgrossfont = new Font(pstdfont.FontFamily, (float)(pgrossfont.Size * faktor));
@@ -407,7 +408,7 @@ namespace Dalnerel
                 for (int i = 0; i < cnt; i++)
                 {
                     pg.DrawString(rec.Comment.Lines[i], pgrossfont, BlackBrush, rc, LinksObenbuendig);
-                    rc.Y += (int)cursh;
+                    rc.Y += (int)(faktor * cursh);
                 }
             }
             pg.DrawRectangle(BlackPen, drucknotiz);

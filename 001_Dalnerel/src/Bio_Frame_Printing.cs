@@ -616,19 +616,20 @@ namespace Dalnerel
             } else
             {
                 int lines = pRec.Comment.Lines.GetLength(0);
-                // When the comment lines don't fit at normal row height, the row height and font
-                // are scaled down by the same factor. The rows still advance by hoehekurz, though.
+                // When the comment lines don't fit at normal row height, the row height, the font
+                // and the row step are scaled down by the same factor.
                 // pgrossfont is replaced by a new Font and stays smaller for later pages.
+                double factor = 1;
                 if (patientfreitext.Height / lines < rec.Height)
                 {
-                    double factor = (double)(patientfreitext.Height / (double)lines) / rec.Height;
+                    factor = (double)(patientfreitext.Height / (double)lines) / rec.Height;
                     rec.Height = (int)(rec.Height * factor);
                     pgrossfont = new Font(pstdfont.FontFamily, (float)(pgrossfont.Size * factor));
                 }
                 for (int i = 0; i < lines; i++)
                 {
                     pg.DrawString(pRec.Comment.Lines[i], pgrossfont, BlackBrush, rec, LinksObenbuendig);
-                    rec.Y += (int)(1 * hoehekurz);
+                    rec.Y += (int)(factor * hoehekurz);
                 }
             }
             pg.DrawRectangle(BlackPen, patientfreitext);

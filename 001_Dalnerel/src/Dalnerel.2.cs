@@ -437,8 +437,8 @@ namespace Dalnerel
 
     #region LineArray
     /// <summary>
-    /// Splits a text into lines at '\r'. Lines is allocated on first use and then reused, growing
-    /// as needed.
+    /// Splits a text into lines at '\r'. Lines is allocated on first use and then reused, resized
+    /// to the number of lines of each text.
     /// </summary>
     public class LineArray
     {
@@ -455,8 +455,8 @@ namespace Dalnerel
             c_index = 0;
             Lines[0] = text;
 
-            // Each split skips two characters after '\r', which assumes "\r\n" line ends. For
-            // example "ab\r\ncd" gives Lines[0] = "ab" and Lines[1] = "cd".
+            // Each split skips the '\r' and a '\n' after it. For example "ab\r\ncd" gives
+            // Lines[0] = "ab" and Lines[1] = "cd".
             int index = Lines[c_index].IndexOf('\r');
 
             while (index >= 0)
@@ -468,10 +468,13 @@ namespace Dalnerel
 
                 // The remainder after the break is split off first, while the previous entry still
                 // holds the full text. Splitting the other way round would lose the tail.
-                Lines[c_index] = Lines[c_index - 1].Substring(index + 2);
+                Lines[c_index] = Lines[c_index - 1].Substring(index + 1);
+                if (Lines[c_index].StartsWith("\n")) Lines[c_index] = Lines[c_index].Substring(1);
                 Lines[c_index - 1] = Lines[c_index - 1].Substring(0, index);
                 index = Lines[c_index].IndexOf('\r');
             }
+            // Lines left over from a longer earlier text are dropped.
+            Array.Resize(ref Lines, c_index + 1);
         }
 
         string text = string.Empty;
