@@ -104,6 +104,10 @@ namespace Dalnerel.Tests
                 Assert.Equal("Muster", satz.Name);
                 Assert.Equal("A7", satz.AuftragsNummer);
                 Assert.Equal("eilig (pruefen> Probe", satz.Comment.Text);
+                // ein kürzerer Kommentar ersetzt alle Zeilen des längeren, auch mit einem CR am Ende
+                Feld(frame, "tbComment").Text = "eins\r\nzwei\r\ndrei";
+                Feld(frame, "tbComment").Text = "neu\r";
+                Assert.Equal(new[] { "neu", "" }, satz.Comment.Lines);
                 Assert.Equal(new DateTime(1980, 2, 3), satz.GeburtsDatum);
 
                 // ein falsches Geburts- und Auftragsdatum wird nicht übernommen, der Text bleibt als Patienten-ID
@@ -135,6 +139,14 @@ namespace Dalnerel.Tests
                 Assert.Equal(new[] { "Kraus", "Adler" }, Liste(frame));
                 Assert.True(Satz.ReadSpecRecord(1).Is_Schreibschutz && Satz.ReadSpecRecord(2).Is_Schreibschutz);
                 Assert.Equal(8.5, Satz.ReadSpecRecord(1).GetUwert(8));
+
+                // eine mitten in einem Tag abgeschnittene Datei bricht das Lesen mit einer Meldung ab
+                Programm.Klick(frame, "Menu_Datei_Schliessen_Click");
+                string xml = Xml("Kraus;Nord;B7;1970-05-06;20261201153012;45;8.5");
+                File.WriteAllText(Datei("kaputt.xml"), xml.Substring(0, xml.IndexOf("<allergen") + 5));
+                Dialoge d = Menue(frame, "Menu_Datei_Oeffnen_Click", "kaputt.xml");
+                Assert.Contains(d.Texte, t => t.Contains("Error Reading XML"));
+                Assert.False(Satz.DataSetExists());
             }
             finally { Programm.Beenden(frame); }
         }
@@ -163,6 +175,15 @@ namespace Dalnerel.Tests
                 Programm.Klick(frame, "Menu_Datei_Schliessen_Click");
                 Menue(frame, "Menu_Datei_Oeffnen_Click", "kopie.xml");
                 Assert.Equal("West", Satz.ReadSpecRecord(2).Herkunft);
+
+                // scheitert das Speichern beim Schließen, bleibt der geänderte Satz offen
+                Satz.ReadSpecRecord(2).SetHerkunft("Ost");
+                Satz.m_modified = true;
+                File.Delete(Datei("kopie.xml"));
+                Directory.CreateDirectory(Datei("kopie.xml"));
+                Dialoge d = Menue(frame, "Menu_Datei_Schliessen_Click", null);
+                Assert.Contains(d.Texte, t => t.Contains("Error Writing File"));
+                Assert.Equal("Ost", Satz.ReadSpecRecord(2).Herkunft);
             }
             finally { Programm.Beenden(frame); }
         }
@@ -175,6 +196,12 @@ namespace Dalnerel.Tests
             {
                 Menue(frame, "Menu_Datei_SpeichernUnter_Click", "zwei.bio");
                 Programm.Klick(frame, "Menu_Datei_Schliessen_Click");
+                // ein dritter Satz mit einem Kit außerhalb der Kittabelle wird nicht angefügt
+                string[] zeilen = File.ReadAllLines(Datei("zwei.bio"), Encoding.Unicode);
+                string[] felder = zeilen[0].Split('\t');
+                felder[3] = "Dorn";
+                felder[9] = "999";
+                File.WriteAllLines(Datei("zwei.bio"), new[] { string.Join("\t", felder) }.Concat(zeilen), Encoding.Unicode);
                 File.WriteAllText(Datei("eins.xml"), Xml("Adam;Sued;A1;1990-01-01;20261130080000;0;3.5"));
                 Menue(frame, "Menu_Datei_Oeffnen_Click", "eins.xml");
 
@@ -210,6 +237,13 @@ namespace Dalnerel.Tests
                 Assert.Equal(Bio_DataSet.Zustand_Halbfertig, Satz.Zustand);
                 Assert.Equal(new[] { "Muster" }, Namen());
                 Assert.Equal("A7", Satz.ReadSpecRecord(1).AuftragsNummer);
+
+                // dieselbe Liste, von einer Programmversion 3.3 mit alter Kitnummerierung geschrieben
+                Programm.Klick(frame, "Menu_Datei_Schliessen_Click");
+                string datei = Datei("liste.bio");
+                File.WriteAllText(datei, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(datei, Encoding.Unicode), "V[^\t]*\t", "V3.3.01\t"), Encoding.Unicode);
+                Menue(frame, "Menu_Datei_Oeffnen_Click", "liste.bio");
+                Assert.Equal(new[] { "Muster" }, Namen());
             }
             finally { Programm.Beenden(frame); }
         }

@@ -23,16 +23,17 @@ namespace Dalnerel.Tests
         // Konzentration eines Analysebands für Klasse 0..6; die Bänder gehen reihum durch die Klassen
         static readonly double[] Konz = { 0.12, 0.55, 1.7, 5.5, 22, 60, 130 };
 
-        /// <summary>Ein Datensatz im XML-Format des Programms, ein ausgewerteter Befund je Kit.</summary>
+        /// <summary>Ein Datensatz im XML-Format des Programms, ein ausgewerteter Befund je Kit (Kit -1: ein Patient ohne Befund).</summary>
         static string Datensatz(params int[] kits)
         {
             StringBuilder x = new StringBuilder("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<dalnerel_image_software_export>\n<softwareinfo>6.03.01</softwareinfo>\n");
             for (int nr = 1; nr <= kits.Length; nr++)
             {
+                x.AppendFormat("<patient ID=\"\"><name>Muster{0}</name><firstname>Anna</firstname><from>Praxis</from><ordernumber>A{0}</ordernumber><date_of_order>20240105</date_of_order>\n", nr);
+                if (kits[nr - 1] < 0) { x.Append("</patient>\n"); continue; }
                 Kit k = Bio_Frame.Ini.m_Kits[kits[nr - 1]];
                 bool chip33 = k.Streifenzahl == 33;
                 int start = chip33 ? 1 : (k.StreifenStart != 0 ? k.StreifenStart : 8), ende = chip33 ? 31 : k.Streifenzahl;
-                x.AppendFormat("<patient ID=\"\"><name>Muster{0}</name><firstname>Anna</firstname><from>Praxis</from><ordernumber>A{0}</ordernumber><date_of_order>20240105</date_of_order>\n", nr);
                 x.AppendFormat("<assay kit=\"{0}\" values=\"{1}\"><timestamp>20240105103000</timestamp><softwareinfo>6.03.01</softwareinfo><source>Scanner</source><bardistance>301</bardistance><backgnd>20</backgnd><backgnd_c>20</backgnd_c><feed>30</feed>\n", kits[nr - 1], ende - start);
                 foreach (int s in chip33 ? new[] { 3, 4, 5 } : Enumerable.Range(1, start).ToArray())
                     x.AppendFormat("<standard number=\"{0}\"><gray>{1}</gray><gray_c>{1}</gray_c><backgnd>20</backgnd><concentration>1.0</concentration></standard>\n", s, 60 + 20 * s);
@@ -119,10 +120,11 @@ namespace Dalnerel.Tests
         [Fact]
         public void Export_TXT_ASTM_XML_schreiben_die_Werte_und_XML_oeffnet_wieder()
         {
-            Bio_Frame frame = Starten(0, 1, 5, 6, 7, 10, 12, 21, 26);
+            // zuletzt ein Patient ohne Befund: die Exporte lassen ihn aus
+            Bio_Frame frame = Starten(0, 1, 5, 6, 7, 10, 12, 21, 26, -1);
             try
             {
-                string[] vorher = Werte();
+                string[] vorher = Werte().Where(w => !w.StartsWith("-1 ")).ToArray();
                 using (new Dialoge())
                     foreach (string handler in new[] { "Click_Export_TXT", "Click_Export_ASTM", "Click_Export_XML" })
                         Programm.Klick(frame, handler);
@@ -131,11 +133,15 @@ namespace Dalnerel.Tests
                 Assert.Equal(18, txt.Length);
                 Assert.Contains("\tMuster1\tAnna\t", txt[9]);
                 Assert.Contains("\tAllergy Inhalation 33 IgE\t1.7\t5.5\t22\t60\t", txt[9]);
+                // am Ende Hintergrund und die Standards S3, S2, S1 (Streifen 32, 31, 0) wie in der Kopfzeile
+                Assert.EndsWith("\tBckg\tS3\tS2\tS1\t", txt[0]);
+                Assert.EndsWith("\t20.0\t160.0\t140.0\t120.0\t", txt[9]);
                 // ASTM: Patient, Auftrag und ein Ergebnissatz je Band
                 string astm = File.ReadAllText(Export("Export.dat"));
                 Assert.Contains("P|1||||Muster1^Anna||", astm);
                 Assert.Contains("O|1|A1|1^01|^^^Allergy Inhalation 33 IgE|R|20240105", astm);
                 Assert.Contains("R|1|^^^" + Bio_Frame.Ini.m_Kits[0].Allergen[1] + "|1.7|kU/l", astm);
+                Assert.DoesNotContain("Muster10", astm);
                 // XML: schließen und über Datei > Öffnen wieder lesen gibt dieselben Befunde
                 Programm.Klick(frame, "Menu_Datei_Schliessen_Click");
                 Assert.Equal(0, Bio_Frame.Data_Set.Count);
@@ -148,7 +154,7 @@ namespace Dalnerel.Tests
         [Fact]
         public void Export_XLS_schreibt_die_Werte_durch_Excel()
         {
-            Bio_Frame frame = Starten(0, 5, 10);
+            Bio_Frame frame = Starten(0, 5, 10, -1);
             try
             {
                 using (new Dialoge())
