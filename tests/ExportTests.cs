@@ -120,8 +120,8 @@ namespace Dalnerel.Tests
         [Fact]
         public void Export_TXT_ASTM_XML_schreiben_die_Werte_und_XML_oeffnet_wieder()
         {
-            // zuletzt ein Patient ohne Befund: die Exporte lassen ihn aus
-            Bio_Frame frame = Starten(0, 1, 5, 6, 7, 10, 12, 21, 26, -1);
+            // als zweiter ein Patient ohne Befund: die Exporte lassen ihn aus
+            Bio_Frame frame = Starten(0, -1, 1, 5, 6, 7, 10, 12, 21, 26);
             try
             {
                 string[] vorher = Werte().Where(w => !w.StartsWith("-1 ")).ToArray();
@@ -141,7 +141,7 @@ namespace Dalnerel.Tests
                 Assert.Contains("P|1||||Muster1^Anna||", astm);
                 Assert.Contains("O|1|A1|1^01|^^^Allergy Inhalation 33 IgE|R|20240105", astm);
                 Assert.Contains("R|1|^^^" + Bio_Frame.Ini.m_Kits[0].Allergen[1] + "|1.7|kU/l", astm);
-                Assert.DoesNotContain("Muster10", astm);
+                Assert.DoesNotContain("Muster2", astm);
                 // XML: schließen und über Datei > Öffnen wieder lesen gibt dieselben Befunde
                 Programm.Klick(frame, "Menu_Datei_Schliessen_Click");
                 Assert.Equal(0, Bio_Frame.Data_Set.Count);
@@ -250,11 +250,15 @@ namespace Dalnerel.Tests
             Bio_Frame frame = Starten(0, 7, 5, 10, 26);
             try
             {
+                // ein Kommentar mit mehr Zeilen, als der Rahmen fasst, wird zusammengedrängt und bleibt im Rahmen
+                string kommentar = string.Join("\r\n", Enumerable.Range(1, 24).Select(i => "Kommentarzeile " + i));
                 for (int r = 1; r <= 5; r++)
                 {
                     Image seite = Seiten(frame, r).Single();
                     Assert.True(Tinte(seite, 0.03, 0.17) > 0.01, "Adresse, Satz " + r);
                     Assert.True(Tinte(seite, 0.26, 0.94) > 0.02, "Ergebnisse, Satz " + r);
+                    Bio_Frame.Data_Set.ReadSpecRecord(r).Comment.SetText(kommentar);
+                    Assert.Equal(0, Tinte(Seiten(frame, r).Single(), 0.975, 1));
                 }
             }
             finally { Programm.Beenden(frame); }
