@@ -493,8 +493,10 @@ namespace Dalnerel
             base.OnPaint(e);
 
             // Kopfzeile zeichnen
-            e.Graphics.DrawString(Text, Font, new SolidBrush(this.ForeColor),
+            SolidBrush textBrush = new SolidBrush(this.ForeColor);
+            e.Graphics.DrawString(Text, Font, textBrush,
                       this.ClientRectangle);
+            textBrush.Dispose();
 
             if (m_Formularsicht)
             {
@@ -541,6 +543,7 @@ namespace Dalnerel
 
             graphics.DrawString(header, fg, Brushes.Red, headline, Linksbuendig);
             graphics.DrawString(warnung, fs, Brushes.Red, warning, Linksbuendig);
+            fm.Dispose(); fg.Dispose(); fs.Dispose();
         }
     } // class  Bio_Frame
 } // namespace Dalnerel

@@ -159,7 +159,7 @@ namespace Dalnerel
 				if (Wert > u_max)
 					Wert = u_max * 0.99;
 				if (Wert < 0.15)
-					Wert = u_min * 1.01;
+					Wert = 0.15 * 1.01;
 				// The reference limits are clamped to the same scale so the green range can be
 				// drawn; a limit below 0.15 becomes u_min (0.14), whose log is slightly negative.
 				if (min > 100) min = 100;
@@ -237,6 +237,7 @@ namespace Dalnerel
 			pg.DrawLine(BlackPen, pos_u35000, oben, pos_u35000, Rahmen_rc.Bottom);
 			pg.DrawLine(BlackPen, pos_u17500, oben, pos_u17500, Rahmen_rc.Bottom);
 			pg.DrawLine(BlackPen, pos_u100000, oben, pos_u100000, Rahmen_rc.Bottom);
+			Schrift.Dispose(); SchriftFett.Dispose(); SchriftKlein.Dispose();
 		}
 		/// <summary>
 		/// Draws the standard result table with class column, value column and a coloured bar per
@@ -579,6 +580,7 @@ namespace Dalnerel
 
 					pg.FillRectangle(BkBrush, rc1);		
 					pg.DrawRectangle(WhitePen, rc1);
+					BkBrush.Dispose();
 				}
 			}
 			//------------  Gesamthöhe des Rahmens----------------------
@@ -651,6 +653,7 @@ namespace Dalnerel
 					pg.DrawPath(Pens.Black, myPath);
 				}
 			}
+			Schrift.Dispose(); SchriftFett.Dispose(); SchriftKlein.Dispose(); SchriftGross.Dispose(); SchriftMittel.Dispose(); Schrift2.Dispose(); SchriftFett2.Dispose(); GrayBrush.Dispose();
 		}
 	}
 }

@@ -373,6 +373,7 @@ namespace Dalnerel
                         SolidBrush BarreBrush = new SolidBrush(farbe);
                         pg.FillRectangle(BarreBrush, Barre_rc);
                         pg.DrawRectangle(WhitePen, Barre_rc);
+                        BarreBrush.Dispose();
                     }
             }          
             // Frame height follows the number of rows actually drawn, so the side lines end at the
@@ -509,6 +510,7 @@ namespace Dalnerel
             // The box height is shrunk to the last legend line, replacing the initial 160.
             Infobox_rc.Height = r2.Bottom - Infobox_rc.Top;
             pg.DrawRectangle(BlackPen, Infobox_rc);
+            fkleinNormal.Dispose(); fNormal.Dispose(); fFett.Dispose(); fFettNormal.Dispose(); fkleiner.Dispose(); fAuswertung.Dispose(); fAuswertung2.Dispose(); HellGrauBrush.Dispose();
         }
     }
 }

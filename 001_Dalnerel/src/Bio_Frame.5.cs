@@ -280,6 +280,7 @@ namespace Dalnerel
                     SolidBrush pinsel = new SolidBrush(balkenfarbe);
                     pg.FillRectangle(pinsel, bar_rc);
                     pg.DrawRectangle(WhitePen, bar_rc);
+                    pinsel.Dispose();
                 }
             }
 
@@ -316,7 +317,7 @@ namespace Dalnerel
                     errorLine = "\n" + Ini.m_Formtext[14] + "\n\n" + Ini.m_Formtext[15];
                 else
                     errorLine = "\n" + Ini.m_Formtext[16] + "\n\n" + Ini.m_Formtext[17];
-                pg.DrawString(errorLine, subfont2, new SolidBrush(Color.OrangeRed), Mess_rc);
+                pg.DrawString(errorLine, subfont2, Brushes.OrangeRed, Mess_rc);
             }
             Mess_rc = nextMess_rc;
 
@@ -358,6 +359,7 @@ namespace Dalnerel
 
             legende_rc.Height = zeile_rc.Bottom - legende_rc.Top;
             pg.DrawRectangle(BlackPen, legende_rc);
+            font.Dispose(); kleinfnt.Dispose(); fett.Dispose(); fettklein.Dispose(); subfont.Dispose(); subfont2.Dispose(); GrayBrush.Dispose();
         }
 
         private void Bio_Frame_FormClosing(object sender, FormClosingEventArgs e)
@@ -394,6 +396,7 @@ namespace Dalnerel
             Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.CurrentUser;
             // OpenSubKey returns null if the key does not exist, and the DeleteValue calls below
             // assume it is present.
+            if (rkDalnerel != null) rkDalnerel.Close();
             rkDalnerel = rk.OpenSubKey("Software\\" + Ini.RegSubkey + "\\Dalnerel", true);        // Key is open for Read and Write
 
             // Strip spacing, scan colours and the stored scanner identity are cleared before the

@@ -39,6 +39,8 @@ namespace Dalnerel
 
             double Zeilenabstand = 5f * mmhoehe;
 
+            // The fonts of the previous page are released before this page's fonts replace them.
+            if (pstdfont != null) { fntWarning.Dispose(); pstdfont.Dispose(); pfettfont.Dispose(); pgrossfont.Dispose(); pgrossfettfont.Dispose(); pkleinfont.Dispose(); pkleinfettfont.Dispose(); perklfont.Dispose(); perklfettfont.Dispose(); Pmittelfont.Dispose(); PmittelfettFont.Dispose(); }
             fntWarning = new System.Drawing.Font(Ini.m_Font.FontFamily, 30f, FontStyle.Bold | FontStyle.Italic);
             pstdfont = new System.Drawing.Font(Ini.m_Font.FontFamily, (float) (2.5*mmhoehe));
             pfettfont = new System.Drawing.Font(pstdfont, FontStyle.Bold);
@@ -90,6 +92,7 @@ namespace Dalnerel
                 {
                     Bitmap Grafik = new Bitmap(addrgrafilename);
                     pg.DrawImage(Grafik, DRaddress);
+                    Grafik.Dispose();
                 }
                 catch
                 {
@@ -154,6 +157,7 @@ namespace Dalnerel
             // printSimpleReport == 2 selects a reduced report. It has no logo, first name, file
             // names, sample origin or print stamp.
             if (!(printSimpleReport == 2)) pg.DrawImage(LogoB, DRLogo);
+            LogoB.Dispose();
 
             //Labordaten
             RectangleI.Y = DRPatinfo.Top;
@@ -233,10 +237,8 @@ namespace Dalnerel
             }
             else
             {
-                // ToString().Substring(0, 10) keeps the date part only for cultures whose short
-                // date is exactly 10 characters. A shorter date string includes part of the time,
-                // and a string under 10 characters throws.
-                if (gebdate != DateTime.MinValue) pg.DrawString((Record.GeburtsDatum.ToString()).Substring(0, 10), pstdfont, BlackBrush, RectangleI, Linksbuendig);
+                // The date stamps are printed in the culture's short date format, without the time.
+                if (gebdate != DateTime.MinValue) pg.DrawString(Record.GeburtsDatum.ToShortDateString(), pstdfont, BlackBrush, RectangleI, Linksbuendig);
                 else pg.DrawString(Record.PatID, pstdfont, BlackBrush, RectangleI, Linksbuendig);
             }
             if (!(printSimpleReport == 2))
@@ -256,7 +258,7 @@ namespace Dalnerel
                 RectangleI.Width = ColumnX2 - RectangleI.Left;
                 tempstr = Ini.m_Formtext[0] + " ";
                 if (Record.ZeitStempel != DateTime.MinValue) 
-                    tempstr += (Record.ZeitStempel.ToString()).Substring(0, 10);
+                    tempstr += Record.ZeitStempel.ToShortDateString();
                 else tempstr += "---";
                 tempstr += string.Format(", cass. # {0:D}", CurrentPrintPage);
                 tempstr = tempstr + " (V" + (Record.ProgrammVersion) + ") ";
@@ -283,12 +285,12 @@ namespace Dalnerel
             DateTime myDate;
             myDate = Record.AuftragsDatum;
             if (myDate != DateTime.MinValue)
-                pg.DrawString((myDate.ToString()).Substring(0, 10), pstdfont, BlackBrush, RectangleI, Linksbuendig);
+                pg.DrawString(myDate.ToShortDateString(), pstdfont, BlackBrush, RectangleI, Linksbuendig);
             else
                 pg.DrawString(Ini.m_Formtext[9], pstdfont, BlackBrush, RectangleI, Linksbuendig);
             RectangleI.Y += (int)(Zeilenabstand);
             myDate = DateTime.Now;
-            pg.DrawString((myDate.ToString()).Substring(0, 10) + " (V. 6.03.03 )", pstdfont, BlackBrush, RectangleI, Linksbuendig);
+            pg.DrawString(myDate.ToShortDateString() + " (V. 6.03.03 )", pstdfont, BlackBrush, RectangleI, Linksbuendig);
             if (!(printSimpleReport == 2))
             {
                 RectangleI.Y += (int)(Zeilenabstand*1.1F);

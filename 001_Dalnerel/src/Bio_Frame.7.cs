@@ -67,6 +67,7 @@ namespace Dalnerel
 				fruleRechteckLogo.Height = (int)(fruleRechteckLogo.Width / imageratio);
 			}
 			pg.DrawImage(infectologyLogoBitmap, fruleRechteckLogo);
+			infectologyLogoBitmap.Dispose();
 			// 
 			SolidBrush grauBrush = new SolidBrush(System.Drawing.Color.LightGray);
 			pg.FillRectangle(grauBrush, left4wellX, ergebnisrahmen.Top,
@@ -302,6 +303,7 @@ namespace Dalnerel
 					fruleRechteckRes.X++;
 					pg.DrawRectangle(BlackPen, fruleRechteckRes);
 				}
+				innenfarb_brush.Dispose();
 			}
 			pg.DrawLine(BlackPen, ergebnisrahmen.Left, hruleEndY, ergebnisrahmen.Right, hruleEndY);
 			int textLeft4Y = left4wellX;

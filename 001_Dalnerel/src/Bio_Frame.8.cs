@@ -713,6 +713,7 @@ namespace Dalnerel
                         g.FillRectangle(Brushes.White, new Rectangle(li, von, wi, bis - von));
                     }
                 }
+                g.Dispose();
             }
 
         }

@@ -470,7 +470,7 @@ namespace Dalnerel
 				}
 
 				r.X = aus_links;
-				r.Width = mitte - aus_links;
+				r.Width = rbmitte - aus_links;
 
 				// Legend texts are cut to 38 characters to fit their column.
 				if (Ini.m_ErklaertextAutoimmun[i].Length > 38)

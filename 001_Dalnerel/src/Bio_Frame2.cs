@@ -58,6 +58,7 @@ namespace Dalnerel
                 rest.Height = (int)(rest.Width / ratio);
             };
             pg.DrawImage(logo, rest);
+            logo.Dispose();
             SolidBrush Schraffurpinsel = new SolidBrush(Color.LightGray);
             pg.FillRectangle(Schraffurpinsel, linkesdiagramm, ergebnisrahmen.Top, ergebnisrahmen.Right - linkesdiagramm, rc.Height + 2);
             rc.X = linkesdiagramm;
@@ -274,6 +275,7 @@ namespace Dalnerel
                     drc.X += 1;
                     pg.DrawRectangle(BlackPen, drc);
                 }
+                Vielfarbenpinsel.Dispose();
             }
             //
             //********************* Ergebnis und Erklärung ***********************
@@ -426,6 +428,7 @@ namespace Dalnerel
                 rc.Height = (int)cursh;
                 pg.DrawString("( " + Ini.m_Arzt + " )", pstdfont, BlackBrush, rc, Zentriert);
             }
+            Schraffurpinsel.Dispose();
         }
     }
 }

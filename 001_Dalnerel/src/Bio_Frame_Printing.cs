@@ -433,6 +433,7 @@ namespace Dalnerel
                     recb.X++;
                     pg.DrawRectangle(BlackPen, recb);
                 }
+                pgraubrush.Dispose();
 
             }
             int legendeVSpace = 20; // vertikaler Abstand zwischen Ergebnisgraphik und Legende

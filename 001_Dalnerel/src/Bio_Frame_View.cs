@@ -238,6 +238,7 @@ namespace Dalnerel
                 SolidBrush sb = new SolidBrush(fillcol);
                 pg.FillRectangle(sb, fl_rc);
                 pg.DrawRectangle(WhitePen, fl_rc);
+                sb.Dispose();
             }
             // The frame height is stretched to the last drawn row so that the scale lines below
             // reach the bottom of the table.
@@ -267,6 +268,7 @@ namespace Dalnerel
                     sTxt = "\n" + Ini.m_Formtext[16] + "\n\n" + Ini.m_Formtext[17];	// Warnung
                 pg.DrawString(sTxt, fh, new SolidBrush(Color.OrangeRed), rc);
             }
+            fn.Dispose(); fb.Dispose(); fs.Dispose(); fh.Dispose();
         }
 
         private void OnPaintGrafikSchleifeAutoimmun(Rectangle Rahmen_rc, Graphics pg, int Zeilenabstand, int Zeilenhoehe)
@@ -590,6 +592,7 @@ namespace Dalnerel
                         fillbrush1 = new SolidBrush(fillcol);	// Die Säulen mit fillbrush1 füllen
                         pg.FillRectangle(fillbrush1, br_rc);	// Die Säulen mit fillbrush1 füllen
                         pg.DrawRectangle(WhitePen, br_rc);		// Die Säulen mit fillbrush1 füllen
+                        fillbrush1.Dispose();
                     }
                 }
             }
@@ -644,6 +647,7 @@ namespace Dalnerel
                         new StringFormat());
                     pg.FillPath(Brushes.Red, GPath);
                     pg.DrawPath(Pens.Black, GPath);
+                    GPath.Dispose();
                 }
                 else
                 {
@@ -657,8 +661,10 @@ namespace Dalnerel
                         new StringFormat());
                     pg.FillPath(Brushes.Red, GPath);
                     pg.DrawPath(Pens.Black, GPath);
+                    GPath.Dispose();
                 }
             }
+            fn.Dispose(); fb.Dispose(); fs.Dispose(); fh.Dispose(); ft.Dispose(); fu.Dispose(); fuu.Dispose(); br_head.Dispose();
         }
     }
 }

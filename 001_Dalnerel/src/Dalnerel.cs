@@ -398,7 +398,7 @@ namespace Dalnerel
                     if (!string.IsNullOrEmpty(bc.BitmapFilename))
                     {
                         if (File.Exists(bc.BitmapFilename))
-                            bc.Chip_BMP = new Bitmap(System.Drawing.Image.FromFile(bc.BitmapFilename));
+                            using (Image geladen = System.Drawing.Image.FromFile(bc.BitmapFilename)) bc.Chip_BMP = new Bitmap(geladen);
                         else
                             bc.Chip_BMP = null;
                     }
