@@ -120,8 +120,9 @@ namespace Dalnerel
 		public void Vertical_Extend(int lines)
 		{
 			// Copies pixel by pixel into a larger bitmap, so the added lines at the bottom stay
-			// transparent. The old AktBitmap is not disposed here, and the caches are not reset.
+			// transparent. The old AktBitmap is disposed, and the caches are reset.
 			Bitmap bm = new Bitmap(AktBitmap);
+			AktBitmap.Dispose();
 			AktBitmap = new Bitmap(bm.Width,bm.Height + lines);
 			for (int s = 0; s < bm.Width; s++)
 			{
@@ -130,6 +131,8 @@ namespace Dalnerel
 			}
 			AktBitmap.SetResolution(600.0f,600.0f);
 			bm.Dispose();
+			farbarray = null;
+			grauarray = null;
 		}
 
 		/// <summary>
@@ -1640,11 +1643,11 @@ namespace Dalnerel
 					farbarray[AktBitmap.Height - 1, y3] = (byte)((Chromatic(ColorbiasedGetPixel(y3, AktBitmap.Height - 1, colorbias)) + Chromatic(ColorbiasedGetPixel(y3, AktBitmap.Height - 2, colorbias))) / 2);
 			}
 			// Horizontal smoothing pass done in place: each cell becomes the mean of the smoothed
-			// left value, itself and its right neighbour. x5 starts from column 0 of the row, not
-			// from Left.
+			// left value, itself and its right neighbour. x5 starts from the area's first cell,
+			// whose left neighbour lies outside the area, so that cell counts itself twice.
 			for (int z = Teilbereich.Top; z < Teilbereich.Bottom; z++)
 			{
-				int x5 = farbarray[z, 0];
+				int x5 = farbarray[z, Teilbereich.Left];
 				for (int y2 = Teilbereich.Left; y2 < Teilbereich.Right - 1; y2++)
 				{
 					int x3 = (farbarray[z, y2] = (byte)((x5 + farbarray[z, y2] + farbarray[z, y2 + 1]) / 3));

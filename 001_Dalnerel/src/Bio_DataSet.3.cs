@@ -751,7 +751,7 @@ namespace Dalnerel
 			try
 			{
 				// Saved in the workbook format chosen by xlWorkbookNormal, in shared access mode.
-				// A failed save is caught and not reported, and Excel is closed anyway.
+				// A failed save is caught and its message shown, and Excel is closed anyway.
 				x_book.SaveAs(exp_filename,
 					Microsoft.Office.Interop.Excel.XlFileFormat.xlWorkbookNormal,
 					Type.Missing,
@@ -769,6 +769,7 @@ namespace Dalnerel
 			catch(Exception x)
 			{
 				string x_str=x.ToString();
+				MessageBox.Show(x.Message);
 			}
 
             x_app.Quit();

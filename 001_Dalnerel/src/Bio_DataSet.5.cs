@@ -58,8 +58,9 @@ public partial class Bio_DataSet
 // *************************************
 //  Die nun eingefuegte Grafik beruecksichtigt das korrekte Seitenverhaeltnis
 // *************************************
+  System.Drawing.Bitmap Logobild = null;
   try
-  { System.Drawing.Bitmap Logobild = new System.Drawing.Bitmap(Dalnerel.Properties.Resources.Logo_autoimmune);
+  { Logobild = new System.Drawing.Bitmap(Dalnerel.Properties.Resources.Logo_autoimmune);
     
     XRect RchLogo = RchHilfstxt;
     RchLogo.X = einfteil -25 -20;
@@ -76,6 +77,7 @@ public partial class Bio_DataSet
    }
   catch
   { }
+  if (Logobild != null) Logobild.Dispose();
 // *************************************
 //  Ende Logo
 // *************************************
@@ -317,6 +319,7 @@ public partial class Bio_DataSet
             pg.DrawRectangle(Stift, RchBalkens);
           }
       } // Ende Ausgabe Balkendgramm
+      m401_1.Dispose();
    } // Ende Schleife Zeilen
 
 // *************************************

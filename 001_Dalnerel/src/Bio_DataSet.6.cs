@@ -417,8 +417,8 @@ namespace Dalnerel
                     else
                     {
                         // Uses a single logarithmic scale from min to 100 across wertBeginn, so
-                        // 100 kU/l reaches the full width.
-                        double xn = Math.Log10(uwert / min);
+                        // 100 kU/l and above reach the full width.
+                        double xn = Math.Log10(Math.Min(uwert, 100.0) / min);
                         rect.Width = (int)(wertBeginn * xn / Math.Log10(100.0 / min));
                     }
                     // Fills the bar, outlines it, then draws the outline again one unit lower and
@@ -676,11 +676,11 @@ namespace Dalnerel
 
             try
             {
-                // Any failure while writing is swallowed, so the user gets no message.
                 Datei_Export_ASTM(DateiName);                // 
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
             return;
         }
@@ -704,11 +704,11 @@ namespace Dalnerel
 
             try
             {
-                // Any failure while writing is swallowed, so the user gets no message.
                 Datei_Export_XLS(DateiName);                // 
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
             return;
         }
@@ -731,11 +731,11 @@ namespace Dalnerel
 
             try
             {
-                // Any failure while writing is swallowed, so the user gets no message.
                 Datei_Export_XML(DateiName);                // 
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
             return;
         }
@@ -758,10 +758,10 @@ namespace Dalnerel
 
             try
             {
-                // Any failure while writing is swallowed, so the user gets no message.
                 Datei_Export_TXT(DateiName);                // 
-            }catch
+            }catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
 

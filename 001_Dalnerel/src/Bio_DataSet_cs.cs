@@ -97,6 +97,7 @@ namespace Dalnerel
                 Bitmap bm = new Bitmap(Bio_Frame.Ini.m_AdrGrafik);
 
                 gr.DrawImage(XBild(bm), crect);
+                bm.Dispose();
             }
             else
             {
@@ -154,15 +155,18 @@ namespace Dalnerel
             try { lb = new Bitmap(Bio_Frame.Ini.m_LogoFile); }
             catch { Bio_Frame.m_MainFrame.Abort("Logo file " + Bio_Frame.Ini.m_LogoFile + " missing!"); return; }
 
-            // Keeps the logo's aspect ratio: when the box is relatively wider than the image, only
+            // Keeps the logo's aspect ratio: when the image is relatively wider than the box, only
             // the height shrinks; e.g. a 60 x 43 mm box with a 2:1 logo becomes 60 x 30 mm.
+            // Otherwise only the width shrinks.
             double scale = (double)lb.Width / (double) lb.Height;
             if ((double)brect.Width / brect.Height < scale)
             {
                 brect.Height = brect.Width / scale;
             }
+            else brect.Width = brect.Height * scale;
 
             gr.DrawImage(XBild(lb), brect);
+            lb.Dispose();
 
             //***** Rahmen 1 gefuellt *****
 

@@ -235,9 +235,7 @@ namespace Dalnerel
 				return false;
 			}
 
-			// Trim returns a new string and its result is not assigned here, so m_XMLInterim keeps
-			// surrounding whitespace and line breaks.
-			m_XMLInterim.Trim();
+			m_XMLInterim = m_XMLInterim.Trim();
 			if (zchn == EOF_CHAR) return false;
 			else
 			{
@@ -279,11 +277,9 @@ namespace Dalnerel
 			//		Sequence assumed first -> last
 			//   Comment 
 
-			int i = m_XMLnextItem.IndexOf("kit") + 3;
-			// IndexOf returns -1 when "kit" is missing, so i is 2 here and this check never fires;
-			// the following Substring then works on the wrong text.
+			int i = m_XMLnextItem.IndexOf("kit");
 			if (i < 0) return false;
-			string rest = m_XMLnextItem.Substring(i);
+			string rest = m_XMLnextItem.Substring(i + 3);
 			i = rest.IndexOf( '\"' );
 			rest = rest.Substring(i+1);
 			int ende = rest.IndexOf( '\"' );
@@ -297,9 +293,9 @@ namespace Dalnerel
 			{
 				ShortKitStart = Bio_Frame.Ini.m_Kits[m_aktChip.TestKit].StreifenStart;
 			}
-			i = rest.IndexOf("values") + 6;
+			i = rest.IndexOf("values");
 			if (i < 0) return false;
-			rest = rest.Substring(i);
+			rest = rest.Substring(i + 6);
 			i = rest.IndexOf( '\"' );
 			rest = rest.Substring(i+1);
 			ende = rest.IndexOf( '\"' );

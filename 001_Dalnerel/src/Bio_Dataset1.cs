@@ -70,6 +70,7 @@ namespace Dalnerel
                 // The bitmap is still loaded for EuroBio chips but not drawn. Any failure while
                 // loading or drawing the logo is swallowed, so the report prints without it.
                 if (!aktchip.Is_EuroBio) pg.DrawImage(XBild(img), rect);
+                img.Dispose();
             }
             catch { }
 
@@ -327,6 +328,7 @@ namespace Dalnerel
                         pg.DrawRectangle(Stift, xrect);
                     }
                 }
+                barbe.Dispose();
             }
 
             // The legend box is 70 units high and sits spalthoehe below the result frame. It is

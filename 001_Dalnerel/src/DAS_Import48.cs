@@ -111,7 +111,8 @@ namespace Dalnerel
             settings.IgnoreWhitespace = true;
             settings.IgnoreComments = false;
             XmlReader reader = XmlReader.Create(import_file, settings);
-
+            try
+            {
             // Loop: while there is an Patient hier
             while (reader.Read())
             {
@@ -161,7 +162,8 @@ namespace Dalnerel
 
 
             } // Ende While
-            reader.Close();
+            }
+            finally { reader.Close(); }
 
             // Muß unbedingt für den Paintthread laufen
             Bio_Frame.m_MainFrame.DoEvents();
@@ -339,7 +341,8 @@ namespace Dalnerel
             settings.IgnoreWhitespace = true;
             settings.IgnoreComments = false;
             XmlReader reader = XmlReader.Create(import_file, settings);
-
+            try
+            {
             // Loop: while there is an Patient hier
             while (reader.Read()) 
             {
@@ -389,7 +392,8 @@ namespace Dalnerel
 
  
             } // Ende While
-            reader.Close();
+            }
+            finally { reader.Close(); }
  
             // Muß unbedingt für den Paintthread laufen
             Bio_Frame.m_MainFrame.DoEvents();
@@ -666,6 +670,7 @@ namespace Dalnerel
                 Graphics g = Graphics.FromImage(output);
                 g.DrawImage(bmp_1.AktBitmap, new Rectangle(0, 0, bmp_1.AktBitmap.Width, bmp_1.AktBitmap.Height));
                 g.DrawImage(bmp_2.AktBitmap, new Rectangle(0, bmp_1.AktBitmap.Height, bmp_2.AktBitmap.Width, bmp_2.AktBitmap.Height));
+                g.Dispose();
                 splattetrue = 1696;     // true alignment des Scanners
                 plates = 8;             // halbe Platte (hat manchmal auch Sinn :-)
             }
@@ -677,6 +682,7 @@ namespace Dalnerel
                 g.DrawImage(bmp_1.AktBitmap, new Rectangle(0, 0, bmp_1.AktBitmap.Width, bmp_1.AktBitmap.Height));
                 g.DrawImage(bmp_2.AktBitmap, new Rectangle(0, bmp_1.AktBitmap.Height, bmp_2.AktBitmap.Width, bmp_2.AktBitmap.Height));
                 g.DrawImage(bmp_3.AktBitmap, new Rectangle(0, bmp_1.AktBitmap.Height + bmp_2.AktBitmap.Height, bmp_3.AktBitmap.Width, bmp_3.AktBitmap.Height));
+                g.Dispose();
                 splattetrue = 2544;     // true alignment des Scanners
                 plates = 12;
             }
@@ -1371,7 +1377,8 @@ namespace Dalnerel
             settings.IgnoreWhitespace = true;
             settings.IgnoreComments = false;
             XmlReader reader = XmlReader.Create(importFile, settings);
-
+            try
+            {
             while (reader.Read())
             {
                 bool tokenFound = false; //changed from Break statements!
@@ -1409,7 +1416,8 @@ namespace Dalnerel
                     ReadPatient(ref reader);    // Liest Ergebnisse
 
             } // Ende While
-            reader.Close();
+            }
+            finally { reader.Close(); }
             return devicePath;
         }
     }

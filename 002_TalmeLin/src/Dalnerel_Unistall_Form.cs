@@ -39,12 +39,7 @@ namespace TalmeLin
             //Software\Microsoft\Windows\CurrentVersion\Uninstall\{288F6CC2-AB54-9F8A-32EC-FF8E0EE00A7D}
 
             UUID = "{288F6CC2-AB54-9F8A-32EC-FF8E0EE00A7D}";
-            rkUninstall = Registry.LocalMachine;
-            rkUninstall = rkUninstall.OpenSubKey("SOFTWARE");
-            rkUninstall = rkUninstall.OpenSubKey("Microsoft");
-            rkUninstall = rkUninstall.OpenSubKey("Windows");
-            rkUninstall = rkUninstall.OpenSubKey("CurrentVersion");
-            rkUninstall = rkUninstall.OpenSubKey("Uninstall", true);
+            rkUninstall = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall", true);
             rkUUID = rkUninstall.OpenSubKey(UUID);
 
    
@@ -213,7 +208,7 @@ namespace TalmeLin
                 MessageBox.Show("Uninstall failed (partially?): Error " + Fehlercode);
                 this.Close();
                 Application.Exit();
-                
+                return;
             }
 
 
