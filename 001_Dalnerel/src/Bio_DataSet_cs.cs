@@ -284,7 +284,7 @@ namespace Dalnerel
                 // 10) takes the date part and relies on the current culture printing a
                 // 10-character date first.
                 if (dt != DateTime.MinValue)
-                    gr.DrawString(chip.GeburtsDatum.ToString().Substring(0, 10), pstdfont, XBrushes.Black, arect, Linksbuendig);
+                    gr.DrawString(chip.GeburtsDatum.ToShortDateString(), pstdfont, XBrushes.Black, arect, Linksbuendig);
                 else gr.DrawString(chip.PatID, pstdfont, XBrushes.Black, arect, Linksbuendig);
             }
             arect.Y += rowheight * 1.1;
@@ -305,7 +305,7 @@ namespace Dalnerel
 
             w= Bio_Frame.Ini.m_Formtext[0] + " ";
             if (chip.ZeitStempel != DateTime.MinValue)
-                w += chip.ZeitStempel.ToString().Substring(0, 10);
+                w += chip.ZeitStempel.ToShortDateString();
             else w += "---";
             // Footer with measurement date, cassette number and program version.
             w += string.Format(", cass. # {0:D}", chip.LfdNr);
@@ -334,12 +334,12 @@ namespace Dalnerel
 
             DateTime dta = chip.AuftragsDatum;
             if (dta != DateTime.MinValue)
-                gr.DrawString(dta.ToString().Substring(0, 10), pstdfont, XBrushes.Black, arect, Linksbuendig);
+                gr.DrawString(dta.ToShortDateString(), pstdfont, XBrushes.Black, arect, Linksbuendig);
             else gr.DrawString(Bio_Frame.Ini.m_Formtext[9], pstdfont, XBrushes.Black, arect, Linksbuendig);
             arect.Y += rowheight;
 
             dta = DateTime.Now;
-            gr.DrawString(dta.ToString().Substring(0, 10) + " (V. 6.03.03 )", pstdfont, XBrushes.Black, arect, Linksbuendig);
+            gr.DrawString(dta.ToShortDateString() + " (V. 6.03.03 )", pstdfont, XBrushes.Black, arect, Linksbuendig);
             arect.Y += rowheight * 1.1;
             arect.X = (double)xmitte2;
             arect.Width = mrect.Right - xmitte2;

@@ -311,7 +311,7 @@ namespace Dalnerel
                     if (c.GeburtsDatum == DateTime.MinValue)
                         Box_GebDatum.Text = c.PatID;
                     else
-                        Box_GebDatum.Text = c.GeburtsDatum.ToString().Substring(0, 10);
+                        Box_GebDatum.Text = c.GeburtsDatum.ToShortDateString();
                 }
 
                 if (c.Sex_Male)
@@ -353,7 +353,7 @@ namespace Dalnerel
                 if (c.AuftragsDatum == DateTime.MinValue)
                     Box_AuftrDatum.Text = "";
                 else
-                    Box_AuftrDatum.Text = c.AuftragsDatum.ToString().Substring(0, 10);
+                    Box_AuftrDatum.Text = c.AuftragsDatum.ToShortDateString();
 
                 tbComment.Text = c.Comment.Text;
 

@@ -159,7 +159,7 @@ namespace Dalnerel
 				if (Wert > u_max)
 					Wert = u_max * 0.99;
 				if (Wert < 0.15)
-					Wert = 0.15 * 1.01;
+					Wert = u_min * 1.01;
 				// The reference limits are clamped to the same scale so the green range can be
 				// drawn; a limit below 0.15 becomes u_min (0.14), whose log is slightly negative.
 				if (min > 100) min = 100;

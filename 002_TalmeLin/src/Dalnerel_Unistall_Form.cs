@@ -39,7 +39,12 @@ namespace TalmeLin
             //Software\Microsoft\Windows\CurrentVersion\Uninstall\{288F6CC2-AB54-9F8A-32EC-FF8E0EE00A7D}
 
             UUID = "{288F6CC2-AB54-9F8A-32EC-FF8E0EE00A7D}";
-            rkUninstall = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall", true);
+            rkUninstall = Registry.LocalMachine;
+            rkUninstall = rkUninstall.OpenSubKey("SOFTWARE");
+            rkUninstall = rkUninstall.OpenSubKey("Microsoft");
+            rkUninstall = rkUninstall.OpenSubKey("Windows");
+            rkUninstall = rkUninstall.OpenSubKey("CurrentVersion");
+            rkUninstall = rkUninstall.OpenSubKey("Uninstall", true);
             rkUUID = rkUninstall.OpenSubKey(UUID);
 
    
