@@ -99,13 +99,13 @@ namespace Dalnerel.Tests
             return vorschau.GetPreviewPageInfo().Select(p => p.Image).ToArray();
         }
 
-        /// <summary>Anteil dunkler Bildpunkte zwischen zwei Höhen (Anteile der Seitenhöhe).</summary>
-        static double Tinte(Image seite, double oben, double unten)
+        /// <summary>Anteil dunkler Bildpunkte zwischen zwei Höhen (und Breiten), als Anteile der Seite.</summary>
+        static double Tinte(Image seite, double oben, double unten, double links = 0, double rechts = 1)
         {
             Bitmap bmp = (Bitmap)seite;
             int n = 0, alle = 0;
             for (int y = (int)(oben * bmp.Height); y < unten * bmp.Height; y += 2)
-                for (int x = 0; x < bmp.Width; x += 2, alle++)
+                for (int x = (int)(links * bmp.Width); x < rechts * bmp.Width; x += 2, alle++)
                     if (bmp.GetPixel(x, y).GetBrightness() < 0.5f) n++;
             return (double)n / alle;
         }
@@ -257,6 +257,8 @@ namespace Dalnerel.Tests
                     Image seite = Seiten(frame, r).Single();
                     Assert.True(Tinte(seite, 0.03, 0.17) > 0.01, "Adresse, Satz " + r);
                     Assert.True(Tinte(seite, 0.26, 0.94) > 0.02, "Ergebnisse, Satz " + r);
+                    // IgA total: die Legende zeigt Klasse 3 rechts mit ihrer Erklärung in der Erklärungsspalte
+                    if (r == 2) Assert.True(Tinte(seite, 0.499, 0.507, 0.71, 0.80) > 0, "Legende Klasse 3");
                     Bio_Frame.Data_Set.ReadSpecRecord(r).Comment.SetText(kommentar);
                     Assert.Equal(0, Tinte(Seiten(frame, r).Single(), 0.975, 1));
                 }
