@@ -644,6 +644,7 @@ namespace Dalnerel
 					myPath.AddString(Schrifttext, Schrift.FontFamily, (int)FontStyle.Bold, pg.DpiY * (SchriftGross.Size) / 72, rc, new StringFormat());
 					pg.FillPath(Brushes.Red, myPath);
 					pg.DrawPath(Pens.Black, myPath);
+					myPath.Dispose();
 				}
 				else
 				{
@@ -651,6 +652,7 @@ namespace Dalnerel
 					myPath.AddString(Schrifttext, Schrift.FontFamily, (int)FontStyle.Bold, pg.DpiY * (SchriftMittel.Size) / 72, rc, new StringFormat());
 					pg.FillPath(Brushes.Red, myPath);
 					pg.DrawPath(Pens.Black, myPath);
+					myPath.Dispose();
 				}
 			}
 			Schrift.Dispose(); SchriftFett.Dispose(); SchriftKlein.Dispose(); SchriftGross.Dispose(); SchriftMittel.Dispose(); Schrift2.Dispose(); SchriftFett2.Dispose(); GrayBrush.Dispose();

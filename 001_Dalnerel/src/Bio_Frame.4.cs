@@ -430,6 +430,7 @@ namespace Dalnerel
                     gp.AddString(ss, fkleinNormal.FontFamily, (int)FontStyle.Bold, (pg.DpiY * fAuswertung.Size) / 72, r, new StringFormat());
                     pg.FillPath(Brushes.Red, gp);
                     pg.DrawPath(Pens.Black, gp);
+                    gp.Dispose();
                 }
                 else
                 {
@@ -437,6 +438,7 @@ namespace Dalnerel
                     gp.AddString(ss, fkleinNormal.FontFamily, (int)FontStyle.Bold, (pg.DpiY * fAuswertung2.Size) / 72, r, new StringFormat());
                     pg.FillPath(Brushes.Red, gp);
                     pg.DrawPath(Pens.Black, gp);
+                    gp.Dispose();
                 }
             }
 

@@ -326,6 +326,7 @@ namespace Dalnerel
 			midX = left4rangeX + (int)(ogroundrectB.Width / 2 * 0.20);
 
 			pg.FillRectangle(grauBrush, ogroundrectB.Left, ogroundrectB.Top, ogroundrectB.Width, ogroundrectB.Height / 4);
+			grauBrush.Dispose();
 
 			pg.DrawRectangle(BlackPen, ogroundrectB);
 			pg.DrawLine(BlackThinPen, left4wellX, ogroundrectB.Top, left4wellX, ogroundrectB.Bottom);

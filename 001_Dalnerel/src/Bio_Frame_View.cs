@@ -266,7 +266,7 @@ namespace Dalnerel
                     sTxt = "\n" + Ini.m_Formtext[14] + "\n\n" + Ini.m_Formtext[15];
                 else
                     sTxt = "\n" + Ini.m_Formtext[16] + "\n\n" + Ini.m_Formtext[17];	// Warnung
-                pg.DrawString(sTxt, fh, new SolidBrush(Color.OrangeRed), rc);
+                pg.DrawString(sTxt, fh, Brushes.OrangeRed, rc);
             }
             fn.Dispose(); fb.Dispose(); fs.Dispose(); fh.Dispose();
         }
