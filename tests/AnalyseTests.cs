@@ -113,9 +113,10 @@ namespace Dalnerel.Tests
         /// <summary>
         /// A PolyCube camera frame (3400x2400) for Bio_Frame.extractCassette: black, a light band at
         /// x 50..99 (left edge), the cassette (the left 2334 px of the row) stretched to 3100x1916
-        /// at (100,420), a light band at x 3200..3349 (right edge), black again from x 3350.
+        /// at (100,420), a light band at x 3200..3349 (right edge), black again from x 3350; all of it
+        /// turned by neigung degrees (clockwise) about the centre, as a cassette lying askew.
         /// </summary>
-        public static string Kamerabild(Bitmap reihe)
+        public static string Kamerabild(Bitmap reihe, float neigung = 0)
         {
             string datei = Datei(".bmp");
             using (Bitmap bild = new Bitmap(3400, 2400, PixelFormat.Format24bppRgb))
@@ -124,6 +125,9 @@ namespace Dalnerel.Tests
                 using (Brush hell = new SolidBrush(Color.FromArgb(250, 250, 250)))
                 {
                     g.Clear(Color.Black);
+                    g.TranslateTransform(1700, 1200);
+                    g.RotateTransform(neigung);
+                    g.TranslateTransform(-1700, -1200);
                     g.InterpolationMode = InterpolationMode.HighQualityBicubic;
                     g.DrawImage(reihe, new Rectangle(100, 420, 3100, 1916), new Rectangle(0, 0, 2334, 1706), GraphicsUnit.Pixel);
                     g.FillRectangle(hell, 50, 0, 50, 2400);
@@ -340,11 +344,15 @@ namespace Dalnerel.Tests
             }
         }
 
-        [Fact]
-        public void PolyCube_Messung_wertet_die_Kassette_aus_und_speichert()
+        // straight, and askew either way (upper edge right or left of the lower edge)
+        [Theory]
+        [InlineData(0f)]
+        [InlineData(0.7f)]
+        [InlineData(-0.7f)]
+        public void PolyCube_Messung_wertet_die_Kassette_aus_und_speichert(float neigung)
         {
             string kamera;
-            using (Bitmap reihe = Bilder.Reihe(11)) kamera = Bilder.Kamerabild(reihe);
+            using (Bitmap reihe = Bilder.Reihe(11)) kamera = Bilder.Kamerabild(reihe, neigung);
             string ordner = Environment.CurrentDirectory;
             // the camera is found at start; the program works in its own folder (ICubeImage.bmp ...)
             Environment.SetEnvironmentVariable("DALNEREL_POLYCUBE_IMAGE", kamera);
@@ -362,10 +370,13 @@ namespace Dalnerel.Tests
 
                     Programm.Klick(frame, "Menu_Polycube_MessungSpeichern_Click");
                     Assert.Contains(d.Texte, t => t.Contains("Polycube Messung gespeichert"));
+                    // c:\tempICube, under Mono below the program folder
+                    Assert.Equal(new[] { "ICube", "ICubeImage", "ICubeRotated" },
+                        Directory.GetFiles(Path.Combine(Programm.Ordner, "c:", "tempICube")).Select(f => Path.GetFileName(f).Split('_')[0]).OrderBy(n => n));
+                    // saved again within the minute: the copies are replaced
+                    Programm.Klick(frame, "Menu_Polycube_MessungSpeichern_Click");
+                    Assert.Equal(2, d.Texte.Count(t => t.Contains("Polycube Messung gespeichert")));
                 }
-                // c:\tempICube, under Mono below the program folder
-                Assert.Equal(new[] { "ICube", "ICubeImage", "ICubeRotated" },
-                    Directory.GetFiles(Path.Combine(Programm.Ordner, "c:", "tempICube")).Select(f => Path.GetFileName(f).Split('_')[0]).OrderBy(n => n));
             }
             finally
             {

@@ -313,13 +313,11 @@ namespace Dalnerel
 		/// <returns></returns>
 		public Rectangle ColorRect(Rectangle SuchRechteck,int SollBreite,int SollHoehe, Color colorbias)
 		{
-			// farbarray must be filled before the clamping below; SetColorArray clamps its own row
-			// range.
-			SetColorArray(SuchRechteck,colorbias);
 			if (SuchRechteck.Right > AktBitmap.Width)
 				SuchRechteck.Width = AktBitmap.Width - SuchRechteck.Left;
 			if (SuchRechteck.Bottom > AktBitmap.Height)
 				SuchRechteck.Height = AktBitmap.Height - SuchRechteck.Top;
+			SetColorArray(SuchRechteck,colorbias);
 			Rectangle rec = new Rectangle(SuchRechteck.Left,SuchRechteck.Top,SuchRechteck.Width,SuchRechteck.Height);
 			if (SuchRechteck.Height < SollHoehe)
 				SollHoehe = SuchRechteck.Height;
@@ -388,11 +386,11 @@ namespace Dalnerel
 		/// <returns></returns>
 		public Rectangle GreyRect(Rectangle SuchRechteck,int SollBreite,int SollHoehe, Color colorbias)
 		{
-			SetColorArray(SuchRechteck,colorbias);
 			if (SuchRechteck.Right > AktBitmap.Width)
 				SuchRechteck.Width = AktBitmap.Width - SuchRechteck.Left;
 			if (SuchRechteck.Bottom > AktBitmap.Height)
 				SuchRechteck.Height = AktBitmap.Height - SuchRechteck.Top;
+			SetColorArray(SuchRechteck,colorbias);
 			Rectangle rec = new Rectangle(SuchRechteck.Left,SuchRechteck.Top,SuchRechteck.Width,SuchRechteck.Height);
 			if (SuchRechteck.Height < SollHoehe)
 				SollHoehe = SuchRechteck.Height;
@@ -639,7 +637,7 @@ namespace Dalnerel
 			{
 				if (SollHoehe >= 0)
 					re.Height = SollHoehe;
-				re.Y = SuchRechteck.Top + (SuchRechteck.Height - SollHoehe) / 2;
+				re.Y = SuchRechteck.Top + (SuchRechteck.Height - re.Height) / 2;
 				return re;
 			}
 			double dunkelhelligkeit = 0.0;
@@ -1561,14 +1559,14 @@ namespace Dalnerel
 				}
 			}
 			double w1 = ha[0];
-			// Both smoothing passes carry w1 over from the previous step. The second pass starts
-			// with the last value left by the first pass, not with ha[0].
+			// Both smoothing passes start with ha[0] and carry w1 over from the previous step.
 			for (int j = 1; j < 255; j++)
 			{
 				double ww = (ha[j] + w1 + ha[j + 1]) / 3.0;
 				w1 = ha[j];
 				ha[j] = ww;
 			}
+			w1 = ha[0];
 			for (int k = 1; k < 255; k++)
 			{
 				double ww = (ha[k] + w1 + ha[k + 1]) / 3.0;

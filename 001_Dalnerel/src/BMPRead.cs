@@ -133,7 +133,7 @@ namespace Dalnerel
 					{
 						// The top is pulled back by the height shortfall and the height enlarged
 						// by twice it before the second fit.
-						r1.Y = Math.Max(0, r1.Left - ylag);
+						r1.Y = Math.Max(0, r1.Top - ylag);
 						r1.Height = Math.Min(scan_in_0.AktBitmap.Height - r1.Top, 1706 + 2 * ylag);
 					}
 
@@ -197,7 +197,7 @@ namespace Dalnerel
 					int ylag2 = 1706 - r2.Height;
 					if (ylag2 > 0)
 					{
-						r2.Y = Math.Max(0, r2.Left - ylag2);
+						r2.Y = Math.Max(0, r2.Top - ylag2);
 						r2.Height = Math.Min(scan_in_1.AktBitmap.Height - r2.Top, 1706 + 2 * ylag2);
 					}
 
@@ -254,7 +254,7 @@ namespace Dalnerel
 					int ylag3 = 1706 - r3.Height;
 					if (ylag3 > 0)
 					{
-						r3.Y = Math.Max(0, r3.Left - ylag3);
+						r3.Y = Math.Max(0, r3.Top - ylag3);
 						r3.Height = Math.Min(scan_in_2.AktBitmap.Height - r3.Top, 1706 + 2 * ylag3);
 					}
 
@@ -703,7 +703,7 @@ namespace Dalnerel
 				double gradient3 = (zeilengrauarray[ay + 1] + zeilengrauarray[ay + 2] +
 								   zeilengrauarray[ay + 3] + zeilengrauarray[ay + 4]) / 4 -
 								  (zeilengrauarray[ay - 12] + zeilengrauarray[ay - 11] +
-								  zeilengrauarray[ay] + zeilengrauarray[ay - 9]) / 4;
+								  zeilengrauarray[ay - 10] + zeilengrauarray[ay - 9]) / 4;
 
 				// All three windows (near, middle, far) must exceed 20 and one must exceed 25, so
 				// a single noisy step does not count as the edge.

@@ -2057,9 +2057,11 @@ namespace Dalnerel
             //Jeden Wert durch das 3er-Feld seiner Nachbarn ersetzen.
             bool repeat = true;
             // Smoothing repeats while any two adjacent derivative values are exactly equal after a
-            // pass. No iteration limit is set.
+            // pass, unless the pass changed nothing (a flat derivative stays flat). No iteration
+            // limit is set.
             while (repeat)
             {
+                float[] vorher = (float[])ableitung1.Clone();
                 h0 = ableitung1[0];
                 repeat = false;
                 for (int i = 1; i < 1031; i++)
@@ -2070,6 +2072,7 @@ namespace Dalnerel
                     h0 = h1;
                 }
                 JederWertZwischenSeinenNachbarn(ref ableitung1, 1032);
+                if (ableitung1.SequenceEqual(vorher)) repeat = false;
             }
 
             //2.Ableitung der Grauwerte mit vorwärts und rückwärts - Differenzenquotienten.

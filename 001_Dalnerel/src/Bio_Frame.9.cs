@@ -246,8 +246,9 @@ namespace Dalnerel
 	
 		private void extractCassette(string filename) {
 			// The bitmap is loaded from a fixed file name, not from the filename parameter, so the
-			// image just saved by the SDK is the one processed.
-			Bitmap bitmap = (Bitmap)Image.FromFile("ICubeImage.bmp");
+			// image just saved by the SDK is the one processed. It is read into memory, so the file
+			// stays free for the result and the camera's next frame.
+			Bitmap bitmap = new Bitmap(new MemoryStream(File.ReadAllBytes("ICubeImage.bmp")));
 			//--rotate bitmap
 			int innerHeight = bitmap.Height;
 			int upperDelta = innerHeight / 4;
@@ -257,9 +258,9 @@ namespace Dalnerel
 			int topRight    = pcCassetteFromRight(bitmap, upperDelta, topLeft);
 			int bottomRight = pcCassetteFromRight(bitmap, lowerDelta, bottomLeft);
 			// The horizontal offset of the cassette's right edge between the two scan rows gives
-			// the tilt. Math.Abs drops the direction, so the rotation angle is always zero or
-			// positive.
-			double width = Math.Abs(topRight - bottomRight);
+			// the tilt. An upper edge left of the lower one gives a positive (clockwise) rotation,
+			// one right of it a negative one.
+			double width = bottomRight - topRight;
 			double length = lowerDelta - upperDelta;
 			double tangensAlpha = width / length;
 			double arcusTangensAlpha = Math.Atan(tangensAlpha);
@@ -332,9 +333,10 @@ namespace Dalnerel
 			// Create the new bitmap object.
 			Bitmap newBitmap = new Bitmap(newWidth, newHeight,
 				backgroundColor == Color.Transparent ? System.Drawing.Imaging.PixelFormat.Format32bppArgb : System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-			// Preserve the original resolution.
-			newBitmap.SetResolution(inputImage.HorizontalResolution,
-				inputImage.VerticalResolution);
+			// Preserve the original resolution (Mono reads a bitmap file without it, as 0 dpi).
+			if (inputImage.HorizontalResolution > 0 && inputImage.VerticalResolution > 0)
+				newBitmap.SetResolution(inputImage.HorizontalResolution,
+					inputImage.VerticalResolution);
 			using (Graphics g = Graphics.FromImage(newBitmap))
 			{
 				// Set the rendering quality for this graphics object.
@@ -569,8 +571,7 @@ namespace Dalnerel
 			int contrast = (int)ICubeContrast;
 			int exposure = (int)ICubeExposure;
 			// The archive name is built from the date and the parameters. A second save in the
-			// same minute with the same values makes File.Copy throw, because the file already
-			// exists.
+			// same minute with the same values replaces the earlier copies.
 			string date = DateTime.Now.ToString("dd.MM.yyyy") + "_"
 				+ Convert.ToString(DateTime.Now.Hour) + "-"
 				+ Convert.ToString(DateTime.Now.Minute);
@@ -579,11 +580,11 @@ namespace Dalnerel
 				+ "," + Convert.ToString(exposure) + ")";
 
 			if(File.Exists("ICubeImage.bmp"))
-				File.Copy("ICubeImage.bmp",archiv + "ICubeImage_"+date+".bmp");
+				File.Copy("ICubeImage.bmp",archiv + "ICubeImage_"+date+".bmp",true);
 			if(File.Exists("ICubeRotated.bmp"))
-				File.Copy("ICubeRotated.bmp",archiv + "ICubeRotated_"+date+".bmp");
+				File.Copy("ICubeRotated.bmp",archiv + "ICubeRotated_"+date+".bmp",true);
 			if(File.Exists("ICube.bmp"))
-                File.Copy("ICube.bmp",archiv + "ICube_"+date+".bmp");
+                File.Copy("ICube.bmp",archiv + "ICube_"+date+".bmp",true);
 
 			MessageBox.Show("Polycube Messung gespeichert","Bestätigung",MessageBoxButtons.OK);
 		}
