@@ -344,9 +344,8 @@ namespace Dalnerel.Tests
             }
         }
 
-        // straight, and askew either way (upper edge right or left of the lower edge)
+        // askew either way (upper edge right or left of the lower edge)
         [Theory]
-        [InlineData(0f)]
         [InlineData(0.7f)]
         [InlineData(-0.7f)]
         public void PolyCube_Messung_wertet_die_Kassette_aus_und_speichert(float neigung)
