@@ -574,8 +574,6 @@ namespace Dalnerel
         {
           // A failed read removes every record it managed to add, as a failed XML read does,
           // and says why.
-          if (this.m_aktChip != null)
-            this.DeleteLastRecord();
           while (this.m_TotalRecords > 0)
             this.DeleteLastRecord();
           this.m_CurrentFilename = string.Empty;
