@@ -465,7 +465,7 @@ namespace Dalnerel
 			{
 				double s = 0;
 				for (int x = re.Left; x < re.Right; x++)
-					s += (int)System.Math.Min(240,(int)farbarray[z,x]);
+					s += System.Math.Min(240,(int)farbarray[z,x]);
 				vek[z - re.Top] = (int)(s / re.Width);
 			}
 			JederWertZwischenSeinenNachbarn(ref vek,SuchRechteck.Height);
@@ -615,7 +615,7 @@ namespace Dalnerel
 			{
 				double s = 0.0;
 				for (int x = re.Left; x < re.Right; x++)
-					s += (double)System.Math.Min(240,(int)farbarray[z, x]);
+					s += System.Math.Min(240,(int)farbarray[z, x]);
 				vek[z - re.Top] = (int)(s / re.Width);
 			}
 			JederWertZwischenSeinenNachbarn(ref vek, SuchRechteck.Height);
@@ -643,31 +643,31 @@ namespace Dalnerel
 				re.Y = SuchRechteck.Top + (SuchRechteck.Height - re.Height) / 2;
 				return re;
 			}
-			double dunkelhelligkeit = 0.0;
-			double hellhelligkeit = 0.0;
-			int dunkelhelligkeitsz = 0;
-			int hellhelligkeitsz = 0;
+			double weisshelligkeit = 0.0;
+			double schwarzhelligkeit = 0.0;
+			int weisshelligkeitsz = 0;
+			int schwarzhelligkeitsz = 0;
 			for (int z3 = re.Top; z3 < re.Bottom; z3++)
 			{
 				double w2 = vek[z3 - re.Top];
 				if (w2 >= (maxdunkel + 3.0 * maxhell) / 4)
 				{
-					dunkelhelligkeit += w2;
-					dunkelhelligkeitsz++;
+					weisshelligkeit += w2;
+					weisshelligkeitsz++;
 				}
 				if (w2 <= (3.0 * maxdunkel + maxhell) / 4)
 				{
-					hellhelligkeit += w2;
-					hellhelligkeitsz++;
+					schwarzhelligkeit += w2;
+					schwarzhelligkeitsz++;
 				}
 			}
-			dunkelhelligkeit /= dunkelhelligkeitsz;
-			hellhelligkeit /= hellhelligkeitsz;
-			if (hellhelligkeitsz < dunkelhelligkeitsz / 3)
-				hellhelligkeitsz = dunkelhelligkeitsz / 3;
-			if (dunkelhelligkeitsz < hellhelligkeitsz / 3)
-				dunkelhelligkeitsz = hellhelligkeitsz / 3;
-			double collimit = (dunkelhelligkeitsz * dunkelhelligkeit + hellhelligkeitsz * hellhelligkeit) / (dunkelhelligkeitsz + hellhelligkeitsz);
+			weisshelligkeit /= weisshelligkeitsz;
+			schwarzhelligkeit /= schwarzhelligkeitsz;
+			if (schwarzhelligkeitsz < weisshelligkeitsz / 3)
+				schwarzhelligkeitsz = weisshelligkeitsz / 3;
+			if (weisshelligkeitsz < schwarzhelligkeitsz / 3)
+				weisshelligkeitsz = schwarzhelligkeitsz / 3;
+			double collimit = (weisshelligkeitsz * weisshelligkeit + schwarzhelligkeitsz * schwarzhelligkeit) / (weisshelligkeitsz + schwarzhelligkeitsz);
 			if (SollHoehe > 0)
 			{
 				while (re.Height > SollHoehe)
@@ -759,7 +759,7 @@ namespace Dalnerel
 			{
 				double s = 0;
 				for (int x = re.Left; x < re.Right; x++)
-					s += (int)System.Math.Min(240,(int)farbarray[z,x]);
+					s += System.Math.Min(240,(int)farbarray[z,x]);
 				vek[z - re.Top] = (int)(s / re.Width);
 			}
 			JederWertZwischenSeinenNachbarn(ref vek,SuchRechteck.Height);
@@ -805,10 +805,10 @@ namespace Dalnerel
 			weisshelligkeit /= weisshelligkeitsz;
 			schwarzhelligkeit /= schwarzhelligkeitsz;
 			schoenhelligkeit /= schoenhelligkeitsz;
-			if (schwarzhelligkeitsz < (double)(weisshelligkeitsz / 3.0))
-				schwarzhelligkeitsz = (double)(weisshelligkeitsz / 3.0);
-			if (weisshelligkeitsz < (double)(schwarzhelligkeitsz / 3.0))
-				weisshelligkeitsz = (double)(schwarzhelligkeitsz / 3.0);
+			if (schwarzhelligkeitsz < (weisshelligkeitsz / 3.0))
+				schwarzhelligkeitsz = (weisshelligkeitsz / 3.0);
+			if (weisshelligkeitsz < (schwarzhelligkeitsz / 3.0))
+				weisshelligkeitsz = (schwarzhelligkeitsz / 3.0);
 			int collimit = (int)((weisshelligkeitsz * weisshelligkeit + schwarzhelligkeitsz * schwarzhelligkeit) / (weisshelligkeitsz + schwarzhelligkeitsz));
 			while (vek[re.Top - SuchRechteck.Top] < collimit && re.Height > 0)
 			{
@@ -833,7 +833,7 @@ namespace Dalnerel
 			{
 				double s = 0;
 				for (int x = re.Left; x < re.Right; x++)
-					s += (int)System.Math.Min(240,(int)farbarray[z,x]);
+					s += System.Math.Min(240,(int)farbarray[z,x]);
 				vek[z - re.Top] = (int)(s / re.Width);
 			}
 			JederWertZwischenSeinenNachbarn(ref vek,SuchRechteck.Height);
@@ -854,31 +854,31 @@ namespace Dalnerel
 			}
 			if (maxhell - maxdunkel < 10 && maxhell < 40)
 				return re;
-			double dunkelhelligkeit = 0;
-			double hellhelligkeit = 0;
-			int dunkelhelligkeitsz = 0;
-			int hellhelligkeitsz = 0;
+			double weisshelligkeit = 0;
+			double schwarzhelligkeit = 0;
+			int weisshelligkeitsz = 0;
+			int schwarzhelligkeitsz = 0;
 			for (int z3 = re.Top; z3 < re.Bottom; z3++)
 			{
 				int w2 = vek[z3 - re.Top];
 				if (w2 >= (maxdunkel + 3 * maxhell) / 4.0)
 				{
-					dunkelhelligkeit += w2;
-					dunkelhelligkeitsz++;
+					weisshelligkeit += w2;
+					weisshelligkeitsz++;
 				}
 				if (w2 <= (3 * maxdunkel + maxhell) / 4.0)
 				{
-					hellhelligkeit += w2;
-					hellhelligkeitsz++;
+					schwarzhelligkeit += w2;
+					schwarzhelligkeitsz++;
 				}
 			}
-			dunkelhelligkeit /= dunkelhelligkeitsz;
-			hellhelligkeit /= hellhelligkeitsz;
-			if (hellhelligkeitsz < dunkelhelligkeitsz / 3)
-				hellhelligkeitsz = dunkelhelligkeitsz / 3;
-			if (dunkelhelligkeitsz < hellhelligkeitsz / 3)
-				dunkelhelligkeitsz = hellhelligkeitsz / 3;
-			int colmittel = (int)((dunkelhelligkeitsz * dunkelhelligkeit + hellhelligkeitsz * hellhelligkeit) / (dunkelhelligkeitsz + hellhelligkeitsz));
+			weisshelligkeit /= weisshelligkeitsz;
+			schwarzhelligkeit /= schwarzhelligkeitsz;
+			if (schwarzhelligkeitsz < weisshelligkeitsz / 3)
+				schwarzhelligkeitsz = weisshelligkeitsz / 3;
+			if (weisshelligkeitsz < schwarzhelligkeitsz / 3)
+				weisshelligkeitsz = schwarzhelligkeitsz / 3;
+			int colmittel = (int)((weisshelligkeitsz * weisshelligkeit + schwarzhelligkeitsz * schwarzhelligkeit) / (weisshelligkeitsz + schwarzhelligkeitsz));
 			while (vek[re.Top - SuchRechteck.Top] < colmittel && re.Height > 0)
 			{
 				re.Y++;
@@ -1077,7 +1077,7 @@ namespace Dalnerel
 			{
 				double s = 0;
 				for (int z = re.Top; z < re.Bottom; z++)
-					s += (int)System.Math.Min(240,(int)farbarray[z,x]);
+					s += System.Math.Min(240,(int)farbarray[z,x]);
 				vek[x - re.Left] = s / re.Height;
 			}
 			JederWertZwischenSeinenNachbarn(ref vek,SuchRechteck.Width);
@@ -1102,31 +1102,31 @@ namespace Dalnerel
 					re.Width = SollBreite;
 				return re;
 			}
-			double dunkelhelligkeit = 0;
-			double hellhelligkeit = 0;
-			int dunkelhelligkeitsz = 0;
-			int hellhelligkeitsz = 0;
+			double weisshelligkeit = 0;
+			double schwarzhelligkeit = 0;
+			int weisshelligkeitsz = 0;
+			int schwarzhelligkeitsz = 0;
 			for (int x3 = re.Left; x3 < re.Right; x3++)
 			{
 				double w2 = vek[x3 - re.Left];
 				if (w2 >= (maxdunkel + 3.0 * maxhell) / 4)
 				{
-					dunkelhelligkeit += w2;
-					dunkelhelligkeitsz++;
+					weisshelligkeit += w2;
+					weisshelligkeitsz++;
 				}
 				if (w2 <= (3.0 * maxdunkel + maxhell) / 4)
 				{
-					hellhelligkeit += w2;
-					hellhelligkeitsz++;
+					schwarzhelligkeit += w2;
+					schwarzhelligkeitsz++;
 				}
 			}
-			dunkelhelligkeit /= dunkelhelligkeitsz;
-			hellhelligkeit /= hellhelligkeitsz;
-			if (hellhelligkeitsz < dunkelhelligkeitsz / 3)
-				hellhelligkeitsz = dunkelhelligkeitsz / 3;
-			if (dunkelhelligkeitsz < hellhelligkeitsz / 3)
-				dunkelhelligkeitsz = hellhelligkeitsz / 3;
-			double collimit = (dunkelhelligkeitsz * dunkelhelligkeit + hellhelligkeitsz * hellhelligkeit) / (dunkelhelligkeitsz + hellhelligkeitsz);
+			weisshelligkeit /= weisshelligkeitsz;
+			schwarzhelligkeit /= schwarzhelligkeitsz;
+			if (schwarzhelligkeitsz < weisshelligkeitsz / 3)
+				schwarzhelligkeitsz = weisshelligkeitsz / 3;
+			if (weisshelligkeitsz < schwarzhelligkeitsz / 3)
+				weisshelligkeitsz = schwarzhelligkeitsz / 3;
+			double collimit = (weisshelligkeitsz * weisshelligkeit + schwarzhelligkeitsz * schwarzhelligkeit) / (weisshelligkeitsz + schwarzhelligkeitsz);
 			if (SollBreite > 0)
 			{
 				while (re.Width > SollBreite)
@@ -1218,7 +1218,7 @@ namespace Dalnerel
 			{
 				double s = 0;
 				for (int z = re.Top; z < re.Bottom; z++)
-					s += (int)System.Math.Min(240,(int)farbarray[z,x]);
+					s += System.Math.Min(240,(int)farbarray[z,x]);
 				vek[x - re.Left] = (int)(s / re.Height);
 			}
 			JederWertZwischenSeinenNachbarn(ref vek,SuchRechteck.Width);
@@ -1290,7 +1290,7 @@ namespace Dalnerel
 			{
 				double s = 0;
 				for (int z = re.Top; z < re.Bottom; z++)
-					s += (int)System.Math.Min(240,(int)farbarray[z,x]);
+					s += System.Math.Min(240,(int)farbarray[z,x]);
 				vek[x - re.Left] = (int)(s / re.Height);
 			}
 			JederWertZwischenSeinenNachbarn(ref vek,SuchRechteck.Width);
@@ -1311,31 +1311,31 @@ namespace Dalnerel
 			}
 			if (maxhell - maxdunkel < 10 && maxdunkel > 40)
 				return re;
-			int dunkelhelligkeit = 0;
-			int hellhelligkeit = 0;
-			int dunkelhelligkeitsz = 0;
-			int hellhelligkeitsz = 0;
+			int weisshelligkeit = 0;
+			int schwarzhelligkeit = 0;
+			int weisshelligkeitsz = 0;
+			int schwarzhelligkeitsz = 0;
 			for (int x3 = re.Left; x3 < re.Right; x3++)
 			{
 				int w2 = vek[x3 - re.Left];
 				if (w2 >= (maxdunkel + 3 * maxhell) / 4)
 				{
-					dunkelhelligkeit += w2;
-					dunkelhelligkeitsz++;
+					weisshelligkeit += w2;
+					weisshelligkeitsz++;
 				}
 				if (w2 <= (3 * maxdunkel + maxhell) / 4)
 				{
-					hellhelligkeit += w2;
-					hellhelligkeitsz++;
+					schwarzhelligkeit += w2;
+					schwarzhelligkeitsz++;
 				}
 			}
-			dunkelhelligkeit /= dunkelhelligkeitsz;
-			hellhelligkeit /= hellhelligkeitsz;
-			if (hellhelligkeitsz < dunkelhelligkeitsz / 3)
-				hellhelligkeitsz = dunkelhelligkeitsz / 3;
-			if (dunkelhelligkeitsz < hellhelligkeitsz / 3)
-				dunkelhelligkeitsz = hellhelligkeitsz / 3;
-			int colmittel = (int)((dunkelhelligkeitsz * dunkelhelligkeit + hellhelligkeitsz * hellhelligkeit) / (dunkelhelligkeitsz + hellhelligkeitsz));
+			weisshelligkeit /= weisshelligkeitsz;
+			schwarzhelligkeit /= schwarzhelligkeitsz;
+			if (schwarzhelligkeitsz < weisshelligkeitsz / 3)
+				schwarzhelligkeitsz = weisshelligkeitsz / 3;
+			if (weisshelligkeitsz < schwarzhelligkeitsz / 3)
+				weisshelligkeitsz = schwarzhelligkeitsz / 3;
+			int colmittel = (weisshelligkeitsz * weisshelligkeit + schwarzhelligkeitsz * schwarzhelligkeit) / (weisshelligkeitsz + schwarzhelligkeitsz);
 			while (vek[re.Left - SuchRechteck.Left] < colmittel && re.Width > 0)
 			{
 				re.X++;
@@ -1365,12 +1365,12 @@ namespace Dalnerel
 					{
 						if (w2 < w1)
 						{
-							int a = (int)(w1 - w2);
-							int b = (int)(w3 - w1);
+							int a = w1 - w2;
+							int b = w3 - w1;
 							if (a <= b)
 							{
 								Vektor[t + 1] = w1;
-								Vektor[t + 2] -= (int)a;
+								Vektor[t + 2] -= a;
 							}
 							else
 							{
@@ -1389,12 +1389,12 @@ namespace Dalnerel
 				{
 					if (w2 > w1)
 					{
-						int a = (int)(w2 - w1);
-						int b = (int)(w1 - w3);
+						int a = w2 - w1;
+						int b = w1 - w3;
 						if (a <= b)
 						{
 							Vektor[t + 1] = w1;
-							Vektor[t + 2] += (int)a;
+							Vektor[t + 2] += a;
 						}
 						else
 						{
@@ -1479,7 +1479,7 @@ namespace Dalnerel
 			// Returns a new bitmap and leaves the input undisposed. Value is added as Value/255 to
 			// each of R, G and B through the colour matrix.
 			Bitmap b = Image;
-			float num = (float)Value / 255f;
+			float offset = (float)Value / 255f;
 			Bitmap bitmap = new Bitmap(b.Width, b.Height);
 			Graphics graphics = Graphics.FromImage(bitmap);
 			float[][] newColorMatrix = new float[][]
@@ -1518,9 +1518,9 @@ namespace Dalnerel
 				},
 				new float[]
 				{
-					num,
-					num,
-					num,
+					offset,
+					offset,
+					offset,
 					1f,
 					1f
 				}
@@ -1576,24 +1576,24 @@ namespace Dalnerel
 				w1 = ha[k];
 				ha[k] = ww;
 			}
-			int j2 = 255;
-			int i2 = 0;
+			int obergrenze = 255;
+			int untergrenze = 0;
 			double limit = sum / 350000.0;
 			// Also skips small upward-rising bins at the top end. If no bin passes the limit, the
 			// index runs out of range.
-			while (ha[j2] < limit || ha[j2] < limit * 1.5 && ha[j2] > ha[j2 - 1])
-				j2--;
-			while (ha[i2] < limit)
-				i2++;
-			int diff = j2 - i2;
+			while (ha[obergrenze] < limit || ha[obergrenze] < limit * 1.5 && ha[obergrenze] > ha[obergrenze - 1])
+				obergrenze--;
+			while (ha[untergrenze] < limit)
+				untergrenze++;
+			int diff = obergrenze - untergrenze;
 			for (int l = 0; l < 256; l++)
-				transf[l] = System.Math.Min(255,System.Math.Max(0,255 * (l - i2) / diff));
+				transf[l] = System.Math.Min(255,System.Math.Max(0,255 * (l - untergrenze) / diff));
 			for (int x2 = 0; x2 < AktBitmap.Width; x2++)
 			{
 				for (int y2 = 0; y2 < AktBitmap.Height; y2++)
 				{
 					Color p2 = AktBitmap.GetPixel(x2,y2);
-					p2 = Color.FromArgb(255,transf[(int)p2.R],transf[(int)p2.G],transf[(int)p2.B]);
+					p2 = Color.FromArgb(255,transf[p2.R],transf[p2.G],transf[p2.B]);
 					// Pixels mapped to pure white or pure black are left unchanged, not written.
 					if ((p2.R != byte.MaxValue || p2.G != byte.MaxValue || p2.B != byte.MaxValue) && (p2.R != 0 || p2.G != 0 || p2.B != 0))
 						AktBitmap.SetPixel(x2,y2,p2);
@@ -1622,34 +1622,33 @@ namespace Dalnerel
 			int end = System.Math.Min(Teilbereich.Bottom, AktBitmap.Height - 1);
 			for (int x = Teilbereich.Left; x < Teilbereich.Right; x++)
 			{
-				// Rows are read as a rolling window (x3 above, x2 centre, x4 below), so GetPixel
+				// Rows are read as a rolling window (oben, mitte, unten), so GetPixel
 				// is called once per row instead of three times.
-				int x4 = ColorbiasedGetPixel(x, start + 1, colorbias).ToArgb();
-				int x2 = ColorbiasedGetPixel(x, start, colorbias).ToArgb();
+				int unten = ColorbiasedGetPixel(x, start + 1, colorbias).ToArgb();
+				int mitte = ColorbiasedGetPixel(x, start, colorbias).ToArgb();
 				for (int y = start; y < end; y++)
 				{
-					int x3 = x2;
-					x2 = x4;
-					x4 = ColorbiasedGetPixel(x, y + 1, colorbias).ToArgb();
-					farbarray[y, x] = (byte)((Chromatic(x2) + Chromatic(x3) + Chromatic(x4)) / 3);
+					int oben = mitte;
+					mitte = unten;
+					unten = ColorbiasedGetPixel(x, y + 1, colorbias).ToArgb();
+					farbarray[y, x] = (byte)((Chromatic(mitte) + Chromatic(oben) + Chromatic(unten)) / 3);
 				}
 			}
 			// The last row has no row below it, so it averages only the last two rows.
 			if (Teilbereich.Bottom == AktBitmap.Height)
 			{
-				for (int y3 = Teilbereich.Left; y3 < Teilbereich.Right; y3++)
-					farbarray[AktBitmap.Height - 1, y3] = (byte)((Chromatic(ColorbiasedGetPixel(y3, AktBitmap.Height - 1, colorbias)) + Chromatic(ColorbiasedGetPixel(y3, AktBitmap.Height - 2, colorbias))) / 2);
+				for (int x = Teilbereich.Left; x < Teilbereich.Right; x++)
+					farbarray[AktBitmap.Height - 1, x] = (byte)((Chromatic(ColorbiasedGetPixel(x, AktBitmap.Height - 1, colorbias)) + Chromatic(ColorbiasedGetPixel(x, AktBitmap.Height - 2, colorbias))) / 2);
 			}
 			// Horizontal smoothing pass done in place: each cell becomes the mean of the smoothed
-			// left value, itself and its right neighbour. x5 starts from the area's first cell,
+			// left value, itself and its right neighbour. links starts from the area's first cell,
 			// whose left neighbour lies outside the area, so that cell counts itself twice.
 			for (int z = Teilbereich.Top; z < Teilbereich.Bottom; z++)
 			{
-				int x5 = farbarray[z, Teilbereich.Left];
-				for (int y2 = Teilbereich.Left; y2 < Teilbereich.Right - 1; y2++)
+				int links = farbarray[z, Teilbereich.Left];
+				for (int x = Teilbereich.Left; x < Teilbereich.Right - 1; x++)
 				{
-					int x3 = (farbarray[z, y2] = (byte)((x5 + farbarray[z, y2] + farbarray[z, y2 + 1]) / 3));
-					x5 = x3;
+					links = (farbarray[z, x] = (byte)((links + farbarray[z, x] + farbarray[z, x + 1]) / 3));
 				}
 			}
 			Bio_Frame.m_MainFrame.DoEvents();
@@ -1715,9 +1714,9 @@ namespace Dalnerel
 		/// </summary>
 		private int Chromatic(int col)
 		{
-			int r = (col & (int)0xff0000) / 65536;
-			int g = (col & (int)0xff00) / 256;
-			int b = col & (int)0xff;
+			int r = (col & 0xff0000) / 65536;
+			int g = (col & 0xff00) / 256;
+			int b = col & 0xff;
 			int rg = System.Math.Abs(r - g);
 			int gb = System.Math.Abs(g - b);
 			int br = System.Math.Abs(b - r);

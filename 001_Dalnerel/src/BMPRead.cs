@@ -44,13 +44,13 @@ namespace Dalnerel
 		{
 			Init();
 
-			bool ok_to_save = false;
+			bool loeschen_fehlgeschlagen = false;
 			// The chip bitmap template is 60x1032, the width and row count written per strip in
 			// SetChipBitmap.
 			Chip_BMP_Muster = new BMP(ref scan_in, new Rectangle(0, 0, 60, 1032));
 			String tempname = Bio_Frame.Ini.TempRoot + "Scan_in_0.jpg";
 			try { System.IO.File.Delete(tempname); }
-			catch { ok_to_save = true; }
+			catch { loeschen_fehlgeschlagen = true; }
 			String tempname_1 = Bio_Frame.Ini.TempRoot + "Scan_in_1.jpg";
 			try { System.IO.File.Delete(tempname_1); }
 			catch { }
@@ -61,7 +61,7 @@ namespace Dalnerel
 			if (scan_in.AktBitmap.Height == 1706 && Bio_Frame.Ini.m_Testversion)
 			{
 				scan_in_0 = new BMP(ref scan_in, new Rectangle(0, 0, scan_in.AktBitmap.Width, scan_in.AktBitmap.Height));
-				if (!ok_to_save) scan_in_0.Write(tempname);
+				if (!loeschen_fehlgeschlagen) scan_in_0.Write(tempname);
 			}
 			else
 			{
@@ -73,7 +73,7 @@ namespace Dalnerel
 				//					Upper Left color test area
 				//
 
-				colorbias = (Color)scan_in.Colorbias(r);
+				colorbias = scan_in.Colorbias(r);
 
 				r.X = 81;
 				r.Y = 43;
@@ -147,7 +147,7 @@ namespace Dalnerel
 							r1.Width = Math.Min(scan_in_0.AktBitmap.Width - r1.Left, 2544 + 2 * xlag);
 						}
 
-						r1 = (Rectangle)scan_in_0.ColorRect(r1, 2544, 1706, colorbias);
+						r1 = scan_in_0.ColorRect(r1, 2544, 1706, colorbias);
 					}
 					else
 					{
@@ -209,7 +209,7 @@ namespace Dalnerel
 							r2.X = Math.Max(0, r2.Left - xlag);
 							r2.Width = Math.Min(scan_in_1.AktBitmap.Width - r2.Left, 2544 + 2 * xlag);
 						}
-						r2 = (Rectangle)scan_in_1.ColorRect(r2, 2544, 1706, colorbias);
+						r2 = scan_in_1.ColorRect(r2, 2544, 1706, colorbias);
 					}
 					else
 					{
@@ -247,7 +247,7 @@ namespace Dalnerel
 					// used after this point.
 					scan_in.AktBitmap.Dispose();
 
-					r3 = (Rectangle)scan_in_2.ColorRect(r3, Math.Min(2544, r3.Width), 1706, colorbias);
+					r3 = scan_in_2.ColorRect(r3, Math.Min(2544, r3.Width), 1706, colorbias);
 
 					if (r3.Height < 1620.7) return;
 
@@ -266,7 +266,7 @@ namespace Dalnerel
 							r3.X = Math.Max(0, r3.Left - xlag);
 							r3.Width = Math.Min(scan_in_2.AktBitmap.Width - r3.Left, 2544 + 2 * xlag);
 						}
-						r3 = (Rectangle)scan_in_2.ColorRect(r3, 2544, 1706, colorbias);
+						r3 = scan_in_2.ColorRect(r3, 2544, 1706, colorbias);
 					}
 					else
 					{
@@ -617,7 +617,7 @@ namespace Dalnerel
 			r.Height = VR.Height / 3;
 			r.X += VR.Width / 3;
 			r.Width = VR.Width / 3;
-			colorbias = (Color)akt_BMP.Colorbias(r);
+			colorbias = akt_BMP.Colorbias(r);
 
 
 			// Abschnitt herausschneiden
@@ -782,7 +782,7 @@ namespace Dalnerel
 
 			if (d_meanColorDiff < lowColorlimit && gradienten_gefunden) return false;
 			// Threshold drops from 37 to 27 when Data_Set.Zustand is 5.
-			lowColorlimit = 37; if (Bio_Frame.Data_Set.Zustand == 5) lowColorlimit -= 10;
+			lowColorlimit = 37; if (Bio_Frame.Data_Set.Zustand == Bio_DataSet.Zustand_DasImport) lowColorlimit -= 10;
 			if (d_meanColorDiff < lowColorlimit) return false;
 
 			R = R / j_farben;
@@ -800,7 +800,7 @@ namespace Dalnerel
 
 			// Mean of every pixel in the membrane window, again seeded with 128 and count 1 to
 			// avoid division by zero.
-			int i = 128, pp = 128, pg = 128;
+			int summeRot = 128, summeGruen = 128, summeBlau = 128;
 			j_farben = 1;
 			rr = m_Chips[ChipIndex].MembranFenster;
 			for (int y = rr.Top; y < rr.Bottom; y++)
@@ -808,13 +808,13 @@ namespace Dalnerel
 				for (int x = rr.Left; x < rr.Right; x++)
 				{
 					Color color = akt_BMP.AktBitmap.GetPixel(x, y);
-					i += color.R;
-					pp += color.G;
-					pg += color.B;
+					summeRot += color.R;
+					summeGruen += color.G;
+					summeBlau += color.B;
 					j_farben++;
 				}
 			}
-			m_Chips[ChipIndex].GrauVerschiebung = Color.FromArgb((i / j_farben), (pp / j_farben), (pg / j_farben));
+			m_Chips[ChipIndex].GrauVerschiebung = Color.FromArgb((summeRot / j_farben), (summeGruen / j_farben), (summeBlau / j_farben));
 			return m_Chips[ChipIndex].exists = true;
 		}
 
@@ -1002,7 +1002,7 @@ namespace Dalnerel
 				m_Chips[ChipIndex].HellVorlauf,
 				m_Chips[ChipIndex].HellVorlauf,
 				m_Chips[ChipIndex].HellVorlauf));
-			for (int y = 2; y < 60; y++) ChipBMP.SetPixel(y, 0, Color.FromArgb(127, 127, 127));
+			for (int x = 2; x < 60; x++) ChipBMP.SetPixel(x, 0, Color.FromArgb(127, 127, 127));
 
 			double SNR = 0.0;
 			double DAS = 0.0;
@@ -1071,7 +1071,7 @@ namespace Dalnerel
 					switch (source)
 					{
 						case "APEX48":
-							zugabe = (double)(SNR + DAS * weisschwaerze);
+							zugabe = (SNR + DAS * weisschwaerze);
 							weisschwaerze = (int)(weisschwaerze + (zugabe * (60 - Zeile)));
 							break;
 					}
@@ -1133,7 +1133,7 @@ namespace Dalnerel
 			// Histogram of the row grey values, clamped to 0..255 so out-of-range entries still
 			// count; only bins 0..249 are summed below, so values 250..255 never join a bucket.
 			int[] arrayGrauwerte = new int[256];
-			int[] arrayManybittesumme = new int[25];
+			int[] arrayZehnersumme = new int[25];
 			for (int i = 0; i < array.Length; i++) {
 				int Grauwert = array[i];
 				if (Grauwert < 0) Grauwert = 0;
@@ -1144,14 +1144,14 @@ namespace Dalnerel
 			// suche häufigsten wert div 10.
 			for (int i = 0; i < 25; i++) {
 				for (int j = i * 10; j < (i + 1) * 10; j++) {
-					arrayManybittesumme[i] += arrayGrauwerte[j];
+					arrayZehnersumme[i] += arrayGrauwerte[j];
 				}
 			}
-			int maxBuntbitte = arrayManybittesumme[0];
+			int maxZehnersumme = arrayZehnersumme[0];
 			int normalIndex = 0;
 			for (int i = 1; i < 25; i++) {
-				if (maxBuntbitte < arrayManybittesumme[i]) {
-					maxBuntbitte = arrayManybittesumme[i];
+				if (maxZehnersumme < arrayZehnersumme[i]) {
+					maxZehnersumme = arrayZehnersumme[i];
 					normalIndex = i;
 				}
 			}

@@ -31,9 +31,9 @@ namespace Dalnerel
             for (int i = 0; i < 6; i++)
             {
                 if (chip.Is_AutoimmunOrInfectology)
-                    soll[i] = (float)Bio_Frame.Ini.m_Gsoll_Autoimmun[i];
+                    soll[i] = Bio_Frame.Ini.m_Gsoll_Autoimmun[i];
                 else
-                    soll[i] = (float)Bio_Frame.Ini.m_Gsoll[i];
+                    soll[i] = Bio_Frame.Ini.m_Gsoll[i];
                 ist[i] = chip.StandardGrau(i);
             }
             for (int i = 0; i < 5; i++) steigungen[i] = chip.steigungen[i];
