@@ -519,7 +519,7 @@ namespace Dalnerel
             double VersatzScore = double.MinValue;      // Versatz von Best
 
             // die Werte für bessere Kassetten dokumentieren
-            int MaxScoreAt = BestStrAbstand;
+            int VersatzScoreAt = BestStrAbstand;
             double MaxScoreValue = 0;                   // sa von Best
             double VersatzScoreValue = 0;               // sa vom Versatz
             for (int i = BestStrAbstand; i < 310; i++)
@@ -527,24 +527,24 @@ namespace Dalnerel
                 LokalisiereAlleMessstreifen((float)(i / 10.0));
                 
                 Score sc = CalculateScore((double)i / 10);
-                double scrval = sc.value;
-                double scrval2 = sc.sa;
+                double scoreWert = sc.value;
+                double scoreSa = sc.sa;
 
-                if (scrval > MaxScore)
+                if (scoreWert > MaxScore)
                 {
                     VersatzScore = MaxScore;
-                    MaxScoreAt = BestStrAbstand;
+                    VersatzScoreAt = BestStrAbstand;
                     VersatzScoreValue = MaxScoreValue;
 
-                    MaxScore = scrval;
-                    MaxScoreValue = scrval2;
+                    MaxScore = scoreWert;
+                    MaxScoreValue = scoreSa;
 
                     BestStrAbstand = i;
                 }
             } // ende for
 
             int FinalRun = BestStrAbstand;
-            bool bUserd = false;
+            bool bVersatzGenommen = false;
 
             // The runner-up is preferred when its spacing variance (sa) is smaller and its score
             // lies within 10% of the best. Example: best 1000 against runner-up 950 switches to
@@ -553,16 +553,16 @@ namespace Dalnerel
             {
                 if ((MaxScore - VersatzScore) < (0.1 * MaxScore))
                 {
-                    BestStrAbstand = MaxScoreAt;
-                    bUserd = true;
+                    BestStrAbstand = VersatzScoreAt;
+                    bVersatzGenommen = true;
                 }
             }
 
             // Debug wenn andere Streifen genommen werden 
-            if (bUserd)
-                Bio_Frame.m_MainFrame.debugForm.AddText(String.Format("{0} --> Final run {1} <-> ({2})", LfdNr, MaxScoreAt, FinalRun));
+            if (bVersatzGenommen)
+                Bio_Frame.m_MainFrame.debugForm.AddText(String.Format("{0} --> Final run {1} <-> ({2})", LfdNr, VersatzScoreAt, FinalRun));
             else
-                Bio_Frame.m_MainFrame.debugForm.AddText(String.Format("{0} --> Final run {1}     ({2})", LfdNr, BestStrAbstand, MaxScoreAt));
+                Bio_Frame.m_MainFrame.debugForm.AddText(String.Format("{0} --> Final run {1}     ({2})", LfdNr, BestStrAbstand, VersatzScoreAt));
 
             Bio_Frame.m_MainFrame.debugForm.AddText(" " );
 
@@ -577,9 +577,8 @@ namespace Dalnerel
         /// </summary>
         public Score CalculateScore(double streifenAbstand)
         {
-            double value = 0;
             Score sc = default(Score);
-            sc.value = value;
+            sc.value = 0;
             sc.sa = 0;
 
             if (Chip33)
@@ -657,15 +656,15 @@ namespace Dalnerel
 
             double avg = liste.Average();
 
-            double herr = 0;
+            double quadratSumme = 0;
             foreach (var item in liste)
             {
-                double mitel = (avg - item) * (avg - item);
+                double abweichungsQuadrat = (avg - item) * (avg - item);
 
-                herr = herr + mitel;
+                quadratSumme = quadratSumme + abweichungsQuadrat;
             }
 
-            sa = herr / liste.Count();
+            sa = quadratSumme / liste.Count();
 
            return (float)sa;
         }
@@ -1212,19 +1211,19 @@ namespace Dalnerel
                 float oldhintergrund = hintergrund;
 
                 double hintsum = 0;
-                int iind = 0;
+                int anzahl = 0;
                 for (int i = 0; i < streifenzahl; i++)
                 {
                     if (MessStreifen[i].Hintergrund < 250) {
                         hintsum += MessStreifen[i].Hintergrund;
-                        iind++;
+                        anzahl++;
                     }
                 }
                 // Avoids dividing by zero when every stripe background is 250 or more. The mean
                 // then becomes 0.
-                if (iind == 0) iind = 1;
-                double f = 0.8;
-                hintergrund = (float)(f * (hintsum / iind) + (1 - f) * oldhintergrund);
+                if (anzahl == 0) anzahl = 1;
+                double gewicht = 0.8;
+                hintergrund = (float)(gewicht * (hintsum / anzahl) + (1 - gewicht) * oldhintergrund);
             }
 
             ppm = 30;
@@ -1480,22 +1479,22 @@ namespace Dalnerel
                 // than 15 px adds 45 invalid points. Deviations below 6 never count.
                 float lokaler_streifen_abstand = MessStreifen[32].bis - x0;
                 streifenAbstand = (streifenAbstand + lokaler_streifen_abstand / 32.0f) / 2.0f;
-                int limit = 6;
+                int maxVersatz = 6;
                 for (i = 1; i < 32; i++)
                 {
                     if (MessStreifen[i].deutlich == true)
                     {
-                        int x = x0 + (((i) * (x32 - x0)) / 32);
-                        int x2 = (MessStreifen[i].von + MessStreifen[i].bis) / 2;
-                        int x3 = Math.Abs(x - x2);
-                        if (x3 > limit)
-                            limit = x3;
+                        int sollMitte = x0 + (((i) * (x32 - x0)) / 32);
+                        int istMitte = (MessStreifen[i].von + MessStreifen[i].bis) / 2;
+                        int versatz = Math.Abs(sollMitte - istMitte);
+                        if (versatz > maxVersatz)
+                            maxVersatz = versatz;
                     }
                 }
-                if (limit > 15)
+                if (maxVersatz > 15)
                 {
                     invalid += 45;
-                    signal_invalid("Streifen nicht äquidistant", limit);
+                    signal_invalid("Streifen nicht äquidistant", maxVersatz);
                 }
             }
         }
@@ -1621,22 +1620,22 @@ namespace Dalnerel
                 int x32 = (MessStreifen[32].von + MessStreifen[32].bis) / 2;
                 float lokaler_streifen_abstand = MessStreifen[32].bis - x0;
                 streifenAbstand = (streifenAbstand + lokaler_streifen_abstand / 32.0f) / 2.0f;
-                int limit = 6;
+                int maxVersatz = 6;
                 for (i = 1; i < 32; i++)
                 {
                     if (MessStreifen[i].deutlich == true)
                     {
-                        int x = x0 + (((i) * (x32 - x0)) / 32);
-                        int x2 = (MessStreifen[i].von + MessStreifen[i].bis) / 2;
-                        int x3 = Math.Abs(x - x2);
-                        if (x3 > limit)
-                            limit = x3;
+                        int sollMitte = x0 + (((i) * (x32 - x0)) / 32);
+                        int istMitte = (MessStreifen[i].von + MessStreifen[i].bis) / 2;
+                        int versatz = Math.Abs(sollMitte - istMitte);
+                        if (versatz > maxVersatz)
+                            maxVersatz = versatz;
                     }
                 }
-                if (limit > 15)
+                if (maxVersatz > 15)
                 {
                     invalid += 45;
-                    signal_invalid("Streifen nicht äquidistant", limit);
+                    signal_invalid("Streifen nicht äquidistant", maxVersatz);
                 }
 
             }
@@ -1653,7 +1652,7 @@ namespace Dalnerel
         private int Invalid_3_Standards(string bmp_source)
         {
             int pen = 0;
-            bool failflag = false;
+            bool fertig = false;
             int pn = 100;
             if (MessStreifen[0].Grauwert < MessStreifen[0].Hintergrund) { pen += pn; signal_invalid("Standard fehlt: ", 0); }
             if (MessStreifen[31].Grauwert < MessStreifen[31].Hintergrund) { pen += pn; signal_invalid("Standard fehlt: ", 31); }
@@ -1662,14 +1661,14 @@ namespace Dalnerel
             // pn is reduced only after the missing-standard checks, so for APEX the missing
             // standards still cost 100 each.
             if (bmp_source == "APEX48" || bmp_source == "APEX") pn = 30;
-            while (!failflag)
+            while (!fertig)
             {
-                failflag = true;
+                fertig = true;
                 if (MessStreifen[0].Grauwert > standardgrau[1] - 3.0)
                 {
                     MessStreifen[0].Grauwert = standardgrau[1] - 3;
                     pen += 9; //invalid ist 2,5% falsch. (hardware komfortabel)
-                    failflag = false;
+                    fertig = false;
 
                 }
                 if (MessStreifen[0].Grauwert < MessStreifen[31].Grauwert + 3.0)
@@ -1677,21 +1676,21 @@ namespace Dalnerel
                     MessStreifen[0].Grauwert = Math.Max(MessStreifen[31].Grauwert, MessStreifen[0].Grauwert);
                     MessStreifen[0].Grauwert += 1; MessStreifen[31].Grauwert -= 1;
                     pen += pn;  //invalid ist 0% falsch. (hardware exakt auf rot peilen)
-                    failflag = false;
+                    fertig = false;
                 }
                 if (MessStreifen[31].Grauwert < MessStreifen[32].Grauwert + 3.0)
                 {
                     MessStreifen[31].Grauwert = Math.Max(MessStreifen[32].Grauwert, MessStreifen[31].Grauwert);
                     MessStreifen[31].Grauwert += 1; MessStreifen[32].Grauwert -= 1;
                     pen += pn;
-                    failflag = false;
+                    fertig = false;
                 }
                 if (MessStreifen[32].Grauwert < hintergrund + 3.0)
                 {
                     MessStreifen[32].Grauwert = Math.Max(MessStreifen[32].Grauwert, hintergrund);
                     MessStreifen[32].Grauwert += 1; hintergrund -= 1;
                     pen += pn;
-                    failflag = false;
+                    fertig = false;
                 }
                 if (pen > 8) signal_invalid("Standards haben falsche Reihenfolge", pen);
             }
@@ -1727,10 +1726,10 @@ namespace Dalnerel
                 }
             }
 
-            bool failflag = false;
-            while (!failflag)
+            bool fertig = false;
+            while (!fertig)
             {
-                failflag = true;
+                fertig = true;
                 if (MessStreifen[0].Grauwert < MessStreifen[1].Grauwert + 3.0)
                 {
                     MessStreifen[0].Grauwert = MessStreifen[1].Grauwert + 3;
@@ -1738,35 +1737,35 @@ namespace Dalnerel
                     // infection kits, this first correction adds no penalty.
                     if (MessStreifen[0].Grauwert > 254) { MessStreifen[0].Grauwert -= 1; MessStreifen[1].Grauwert -= 1; }
                     if (!Is_AutoimmunOrInfectology) pen += pn;
-                    failflag = false;
+                    fertig = false;
                 }
                 if (MessStreifen[1].Grauwert < MessStreifen[2].Grauwert + 3.0)
                 {
                     MessStreifen[1].Grauwert = Math.Max(MessStreifen[1].Grauwert, MessStreifen[2].Grauwert);
                     MessStreifen[1].Grauwert += 1; MessStreifen[2].Grauwert -= 1;
                     pen += pn;
-                    failflag = false;
+                    fertig = false;
                 }
                 if (MessStreifen[2].Grauwert < MessStreifen[3].Grauwert + 3.0)
                 {
                     MessStreifen[2].Grauwert = Math.Max(MessStreifen[2].Grauwert, MessStreifen[3].Grauwert);
                     MessStreifen[2].Grauwert += 1; MessStreifen[3].Grauwert -= 1;
                     pen += pn;
-                    failflag = false;
+                    fertig = false;
                 }
                 if (MessStreifen[3].Grauwert < MessStreifen[4].Grauwert + 3.0)
                 {
                     MessStreifen[3].Grauwert = Math.Max(MessStreifen[3].Grauwert, MessStreifen[4].Grauwert);
                     MessStreifen[3].Grauwert += 1; MessStreifen[4].Grauwert -= 1;
                     pen += pn;
-                    failflag = false;
+                    fertig = false;
                 }
                 if (MessStreifen[4].Grauwert < hintergrund + 3.0)
                 {
                     MessStreifen[4].Grauwert = Math.Max(MessStreifen[4].Grauwert, hintergrund);
                     MessStreifen[4].Grauwert += 1; hintergrund -= 1;
                     pen += pn;
-                    failflag = false;
+                    fertig = false;
                 }
             }
             // Any ordering penalty returns early, so the darkness check below only applies to
@@ -1914,7 +1913,7 @@ namespace Dalnerel
                 if (MS_Index > 10)
                 {
                     float Ausgangswert = (MessStreifen[0].von + MessStreifen[0].bis) / 2.0f;
-                    float hilfstreifenAbstand = ((float)Streifenbezug - Ausgangswert) / MS_Index;
+                    float hilfstreifenAbstand = (Streifenbezug - Ausgangswert) / MS_Index;
                     streifenAbstand = (((MS_Index - 11) * hilfstreifenAbstand) + (streifenzahl - (MS_Index - 11)) * streifenAbstand) / (streifenzahl);
                 }
 
@@ -2000,44 +1999,44 @@ namespace Dalnerel
                 h0 = h1;
             }
 
-            float[] b = new float[1032];
+            float[] kopie = new float[1032];
 
-            for (int i = 0; i < 1032; i++) b[i] = zeilengrauwert[i];
-            UpSort(ref b, 1032);
-            hintergrund = b[51];
+            for (int i = 0; i < 1032; i++) kopie[i] = zeilengrauwert[i];
+            UpSort(ref kopie, 1032);
+            hintergrund = kopie[51];
 
             for (int i = 0; i < 1032; i++)
                 if (zeilengrauwert[i] < hintergrund) zeilengrauwert[i] = hintergrund;
 
-            for (int i = 0; i < 1032; i++) b[i] = zeilengrauwert[i];
+            for (int i = 0; i < 1032; i++) kopie[i] = zeilengrauwert[i];
             int br = 15;
 
             for (int i = br; i < (1032 - br); i++)
             {
-                float d = b[i];
-                float e = d;
-                int f = 1;
+                float wert = kopie[i];
+                float e = wert;
+                int anzahl = 1;
                 // e is the mean of the centre value and all brighter samples within ±15. The
                 // sample is lowered by 1/15 of the gap, which flattens shoulders between peaks.
                 for (int h = (i - br); h < (i + br); h++)
                 {
-                    if (b[h] > d)
+                    if (kopie[h] > wert)
                     {
-                        e += b[h];
-                        f++;
+                        e += kopie[h];
+                        anzahl++;
                     }
                 }
-                e = e / f;
+                e = e / anzahl;
 
 
                 //this is starring problem
-                if (e > d) zeilengrauwert[i] = zeilengrauwert[i] - (e - d) / 15;
+                if (e > wert) zeilengrauwert[i] = zeilengrauwert[i] - (e - wert) / 15;
             }
 
             //Hintergrund neu bestimmen
-            for (int i = 0; i < 1032; i++) b[i] = zeilengrauwert[i];
-            UpSort(ref b, 1032);
-            hintergrund = b[51];
+            for (int i = 0; i < 1032; i++) kopie[i] = zeilengrauwert[i];
+            UpSort(ref kopie, 1032);
+            hintergrund = kopie[51];
 
 
             JederWertZwischenSeinenNachbarn(ref zeilengrauwert, 1032);

@@ -35,15 +35,15 @@ namespace Dalnerel
             if (String.IsNullOrEmpty(apexFilename) || String.IsNullOrEmpty(imageDirectory)) return;
 
             // Der Pfad stammt vom Gerät und trennt mit '\', daher hier selbst zerlegt.
-            int l = apexFilename.LastIndexOfAny(new char[] { '\\', '/' }) + 1;
-            string lokal = Path.Combine(imageDirectory, apexFilename.Substring(l));
+            int verzeichnisLaenge = apexFilename.LastIndexOfAny(new char[] { '\\', '/' }) + 1;
+            string lokal = Path.Combine(imageDirectory, apexFilename.Substring(verzeichnisLaenge));
             if (!File.Exists(lokal)) return;
             if (String.Equals(Path.GetFullPath(lokal), Path.GetFullPath(apexFilename), StringComparison.OrdinalIgnoreCase)) return;
 
             // Kann nicht kopiert werden, meldet der Import das fehlende Bild selbst.
             try
             {
-                if (l > 0) Directory.CreateDirectory(apexFilename.Substring(0, l));
+                if (verzeichnisLaenge > 0) Directory.CreateDirectory(apexFilename.Substring(0, verzeichnisLaenge));
                 File.Copy(lokal, apexFilename, true);
             }
             catch (Exception e)

@@ -45,8 +45,8 @@ namespace Dalnerel
         public DAS_Import48()
         {
 
-            string d = Bio_Frame.Ini.DAS_Import_Dir; 
-            DirectoryInfo di = new DirectoryInfo(d); 
+            string verzeichnis = Bio_Frame.Ini.DAS_Import_Dir; 
+            DirectoryInfo di = new DirectoryInfo(verzeichnis); 
             import_file = "";
 
             FileInfo[] archivBlots;
@@ -64,7 +64,7 @@ namespace Dalnerel
                 }
             } catch
             {
-                d = Bio_Frame.Ini.TempRoot; 
+                verzeichnis = Bio_Frame.Ini.TempRoot; 
             }
  
             OpenFileDialog Inputfile = new OpenFileDialog();                                // Open the HostOut.xml-File
@@ -75,7 +75,7 @@ namespace Dalnerel
             }
             catch  { }
  
-            Inputfile.InitialDirectory = d;
+            Inputfile.InitialDirectory = verzeichnis;
             Inputfile.FileName = import_file.Trim();
              
 
@@ -85,15 +85,15 @@ namespace Dalnerel
                  
 
                 string input_file_name = Inputfile.FileName;                            // Merken des Importfilenamen
-                string outdir = d + "img\\";                                        // Zielverzeichniss der Scans   
+                string outdir = verzeichnis + "img\\";                                        // Zielverzeichniss der Scans   
 
 
                 archiveImages(input_file_name);
 
-                int l=Inputfile.FileName.LastIndexOf(Path.DirectorySeparatorChar)+1;      // Zwischenspeichern Dir.
-                d         =Inputfile.FileName.Substring(0, l);                          //  Abtrennen.
+                int verzeichnisLaenge=Inputfile.FileName.LastIndexOf(Path.DirectorySeparatorChar)+1;      // Zwischenspeichern Dir.
+                verzeichnis         =Inputfile.FileName.Substring(0, verzeichnisLaenge);                          //  Abtrennen.
 
-                Bio_Frame.rkDalnerel.SetValue("DAS_Import_Dir", d);                 // Save directory for next import
+                Bio_Frame.rkDalnerel.SetValue("DAS_Import_Dir", verzeichnis);                 // Save directory for next import
                 import_file = Inputfile.FileName;
  
 
@@ -144,7 +144,7 @@ namespace Dalnerel
                             DAS_snr = 0;
                             for (int i = SerialNumber.Length - 1; i >= 0; i--)
                             {
-                                DAS_snr = DAS_snr + ((int)(SerialNumber[i] & 0x0F)) * wert;
+                                DAS_snr = DAS_snr + (SerialNumber[i] & 0x0F) * wert;
                                 wert *= 10;
                             }
                             if (DAS_snr < 0) DAS_snr = 0;
@@ -181,7 +181,7 @@ namespace Dalnerel
                 int abstand=301;
                 if (DAS_snr <= 499)                                     // NEW
                 {
-                    DAS_dpi = (int) Bio_Frame.Ini.DAS_Snr_dpi[DAS_snr];
+                    DAS_dpi = Bio_Frame.Ini.DAS_Snr_dpi[DAS_snr];
                     if(DAS_dpi > 1000)
                     {
                         abstand = DAS_dpi - 1000*(DAS_dpi/1000);
@@ -374,7 +374,7 @@ namespace Dalnerel
                                 DAS_snr = 0;
                                 for (int i = SerialNumber.Length - 1; i >= 0; i--)
                                 {
-                                    DAS_snr = DAS_snr + ((int) (SerialNumber[i] & 0x0F)) * wert;
+                                    DAS_snr = DAS_snr + (SerialNumber[i] & 0x0F) * wert;
                                     wert *= 10;
                                 }
                                 if (DAS_snr < 0) DAS_snr = 0;
@@ -411,7 +411,7 @@ namespace Dalnerel
                 int abstand=301;
                 if (DAS_snr <= 499)                                     // NEW
                 {
-                    DAS_dpi = (int) Bio_Frame.Ini.DAS_Snr_dpi[DAS_snr];
+                    DAS_dpi = Bio_Frame.Ini.DAS_Snr_dpi[DAS_snr];
                     if(DAS_dpi > 1000)
                     {
                         abstand = DAS_dpi - 1000*(DAS_dpi/1000);
@@ -658,7 +658,7 @@ namespace Dalnerel
             // Jetzt alle DDP-Bilder zu einer Gesamtplatte zusammensetzen
             Bitmap output;
             int gesHoehe = 1706;     // 1 DDPlatte
-            var splattetrue = 848;
+            var gesBreite = 848;
             int plates = 4;         // Nummer der Platte (gedreht)
             if (scans == 1)
             {
@@ -671,7 +671,7 @@ namespace Dalnerel
                 g.DrawImage(bmp_1.AktBitmap, new Rectangle(0, 0, bmp_1.AktBitmap.Width, bmp_1.AktBitmap.Height));
                 g.DrawImage(bmp_2.AktBitmap, new Rectangle(0, bmp_1.AktBitmap.Height, bmp_2.AktBitmap.Width, bmp_2.AktBitmap.Height));
                 g.Dispose();
-                splattetrue = 1696;     // true alignment des Scanners
+                gesBreite = 1696;     // true alignment des Scanners
                 plates = 8;             // halbe Platte (hat manchmal auch Sinn :-)
             }
             else
@@ -683,24 +683,24 @@ namespace Dalnerel
                 g.DrawImage(bmp_2.AktBitmap, new Rectangle(0, bmp_1.AktBitmap.Height, bmp_2.AktBitmap.Width, bmp_2.AktBitmap.Height));
                 g.DrawImage(bmp_3.AktBitmap, new Rectangle(0, bmp_1.AktBitmap.Height + bmp_2.AktBitmap.Height, bmp_3.AktBitmap.Width, bmp_3.AktBitmap.Height));
                 g.Dispose();
-                splattetrue = 2544;     // true alignment des Scanners
+                gesBreite = 2544;     // true alignment des Scanners
                 plates = 12;
             }
 
             output.RotateFlip(RotateFlipType.Rotate270FlipNone);
 
 
-            Bitmap np;
-            np = new Bitmap(splattetrue, gesHoehe);
-            using (var pgfx = Graphics.FromImage(np))
+            Bitmap plattenBild;
+            plattenBild = new Bitmap(gesBreite, gesHoehe);
+            using (var pgfx = Graphics.FromImage(plattenBild))
             {
                 pgfx.InterpolationMode = InterpolationMode.HighQualityBicubic;
 
-                pgfx.DrawImage(output, 0, 0, splattetrue, gesHoehe);
+                pgfx.DrawImage(output, 0, 0, gesBreite, gesHoehe);
             }
 
             // Ziel-DAS-Plattenbild erstellen und einsetzen
-            np.Save(outfilename);
+            plattenBild.Save(outfilename);
 
             return plates;
         }
@@ -988,48 +988,48 @@ namespace Dalnerel
                 {
                     Color c = bitmap.AktBitmap.GetPixel(x, y);
                     int red = c.R;
-                    int rot = c.G;
+                    int green = c.G;
                     int blue = c.B;
-                    int max = (red + rot + blue) / 3;                     // Grauwert bestimmen
+                    int grau = (red + green + blue) / 3;                     // Grauwert bestimmen
                     int bas = (DAS_grau[x].R + DAS_grau[x].G + DAS_grau[x].B) / 3;
 
                     // alle Pixel abgleichen auf den letzten Grau-Wert im Streifen
                     int diff_r = red - DAS_grau[x].R;
-                    int diff_g = rot - DAS_grau[x].G;
+                    int diff_g = green - DAS_grau[x].G;
                     int diff_b = blue - DAS_grau[x].B;
 
                     // dran drehen
-                    int seeweg_r = bas + diff_r;
-                    int seeweg_g = bas + diff_g;
-                    int seeweg_b = bas + diff_b;
+                    int ziel_r = bas + diff_r;
+                    int ziel_g = bas + diff_g;
+                    int ziel_b = bas + diff_b;
 
                     // Matrixbegradigung Java-Stange
-                    double qq;
-                    if ((red < rot) && (seeweg_r > seeweg_g))
+                    double gewicht;
+                    if ((red < green) && (ziel_r > ziel_g))
                     {
-                        int h = seeweg_r;
-                        seeweg_r = seeweg_g;
-                        seeweg_g = h;
+                        int h = ziel_r;
+                        ziel_r = ziel_g;
+                        ziel_g = h;
                     }
-                    if ((rot < blue) && (seeweg_g > seeweg_b))
+                    if ((green < blue) && (ziel_g > ziel_b))
                     {
-                        int h = seeweg_g;
-                        seeweg_g = seeweg_b;
-                        seeweg_b = h;
+                        int h = ziel_g;
+                        ziel_g = ziel_b;
+                        ziel_b = h;
                     }
-                    if ((blue < red) && (seeweg_b > seeweg_r))
+                    if ((blue < red) && (ziel_b > ziel_r))
                     {
-                        int h = seeweg_b;
-                        seeweg_b = seeweg_r;
-                        seeweg_r = h;
+                        int h = ziel_b;
+                        ziel_b = ziel_r;
+                        ziel_r = h;
                     }
 
-                    qq = ((double)bas) / 256;
-                    red = (int)Math.Min(255, Math.Max(0, (((qq * seeweg_r) + (1 - qq) * red))));
-                    rot = (int)Math.Min(255, Math.Max(0, (((qq * seeweg_g) + (1 - qq) * rot))));
-                    blue = (int)Math.Min(255, Math.Max(0, (((qq * seeweg_b) + (1 - qq) * blue))));
+                    gewicht = ((double)bas) / 256;
+                    red = (int)Math.Min(255, Math.Max(0, (((gewicht * ziel_r) + (1 - gewicht) * red))));
+                    green = (int)Math.Min(255, Math.Max(0, (((gewicht * ziel_g) + (1 - gewicht) * green))));
+                    blue = (int)Math.Min(255, Math.Max(0, (((gewicht * ziel_b) + (1 - gewicht) * blue))));
 
-                    bitmap.AktBitmap.SetPixel(x, y, Color.FromArgb(red, rot, blue));
+                    bitmap.AktBitmap.SetPixel(x, y, Color.FromArgb(red, green, blue));
                 }
             }
         }
