@@ -24,7 +24,7 @@ namespace Dalnerel
             DialogResult RetVal = DialogResult.Cancel;
             string Verzeichnis;
             int lastdot;
-            String check;
+            String endung;
 
             if (select_new == true)
             {
@@ -70,21 +70,21 @@ namespace Dalnerel
                     {
                         // Directory der Daten muss ausgelesen werden
 
-                        string Year = String.Format("{0:D2}_{1:D2}_{2:D4}", ZeitStempel.Day, ZeitStempel.Month, ZeitStempel.Year);
-                        Year = Ini.FileRoot + "Bitmaps\\" + Year;
+                        string bitmapOrdner = String.Format("{0:D2}_{1:D2}_{2:D4}", ZeitStempel.Day, ZeitStempel.Month, ZeitStempel.Year);
+                        bitmapOrdner = Ini.FileRoot + "Bitmaps\\" + bitmapOrdner;
 
-                        Directory.CreateDirectory(Year);
+                        Directory.CreateDirectory(bitmapOrdner);
 
                         // The file name is made of hour, minute, second and LfdNr, so records with
                         // the same time stamp still get separate files. File.Copy throws if the
                         // target already exists.
-                        string Datum = String.Format("{0:D2}_{1:D2}_{2:D2}_{3:D2}", ZeitStempel.Hour, ZeitStempel.Minute, ZeitStempel.Second, m_aktChip.LfdNr);
+                        string bitmapDatei = String.Format("{0:D2}_{1:D2}_{2:D2}_{3:D2}", ZeitStempel.Hour, ZeitStempel.Minute, ZeitStempel.Second, m_aktChip.LfdNr);
 
-                        Datum = Year + "\\" + Datum + ".bmp";
+                        bitmapDatei = bitmapOrdner + "\\" + bitmapDatei + ".bmp";
 
-                        File.Copy(m_aktChip.BitmapFilename, Datum);
+                        File.Copy(m_aktChip.BitmapFilename, bitmapDatei);
   
-                        m_aktChip.SetBitmapFilename(Datum);
+                        m_aktChip.SetBitmapFilename(bitmapDatei);
                     }
 
                     m_CurRecNr++;
@@ -122,11 +122,11 @@ namespace Dalnerel
             lastdot = m_CurrentFilename.LastIndexOf('.');
             // With no dot in the name, the whole path is taken as the extension, so such a file is
             // written in .bio format.
-            check = m_CurrentFilename.Substring(lastdot + 1);
+            endung = m_CurrentFilename.Substring(lastdot + 1);
 
             // The chosen extension becomes the new default in both the settings and the registry,
             // which also decides the filter order of the next save dialog.
-            if (check.ToLower() == "xml")
+            if (endung.ToLower() == "xml")
             {
                 if (Ini.m_DefaultExtension != "xml")
                 {
@@ -232,19 +232,19 @@ namespace Dalnerel
                             for (int cnt = 0; cnt < cntMax; cnt++)
                                 SchreibeInt((int)(m_aktChip.GetHintwert(cnt)));
 
-                            String check1 = m_aktChip.ProgrammVersion;
+                            String programmVersion = m_aktChip.ProgrammVersion;
                             // The start position of the first strip is written only when a program
                             // version is set. Lines without a version are therefore one column
                             // shorter before the comment.
-                            if (string.Compare(check1, string.Empty) != 0)
+                            if (string.Compare(programmVersion, string.Empty) != 0)
                                 SchreibeInt(m_aktChip.MessStreifen[0].von);
 
-                            String check2 = string.Empty;
+                            String kommentar = string.Empty;
                             // Line breaks in the comment become tabs so the whole record stays on
                             // one line. The comment therefore spreads over the trailing tab
                             // columns. Under Mono a line break is "\n" alone.
-                            check2 = (m_aktChip.Comment.Text.Replace("\r\n", "\t").Replace("\n", "\t"));
-                            SchreibeTextmitTab(check2);
+                            kommentar = (m_aktChip.Comment.Text.Replace("\r\n", "\t").Replace("\n", "\t"));
+                            SchreibeTextmitTab(kommentar);
 
                             writer.WriteLine(m_Zeile);
                         }
@@ -297,8 +297,8 @@ namespace Dalnerel
         {
             // The first column joins the time stamp and version with a "V", for example a time
             // stamp followed by "V3.3.05".
-            String check = Zeit.ToString() + "V" + Version;
-            SchreibeTextmitTab(check);
+            String feld = Zeit.ToString() + "V" + Version;
+            SchreibeTextmitTab(feld);
         }
 
         // Add a new Record to the end of the Dataset and change to this new Record
@@ -383,7 +383,7 @@ namespace Dalnerel
             m_TotalRecords = 0;
             m_modified = false;
 
-            Zustand = 0;
+            Zustand = Zustand_Leer;
         }
 
         // Closes and initializes the DataSet
@@ -424,7 +424,7 @@ namespace Dalnerel
             }
 
             DeleteContents();
-            Zustand = 0;
+            Zustand = Zustand_Leer;
 
             m_CurrentFilename = string.Empty;
             m_MainFrame.NewDataSet();
@@ -609,7 +609,7 @@ namespace Dalnerel
         {
             int i;
             int j, JOfMaximum;
-            DateTime Minimum;
+            DateTime Maximum;
             int m, nummer;
 
             object _obj;
@@ -618,16 +618,16 @@ namespace Dalnerel
             for (i = 0; i < m_TotalRecords - 1; i++)
             {
                 JOfMaximum = i;
-                Minimum = ((Bio_Chip)ChipArray[i]).ZeitStempel;
+                Maximum = ((Bio_Chip)ChipArray[i]).ZeitStempel;
                 nummer = ((Bio_Chip)ChipArray[i]).LfdNr;
                 for (j = i + 1; j < m_TotalRecords; j++)
                 {
                     DateTime ZeitStempel = ((Bio_Chip)ChipArray[j]).ZeitStempel;
                     m = ((Bio_Chip)ChipArray[j]).LfdNr;
-                    if ((Minimum < ZeitStempel) || (Minimum == ZeitStempel && nummer < m))
+                    if ((Maximum < ZeitStempel) || (Maximum == ZeitStempel && nummer < m))
                     {
                         JOfMaximum = j;
-                        Minimum = ZeitStempel;
+                        Maximum = ZeitStempel;
                         nummer = m;
                     }
                 }
@@ -728,7 +728,7 @@ namespace Dalnerel
             int i;
             int j, JOfMinimum;
             String Minimum;
-            String Name;
+            String herkunft;
             object _obj;
 
             if (m_TotalRecords < 2) return;
@@ -738,11 +738,11 @@ namespace Dalnerel
                 Minimum = ((Bio_Chip)ChipArray[i]).Herkunft;
                 for (j = i + 1; j < m_TotalRecords; j++)
                 {
-                    Name = ((Bio_Chip)ChipArray[j]).Herkunft;
-                    if (string.Compare(Minimum, Name) > 0)
+                    herkunft = ((Bio_Chip)ChipArray[j]).Herkunft;
+                    if (string.Compare(Minimum, herkunft) > 0)
                     {
                         JOfMinimum = j;
-                        Minimum = Name;
+                        Minimum = herkunft;
                     }
                 }
                 if (JOfMinimum != i)
@@ -762,7 +762,7 @@ namespace Dalnerel
             int i;
             int j, JOfMaximum;
             String Maximum;
-            String Name;
+            String herkunft;
 
             object _obj;
 
@@ -773,11 +773,11 @@ namespace Dalnerel
                 Maximum = ((Bio_Chip)ChipArray[i]).Herkunft;
                 for (j = i + 1; j < m_TotalRecords; j++)
                 {
-                    Name = ((Bio_Chip)ChipArray[j]).Herkunft;
-                    if (string.Compare(Maximum, Name) < 0)
+                    herkunft = ((Bio_Chip)ChipArray[j]).Herkunft;
+                    if (string.Compare(Maximum, herkunft) < 0)
                     {
                         JOfMaximum = j;
-                        Maximum = Name;
+                        Maximum = herkunft;
                     }
                 }
                 if (JOfMaximum != i)
@@ -797,7 +797,7 @@ namespace Dalnerel
             int i;
             int j, JOfMinimum;
             String Minimum;
-            String Name;
+            String version;
             object _obj;
 
             if (m_TotalRecords < 2) return;
@@ -807,11 +807,11 @@ namespace Dalnerel
                 Minimum = ((Bio_Chip)ChipArray[i]).ProgrammVersion;
                 for (j = i + 1; j < m_TotalRecords; j++)
                 {
-                    Name = ((Bio_Chip)ChipArray[j]).ProgrammVersion;
-                    if (string.Compare(Minimum, Name) > 0)
+                    version = ((Bio_Chip)ChipArray[j]).ProgrammVersion;
+                    if (string.Compare(Minimum, version) > 0)
                     {
                         JOfMinimum = j;
-                        Minimum = Name;
+                        Minimum = version;
                     }
                 }
                 if (JOfMinimum != i)
@@ -831,7 +831,7 @@ namespace Dalnerel
             int i;
             int j, JOfMaximum;
             String Maximum;
-            String Name;
+            String version;
 
             object _obj;
 
@@ -842,11 +842,11 @@ namespace Dalnerel
                 Maximum = ((Bio_Chip)ChipArray[i]).ProgrammVersion;
                 for (j = i + 1; j < m_TotalRecords; j++)
                 {
-                    Name = ((Bio_Chip)ChipArray[j]).ProgrammVersion;
-                    if (string.Compare(Maximum, Name) < 0)
+                    version = ((Bio_Chip)ChipArray[j]).ProgrammVersion;
+                    if (string.Compare(Maximum, version) < 0)
                     {
                         JOfMaximum = j;
-                        Maximum = Name;
+                        Maximum = version;
                     }
                 }
                 if (JOfMaximum != i)
@@ -866,7 +866,7 @@ namespace Dalnerel
             int i;
             int j, JOfMinimum;
             String Minimum;
-            String Name;
+            String auftragsNr;
             object _obj;
 
             if (m_TotalRecords < 2) return;
@@ -876,11 +876,11 @@ namespace Dalnerel
                 Minimum = ((Bio_Chip)ChipArray[i]).AuftragsNummer;
                 for (j = i + 1; j < m_TotalRecords; j++)
                 {
-                    Name = ((Bio_Chip)ChipArray[j]).AuftragsNummer;
-                    if (string.Compare(Minimum, Name) > 0)
+                    auftragsNr = ((Bio_Chip)ChipArray[j]).AuftragsNummer;
+                    if (string.Compare(Minimum, auftragsNr) > 0)
                     {
                         JOfMinimum = j;
-                        Minimum = Name;
+                        Minimum = auftragsNr;
                     }
                 }
                 if (JOfMinimum != i)
@@ -900,7 +900,7 @@ namespace Dalnerel
             int i;
             int j, JOfMaximum;
             String Maximum;
-            String Name;
+            String auftragsNr;
 
             object _obj;
 
@@ -911,11 +911,11 @@ namespace Dalnerel
                 Maximum = ((Bio_Chip)ChipArray[i]).AuftragsNummer;
                 for (j = i + 1; j < m_TotalRecords; j++)
                 {
-                    Name = ((Bio_Chip)ChipArray[j]).AuftragsNummer;
-                    if (string.Compare(Maximum, Name) < 0)
+                    auftragsNr = ((Bio_Chip)ChipArray[j]).AuftragsNummer;
+                    if (string.Compare(Maximum, auftragsNr) < 0)
                     {
                         JOfMaximum = j;
-                        Maximum = Name;
+                        Maximum = auftragsNr;
                     }
                 }
                 if (JOfMaximum != i)

@@ -14,7 +14,7 @@ namespace Dalnerel
     /// </summary>
     public void Datei_Export_TXT(string exp_filename)
 		{
-			string n;
+			string allergen;
       using(StreamWriter Export_File = new StreamWriter(exp_filename, false, Encoding.UTF8))
 			{
 			  // Take all the tests into account
@@ -64,11 +64,11 @@ namespace Dalnerel
 						// 1..30, which is 30 columns.
 						for(int kit_sub=n_start;kit_sub<n_end;kit_sub++)
 						{
-							n = Bio_Frame.Ini.m_Kits[idx].Allergen[kit_sub];
+							allergen = Bio_Frame.Ini.m_Kits[idx].Allergen[kit_sub];
 							// Stripes with an empty allergen name get no column. The data loop
 							// below skips the same stripes, which keeps headers and values
 							// aligned.
-							if(n != String.Empty)
+							if(allergen != String.Empty)
 								SchreibeTextmitTab(Bio_Frame.Ini.m_Kits[idx].Allergen[kit_sub]);
 						}
 						// The trailing columns must match the order the data rows write:
@@ -140,7 +140,7 @@ namespace Dalnerel
                     }
 					for(int kit_sub = n_start;kit_sub < n_end;kit_sub++)
 					{
-						n = Bio_Frame.Ini.m_Kits[chip.TestKit].Allergen[kit_sub];
+						allergen = Bio_Frame.Ini.m_Kits[chip.TestKit].Allergen[kit_sub];
 						double uwert = chip.GetUwert(kit_sub);
 						// Values above 10 are cut to whole numbers, values above 1 get one decimal
 						// and the rest get two. For example, 12.7 gives "12", 3.456 gives "3.5"
@@ -157,7 +157,7 @@ namespace Dalnerel
 						}
 						// The value is still computed for unnamed stripes but only written when
 						// the allergen name is present, matching the header.
-						if(n != String.Empty)
+						if(allergen != String.Empty)
 							SchreibeTextmitTab(nl);
 					}
 					// Offer isotype and background for simple and threefold kit
@@ -217,9 +217,9 @@ namespace Dalnerel
             {
               // GetNextRecord leaves m_CurRecNr unchanged at the last record, which is how the end
               // is detected.
-              int temp = m_CurRecNr;
+              int alteRecNr = m_CurRecNr;
               m_aktChip=GetNextRecord();
-              if(temp == m_CurRecNr)
+              if(alteRecNr == m_CurRecNr)
               {
                 m_aktChip=AddNewRecord();
               }
@@ -243,7 +243,7 @@ namespace Dalnerel
 
           if(m_TotalRecords > 0)
           {
-            Zustand = 2;
+            Zustand = Zustand_Gelesen_von_Datei;
             m_CurRecNr = 1;
             m_CurRecIndex = 0;
             m_aktChip = (Bio_Chip)ChipArray[0];
@@ -253,18 +253,18 @@ namespace Dalnerel
             // An extension of fewer than 4 characters is replaced by "bio", e.g. "list.txt"
             // becomes "list.bio". This way a later save of the data set does not write over the
             // imported text file.
-            int LngExt=m_CurrentFilename.LastIndexOf(".")+1;
-            if(LngExt>0)
+            int extStart=m_CurrentFilename.LastIndexOf(".")+1;
+            if(extStart>0)
             {
-              int Len=m_CurrentFilename.Length-LngExt;
+              int Len=m_CurrentFilename.Length-extStart;
               if(Len<4)
-                m_CurrentFilename=m_CurrentFilename.Substring(0,LngExt)+"bio";
+                m_CurrentFilename=m_CurrentFilename.Substring(0,extStart)+"bio";
 
             }
           }
           else
           {
-            Zustand = 0;
+            Zustand = Zustand_Leer;
             m_CurrentFilename=String.Empty;
           }
 
@@ -417,11 +417,11 @@ namespace Dalnerel
 							m_Zeile+= String.Format("{0:D}",(kit_sub - n_start+1)) + "\">";
 							Export_File.WriteLine(m_Zeile);
 							writeXMLshortItem (Export_File, xml_name, Bio_Frame.Ini.m_Kits[chip.TestKit].Allergen[kit_sub], indent7);
-							writeXMLshortItem (Export_File, xml_gray, (int)chip.GetGrauwert((int)kit_sub), indent7);
-                            writeXMLshortItem (Export_File, xml_gray + "_c", (int)chip.GetKorrGrauwert((int)kit_sub), indent7);
-							writeXMLshortItem (Export_File, xml_bckgnd, (int)chip.GetHintwert((int)kit_sub), indent7);
-							writeXMLshortItem (Export_File, xml_konz, (float)chip.GetUwert((int)kit_sub), indent7);
-							writeXMLshortItem (Export_File, xml_class, chip.GetKlasse((int)kit_sub), indent7);
+							writeXMLshortItem (Export_File, xml_gray, (int)chip.GetGrauwert(kit_sub), indent7);
+                            writeXMLshortItem (Export_File, xml_gray + "_c", (int)chip.GetKorrGrauwert(kit_sub), indent7);
+							writeXMLshortItem (Export_File, xml_bckgnd, (int)chip.GetHintwert(kit_sub), indent7);
+							writeXMLshortItem (Export_File, xml_konz, (float)chip.GetUwert(kit_sub), indent7);
+							writeXMLshortItem (Export_File, xml_class, chip.GetKlasse(kit_sub), indent7);
 							Export_File.WriteLine(indent6+this.c_asl+this.xml_allergen+this.c_e);
 						}
 						m_Zeile = indent5+this.c_asl+this.xml_assay+this.c_e;
@@ -464,7 +464,7 @@ namespace Dalnerel
 				// larger than the input count.
 				for(int i=0;i < anz;i++)
 				{
-					outbuffer[i] = Bio_Frame.Ini.m_Ascii2Uni[(int)inbuffer[i]];
+					outbuffer[i] = Bio_Frame.Ini.m_Ascii2Uni[inbuffer[i]];
 				}
 				s_out.Write(outbuffer, 0, anz);
 				anz = s_in.Read(inbuffer, 0, 1024);

@@ -18,7 +18,7 @@ namespace Dalnerel
     public const int Zustand_Halbfertig = 4;
     public const int Zustand_DasImport = 5;
     private ArrayList ChipArray;
-    public int Zustand = 0;
+    public int Zustand = Zustand_Leer;
     private string m_previous_softwareinfo;
     private DateTime m_previous_timestamp;
     private Bio_Chip m_aktChip;
@@ -98,7 +98,7 @@ namespace Dalnerel
       this.m_TotalRecords = 0;
       this.m_modified = false;
       this.m_CurrentFilename = string.Empty;
-      this.Zustand = 0;
+      this.Zustand = Zustand_Leer;
       this.Farb_Kalibrierung = false;
       this.xml_header = "dalnerel_image_software_export";
       this.xml_softwareinfo = "softwareinfo";
@@ -161,7 +161,7 @@ namespace Dalnerel
 
     public bool DataSetExists()
     {
-      return this.Zustand != 0;
+      return this.Zustand != Zustand_Leer;
     }
 
     public void SetCurrentFilename(string fn)
@@ -184,7 +184,7 @@ namespace Dalnerel
     public Bio_Chip GetLastRecord()
     {
       if (this.m_TotalRecords == 0)
-        return (Bio_Chip) null;
+        return null;
       this.m_CurRecIndex = this.m_TotalRecords - 1;
       this.m_CurRecNr = this.m_TotalRecords;
       Bio_Frame.m_MainFrame.OnChangeAktRecord();
@@ -194,10 +194,9 @@ namespace Dalnerel
     public Bio_Chip GetPrevRecord()
     {
       if (this.m_TotalRecords == 0)
-        return (Bio_Chip) null;
-      int num = this.m_CurRecNr - 1;
-      this.m_CurRecNr = num;
-      if (num <= 0)
+        return null;
+      this.m_CurRecNr--;
+      if (this.m_CurRecNr <= 0)
         this.m_CurRecNr = 1;
       this.m_CurRecIndex = this.m_CurRecNr - 1;
       Bio_Frame.m_MainFrame.OnChangeAktRecord();
@@ -207,10 +206,9 @@ namespace Dalnerel
     public Bio_Chip GetNextRecord()
     {
       if (this.m_TotalRecords == 0)
-        return (Bio_Chip) null;
-      int num = this.m_CurRecNr + 1;
-      this.m_CurRecNr = num;
-      if (num > this.m_TotalRecords)
+        return null;
+      this.m_CurRecNr++;
+      if (this.m_CurRecNr > this.m_TotalRecords)
         this.m_CurRecNr = this.m_TotalRecords;
       this.m_CurRecIndex = this.m_CurRecNr - 1;
       Bio_Frame.m_MainFrame.OnChangeAktRecord();
@@ -220,7 +218,7 @@ namespace Dalnerel
     public Bio_Chip GetFirstRecord()
     {
       if (this.m_TotalRecords == 0)
-        return (Bio_Chip) null;
+        return null;
       this.m_CurRecNr = 1;
       this.m_CurRecIndex = 0;
       Bio_Frame.m_MainFrame.OnChangeAktRecord();
@@ -234,18 +232,18 @@ namespace Dalnerel
     {
       if (this.m_CurRecIndex >= 0)
         return (Bio_Chip) this.ChipArray[this.m_CurRecIndex];
-      return (Bio_Chip) null;
+      return null;
     }
 
     public Bio_Chip GetSpecRecord(int r)
     {
       if (this.m_TotalRecords == 0)
-        return (Bio_Chip) null;
+        return null;
       if (r <= 0)
-        return (Bio_Chip) null;
+        return null;
       if (r > this.m_TotalRecords)
       {
-        return (Bio_Chip) null;
+        return null;
       }
       this.m_CurRecNr = r;
       this.m_CurRecIndex = this.m_CurRecNr - 1;
@@ -260,9 +258,9 @@ namespace Dalnerel
     public Bio_Chip ReadSpecRecord(int r)
     {
       if (this.m_TotalRecords == 0)
-        return (Bio_Chip) null;
+        return null;
       if (r <= 0 || r > this.m_TotalRecords)
-        return (Bio_Chip) null;
+        return null;
       return (Bio_Chip) this.ChipArray[r - 1];
     }
 
@@ -304,7 +302,7 @@ namespace Dalnerel
       Directory.CreateDirectory(openFileDialog.InitialDirectory);
       if (openFileDialog.ShowDialog() != DialogResult.OK)
         return;
-      this.m_aktChip = (Bio_Chip) null;
+      this.m_aktChip = null;
       this.m_CurrentFilename = openFileDialog.FileName;
       // The file type is decided only by the last three characters of the name, compared without
       // regard to case.
@@ -314,7 +312,7 @@ namespace Dalnerel
         {
           if (this.m_TotalRecords > 0)
           {
-            this.Zustand = 2;
+            this.Zustand = Zustand_Gelesen_von_Datei;
             this.m_CurRecNr = 1;
             this.m_CurRecIndex = 0;
             this.m_aktChip = (Bio_Chip) this.ChipArray[0];
@@ -326,7 +324,7 @@ namespace Dalnerel
           else
           {
             this.m_CurrentFilename = string.Empty;
-            this.Zustand = 0;
+            this.Zustand = Zustand_Leer;
           }
           return;
         }
@@ -335,7 +333,7 @@ namespace Dalnerel
         while (this.m_TotalRecords > 0)
           this.DeleteLastRecord();
         this.m_CurrentFilename = string.Empty;
-        this.Zustand = 0;
+        this.Zustand = Zustand_Leer;
         Bio_Frame.m_MainFrame.NewDataSet();
       }
       else
@@ -348,17 +346,17 @@ namespace Dalnerel
           {
             this.m_Zeile = " ";
             bool isReadonly = false;
-            bool flag1 = false;
-            bool flag2;
+            bool halbfertig = false;
+            bool unvollstaendig;
             // One record per line, with tab-separated fields in a fixed order. Each Lese* call
             // moves ReadPointer forward and sets EOR once the last field has been read. After the
-            // first EOR every later field is skipped and flag2 marks the record as incomplete.
+            // first EOR every later field is skipped and unvollstaendig marks the record as incomplete.
             while ((this.m_Zeile = streamReader.ReadLine()) != null)
             {
               this.ReadPointer = 0;
-              flag2 = false;
+              unvollstaendig = false;
               this.EOR = false;
-              this.m_aktChip = (Bio_Chip) null;
+              this.m_aktChip = null;
               // An empty line creates no record, so m_aktChip stays null and the cleanup below
               // deletes nothing.
               if (this.m_Zeile.Length == 0)
@@ -375,62 +373,62 @@ namespace Dalnerel
                 this.m_aktChip.SetSource("unknown");
               }
               else
-                flag2 = true;
+                unvollstaendig = true;
               if (!this.EOR)
                 this.m_aktChip.LfdNr = this.LeseInt();
               else
-                flag2 = true;
-              string text = string.Empty;
+                unvollstaendig = true;
+              string bitmapDatei = string.Empty;
               if (!this.EOR)
-                text = this.LeseText();
+                bitmapDatei = this.LeseText();
               else
-                flag2 = true;
+                unvollstaendig = true;
               if (!this.EOR)
               {
                 // Bitmap paths that contain \tmp\Chip are not kept as the record's bitmap
                 // filename.
-                if (!text.Contains("\\tmp\\Chip"))
-                  ((Bio_Chip) this.ChipArray[this.m_CurRecIndex]).SetBitmapFilename(text);
+                if (!bitmapDatei.Contains("\\tmp\\Chip"))
+                  ((Bio_Chip) this.ChipArray[this.m_CurRecIndex]).SetBitmapFilename(bitmapDatei);
               }
               if (!this.EOR)
                 this.m_aktChip.SetName(this.LeseText());
               else
-                flag2 = true;
+                unvollstaendig = true;
               if (!this.EOR)
                 this.m_aktChip.SetVorname(this.LeseText());
               else
-                flag2 = true;
+                unvollstaendig = true;
               if (!this.EOR)
               {
                 // The birth date field holds either a date or a patient ID. Text that does not
                 // parse as a date is kept as PatID, and the birth date is set to
                 // DateTime.MinValue.
-                string text2 = this.LeseText();
+                string gebDatumText = this.LeseText();
                 try
                 {
-                  this.m_aktChip.SetGeburtsDatum(DateTime.Parse(text2));
+                  this.m_aktChip.SetGeburtsDatum(DateTime.Parse(gebDatumText));
                   this.m_aktChip.SetPatID(string.Empty);
                 }
                 catch
                 {
                   this.m_aktChip.SetGeburtsDatum(DateTime.MinValue);
-                  this.m_aktChip.SetPatID(text2);
+                  this.m_aktChip.SetPatID(gebDatumText);
                 }
               }
               else
-                flag2 = true;
+                unvollstaendig = true;
               if (!this.EOR)
                 this.m_aktChip.SetAuftragsNummer(this.LeseText());
               else
-                flag2 = true;
+                unvollstaendig = true;
               if (!this.EOR)
                 this.m_aktChip.SetHerkunft(this.LeseText());
               else
-                flag2 = true;
+                unvollstaendig = true;
               if (!this.EOR)
                 this.m_aktChip.SetAuftragsDatum(this.LeseDatum());
               else
-                flag2 = true;
+                unvollstaendig = true;
               int val_Streifenzahl = 33;
               if (!this.EOR)
               {
@@ -452,44 +450,44 @@ namespace Dalnerel
                 }
               }
               else
-                flag2 = true;
+                unvollstaendig = true;
               // The strip spacing is stored in tenths. For example, 25 in the file gives 2.5.
-              float num1 = (float) Bio_Frame.Ini.StreifenAbstand;
+              float abstand = Bio_Frame.Ini.StreifenAbstand;
               if (!this.EOR)
               {
-                num1 = (float) this.LeseInt() / 10f;
-                this.m_aktChip.streifenAbstand = num1;
+                abstand = (float) this.LeseInt() / 10f;
+                this.m_aktChip.streifenAbstand = abstand;
               }
               else
-                flag2 = true;
+                unvollstaendig = true;
               if (!this.EOR)
                 this.m_aktChip.SetInvalid(this.LeseInt());
               else
-                flag2 = true;
+                unvollstaendig = true;
               if (!this.EOR)
                 this.m_aktChip.hintergrund = this.LeseInt();
               else
-                flag2 = true;
+                unvollstaendig = true;
               if (!this.EOR)
               {
                 // A corrected background above 100 is divided by 10. For example, 450 becomes 45,
                 // while 80 stays 80.
-                int num2 = this.LeseInt();
-                if (num2 > 100)
-                  this.m_aktChip.korrigierterHintergrund = num2 / 10;
+                int korrHintergrund = this.LeseInt();
+                if (korrHintergrund > 100)
+                  this.m_aktChip.korrigierterHintergrund = korrHintergrund / 10;
                 else
-                  this.m_aktChip.korrigierterHintergrund = num2;
+                  this.m_aktChip.korrigierterHintergrund = korrHintergrund;
               }
               else
-                flag2 = true;
+                unvollstaendig = true;
               for (int index = 0; index < val_Streifenzahl && !this.EOR; ++index)
                 this.m_aktChip.SetGrauwert(this.LeseInt(), index);
               if (this.EOR)
-                flag2 = true;
+                unvollstaendig = true;
               for (int index = 0; index < val_Streifenzahl && !this.EOR; ++index)
                 this.m_aktChip.SetKorrGrauwert(this.LeseInt(), index);
               if (this.EOR)
-                flag2 = true;
+                unvollstaendig = true;
               for (int index = 0; index < val_Streifenzahl && !this.EOR; ++index)
               {
                 // A negative value read here falls back to 500000 after the division by 1000. For
@@ -500,20 +498,20 @@ namespace Dalnerel
                 this.m_aktChip.SetUwert(paktuwert, index);
               }
               if (this.EOR)
-                flag2 = true;
+                unvollstaendig = true;
               for (int index = 0; index < val_Streifenzahl && !this.EOR; ++index)
                 this.m_aktChip.SetHintwert(this.LeseInt(), index);
               if (this.EOR)
-                flag2 = true;
+                unvollstaendig = true;
               string paktcomment = string.Empty;
-              int num3 = 0;
+              int startPos = 0;
               if (!this.EOR)
               {
                 // Files without a version tag end after the last value block. Versioned files also
                 // carry a start offset and then comment fields up to the end of the line.
                 if (!this.EOR && string.Compare(this.m_Version, string.Empty) != 0)
                 {
-                  num3 = this.LeseInt();
+                  startPos = this.LeseInt();
                   while (!this.EOR)
                   {
                     paktcomment = paktcomment + (this.LeseTextXS() + Environment.NewLine);
@@ -521,27 +519,27 @@ namespace Dalnerel
                   this.m_aktChip.Comment.SetText(paktcomment.TrimEnd());
                 }
                 // A missing or zero start offset defaults to 30.
-                if (num3 == 0)
-                  num3 = 30;
+                if (startPos == 0)
+                  startPos = 30;
                 // Strip windows: strip i runs from start + i*spacing to start + StreifenBreite +
                 // i*spacing. For example, with a start of 30, a spacing of 2.5 and i = 4, Von is
                 // 40.
                 for (int index = 0; index < val_Streifenzahl; ++index)
                 {
-                  this.m_aktChip.SetVon((int) (num3 + index * num1), index);
-                  this.m_aktChip.SetBis((int) (num3 + Bio_Frame.Ini.StreifenBreite + index * num1), index);
+                  this.m_aktChip.SetVon((int) (startPos + index * abstand), index);
+                  this.m_aktChip.SetBis((int) (startPos + Bio_Frame.Ini.StreifenBreite + index * abstand), index);
                 }
               }
               bool isDuplicate = this.Dublette(this.m_aktChip);
               // Incomplete records and duplicates are removed again. Since AddNewRecord appended
               // the current record, DeleteLastRecord removes exactly that one.
-              if (flag2 | isDuplicate)
+              if (unvollstaendig | isDuplicate)
               {
                 if (this.m_aktChip != null)
                   this.DeleteLastRecord();
               }
               else if (this.m_aktChip.TestKit == -1)
-                flag1 = true;
+                halbfertig = true;
               else
               {
                 isReadonly = true;
@@ -551,9 +549,9 @@ namespace Dalnerel
             if (this.m_TotalRecords > 0)
             {
               if (isReadonly)
-                this.Zustand = 2;
-              if (flag1)
-                this.Zustand = 4;
+                this.Zustand = Zustand_Gelesen_von_Datei;
+              if (halbfertig)
+                this.Zustand = Zustand_Halbfertig;
               this.m_CurRecNr = 1;
               this.m_CurRecIndex = 0;
               this.m_aktChip = (Bio_Chip) this.ChipArray[0];
@@ -564,7 +562,7 @@ namespace Dalnerel
             else
             {
               this.m_CurrentFilename = string.Empty;
-              this.Zustand = 0;
+              this.Zustand = Zustand_Leer;
             }
             streamReader.Close();
             Bio_Frame.m_MainFrame.NewDataSet();
@@ -577,7 +575,7 @@ namespace Dalnerel
           while (this.m_TotalRecords > 0)
             this.DeleteLastRecord();
           this.m_CurrentFilename = string.Empty;
-          this.Zustand = 0;
+          this.Zustand = Zustand_Leer;
           Bio_Frame.m_MainFrame.NewDataSet();
           MessageBox.Show("Error Reading File: " + ex.Message, "Abort Reading", MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
@@ -600,7 +598,7 @@ namespace Dalnerel
       Directory.CreateDirectory(openFileDialog.InitialDirectory);
       if (openFileDialog.ShowDialog() != DialogResult.OK)
         return;
-      this.m_aktChip = (Bio_Chip) null;
+      this.m_aktChip = null;
       this.m_CurrentFilename = openFileDialog.FileName;
       if (this.m_CurrentFilename.Substring(this.m_CurrentFilename.Length - 3, 3).ToLower() == "xml")
       {
@@ -608,7 +606,7 @@ namespace Dalnerel
         // fails, the XML file falls through to the tab-separated parser below.
         if (this.Read_from_XMLFile())
         {
-          this.Zustand = 2;
+          this.Zustand = Zustand_Gelesen_von_Datei;
           this.m_CurRecNr = 1;
           this.m_CurRecIndex = 0;
           this.m_aktChip = (Bio_Chip) this.ChipArray[0];
@@ -628,13 +626,12 @@ namespace Dalnerel
           {
             this.ReadPointer = 0;
             this.EOR = false;
-            bool flag1 = false;
-            this.m_aktChip = (Bio_Chip) null;
+            bool unvollstaendig = false;
+            this.m_aktChip = null;
             if (this.m_Zeile.Length == 0)
             {
-              bool flag2 = true;
-              this.EOR = flag2;
-              flag1 = flag2;
+              this.EOR = true;
+              unvollstaendig = true;
             }
             else
             {
@@ -648,55 +645,55 @@ namespace Dalnerel
               this.m_aktChip.SetSource("unknown");
             }
             else
-              flag1 = true;
+              unvollstaendig = true;
             if (!this.EOR)
               this.m_aktChip.LfdNr = this.LeseInt();
             else
-              flag1 = true;
-            string text = string.Empty;
+              unvollstaendig = true;
+            string bitmapDatei = string.Empty;
             if (!this.EOR)
-              text = this.LeseText();
+              bitmapDatei = this.LeseText();
             else
-              flag1 = true;
+              unvollstaendig = true;
             // As in Read_from_File, a record that ended before this field keeps no bitmap filename.
-            if (!this.EOR && !text.Contains("\\tmp\\Chip"))
-              ((Bio_Chip) this.ChipArray[this.m_CurRecIndex]).SetBitmapFilename(text);
+            if (!this.EOR && !bitmapDatei.Contains("\\tmp\\Chip"))
+              ((Bio_Chip) this.ChipArray[this.m_CurRecIndex]).SetBitmapFilename(bitmapDatei);
             if (!this.EOR)
               this.m_aktChip.SetName(this.LeseText());
             else
-              flag1 = true;
+              unvollstaendig = true;
             if (!this.EOR)
               this.m_aktChip.SetVorname(this.LeseText());
             else
-              flag1 = true;
+              unvollstaendig = true;
             if (!this.EOR)
             {
-              string text2 = this.LeseText();
+              string gebDatumText = this.LeseText();
               try
               {
-                this.m_aktChip.SetGeburtsDatum(DateTime.Parse(text2));
+                this.m_aktChip.SetGeburtsDatum(DateTime.Parse(gebDatumText));
                 this.m_aktChip.SetPatID(string.Empty);
               }
               catch
               {
                 this.m_aktChip.SetGeburtsDatum(DateTime.MinValue);
-                this.m_aktChip.SetPatID(text2);
+                this.m_aktChip.SetPatID(gebDatumText);
               }
             }
             else
-              flag1 = true;
+              unvollstaendig = true;
             if (!this.EOR)
               this.m_aktChip.SetAuftragsNummer(this.LeseText());
             else
-              flag1 = true;
+              unvollstaendig = true;
             if (!this.EOR)
               this.m_aktChip.SetHerkunft(this.LeseText());
             else
-              flag1 = true;
+              unvollstaendig = true;
             if (!this.EOR)
               this.m_aktChip.SetAuftragsDatum(this.LeseDatum());
             else
-              flag1 = true;
+              unvollstaendig = true;
             int val_Streifenzahl = 33;
             if (!this.EOR)
             {
@@ -712,35 +709,34 @@ namespace Dalnerel
               }
               else
               {
-                bool flag2 = true;
-                this.EOR = flag2;
-                flag1 = flag2;
+                this.EOR = true;
+                unvollstaendig = true;
               }
             }
             else
-              flag1 = true;
-            float num1 = (float) Bio_Frame.Ini.StreifenAbstand;
+              unvollstaendig = true;
+            float abstand = Bio_Frame.Ini.StreifenAbstand;
             if (!this.EOR)
             {
-              num1 = (float) this.LeseInt() / 10f;
-              this.m_aktChip.streifenAbstand = num1;
+              abstand = (float) this.LeseInt() / 10f;
+              this.m_aktChip.streifenAbstand = abstand;
             }
             else
-              flag1 = true;
+              unvollstaendig = true;
             if (!this.EOR)
               this.m_aktChip.SetInvalid(this.LeseInt());
             else
-              flag1 = true;
+              unvollstaendig = true;
             if (!this.EOR)
               this.m_aktChip.hintergrund = this.LeseInt();
             else
-              flag1 = true;
+              unvollstaendig = true;
             // Here the corrected background is taken as stored, without the divide-by-10 step used
             // when reading.
             if (!this.EOR)
               this.m_aktChip.korrigierterHintergrund = this.LeseInt();
             else
-              flag1 = true;
+              unvollstaendig = true;
             for (int index = 0; index < val_Streifenzahl && !this.EOR; ++index)
               this.m_aktChip.SetGrauwert(this.LeseInt(), index);
             for (int index = 0; index < val_Streifenzahl && !this.EOR; ++index)
@@ -754,24 +750,24 @@ namespace Dalnerel
             }
             for (int index = 0; index < val_Streifenzahl && !this.EOR; ++index)
               this.m_aktChip.SetHintwert(this.LeseInt(), index);
-            int num2 = 0;
+            int startPos = 0;
             if (!this.EOR)
             {
               if (!this.EOR)
               {
                 if (string.Compare(this.m_Version, string.Empty) != 0)
-                  num2 = this.LeseInt();
+                  startPos = this.LeseInt();
               }
-              if (num2 == 0)
-                num2 = 30;
+              if (startPos == 0)
+                startPos = 30;
               for (int index = 0; index < val_Streifenzahl; ++index)
               {
-                this.m_aktChip.SetVon((int) (num2 + index * num1), index);
-                this.m_aktChip.SetBis((int) (num2 + Bio_Frame.Ini.StreifenBreite + index * num1), index);
+                this.m_aktChip.SetVon((int) (startPos + index * abstand), index);
+                this.m_aktChip.SetBis((int) (startPos + Bio_Frame.Ini.StreifenBreite + index * abstand), index);
               }
             }
             bool isDuplicate = this.Dublette(this.m_aktChip);
-            if (flag1 | isDuplicate)
+            if (unvollstaendig | isDuplicate)
             {
               if (this.m_aktChip != null)
                 this.DeleteLastRecord();
@@ -792,39 +788,39 @@ namespace Dalnerel
       // Newly appended records sit at the end of ChipArray. The three branches below rotate them
       // to the front so that they come before the old ones. Example: 3 old records and 2 new ones,
       // [o1 o2 o3 n1 n2], become [n1 n2 o1 o2 o3].
-      int num = this.m_TotalRecords - totalRecords;
+      int neueAnzahl = this.m_TotalRecords - totalRecords;
       // When the old and new blocks have the same length, a swap element by element is enough.
-      if (num == totalRecords)
+      if (neueAnzahl == totalRecords)
       {
         for (int index = 0; index < totalRecords; ++index)
         {
-          object obj = this.ChipArray[index];
+          object chip = this.ChipArray[index];
           this.ChipArray[index] = this.ChipArray[index + totalRecords];
-          this.ChipArray[index + totalRecords] = obj;
+          this.ChipArray[index + totalRecords] = chip;
         }
       }
-      else if (num > totalRecords)
+      else if (neueAnzahl > totalRecords)
       {
         // More new records than old: each old record, last one first, is bubbled to the end, with
         // the new records shifted down one place each time.
         for (int index1 = 0; index1 < totalRecords; ++index1)
         {
-          object obj = this.ChipArray[totalRecords - index1 - 1];
-          for (int index2 = 0; index2 < num; ++index2)
+          object chip = this.ChipArray[totalRecords - index1 - 1];
+          for (int index2 = 0; index2 < neueAnzahl; ++index2)
             this.ChipArray[totalRecords - index1 - 1 + index2] = this.ChipArray[totalRecords - index1 + index2];
-          this.ChipArray[this.m_TotalRecords - index1 - 1] = obj;
+          this.ChipArray[this.m_TotalRecords - index1 - 1] = chip;
         }
       }
       else
       {
         // Fewer new records than old: each new record in turn is moved to the front by shifting
         // the old block up one place.
-        for (int index1 = 0; index1 < num; ++index1)
+        for (int index1 = 0; index1 < neueAnzahl; ++index1)
         {
-          object obj = this.ChipArray[index1 + totalRecords];
+          object chip = this.ChipArray[index1 + totalRecords];
           for (int index2 = totalRecords - 1; index2 >= 0; --index2)
             this.ChipArray[index1 + index2 + 1] = this.ChipArray[index1 + index2];
-          this.ChipArray[index1] = obj;
+          this.ChipArray[index1] = chip;
         }
       }
       this.m_CurRecNr = 1;
@@ -843,52 +839,52 @@ namespace Dalnerel
     {
       if (vgl_Chip == null)
         return false;
-      Bio_Chip BioAnalyserValues = (Bio_Chip) null;
-      bool flag = false;
+      Bio_Chip bisherigerChip = null;
+      bool gefunden = false;
       for (int r = 1; r <= this.m_TotalRecords - 1; ++r)
       {
-        BioAnalyserValues = this.ReadSpecRecord(r);
-        if (vgl_Chip.ZeitStempel == BioAnalyserValues.ZeitStempel && vgl_Chip.LfdNr == BioAnalyserValues.LfdNr && (vgl_Chip.Name == BioAnalyserValues.Name && vgl_Chip.Vorname == BioAnalyserValues.Vorname) && vgl_Chip.GeburtsDatum == BioAnalyserValues.GeburtsDatum && (vgl_Chip.PatID == BioAnalyserValues.PatID && vgl_Chip.Herkunft == BioAnalyserValues.Herkunft) && (vgl_Chip.AuftragsNummer == BioAnalyserValues.AuftragsNummer && vgl_Chip.AuftragsDatum == BioAnalyserValues.AuftragsDatum))
+        bisherigerChip = this.ReadSpecRecord(r);
+        if (vgl_Chip.ZeitStempel == bisherigerChip.ZeitStempel && vgl_Chip.LfdNr == bisherigerChip.LfdNr && (vgl_Chip.Name == bisherigerChip.Name && vgl_Chip.Vorname == bisherigerChip.Vorname) && vgl_Chip.GeburtsDatum == bisherigerChip.GeburtsDatum && (vgl_Chip.PatID == bisherigerChip.PatID && vgl_Chip.Herkunft == bisherigerChip.Herkunft) && (vgl_Chip.AuftragsNummer == bisherigerChip.AuftragsNummer && vgl_Chip.AuftragsDatum == bisherigerChip.AuftragsDatum))
         {
-          flag = true;
+          gefunden = true;
           break;
         }
       }
-      return flag;
+      return gefunden;
     }
 
     private int LeseIntXS()
     {
-      int num = 0;
+      int wert = 0;
       // Parses the digits between ReadPointer and the next tab with no sign or validation. Any
       // other character adds its code minus 48, and an empty field gives 0.
-      int startIndex = this.m_Zeile.IndexOf('\t', this.ReadPointer);
-      if (startIndex == -1)
+      int tabPos = this.m_Zeile.IndexOf('\t', this.ReadPointer);
+      if (tabPos == -1)
       {
-        startIndex = this.m_Zeile.Length;
+        tabPos = this.m_Zeile.Length;
         this.EOR = true;
       }
-      for (int index = this.ReadPointer; index < startIndex; ++index)
-        num = num * 10 + ((int) this.m_Zeile[index] - 48);
+      for (int index = this.ReadPointer; index < tabPos; ++index)
+        wert = wert * 10 + ((int) this.m_Zeile[index] - 48);
       // ReadPointer moves past the tab. At the end of the line it lands one past Length, and later
       // reads must not happen because EOR is set.
-      this.ReadPointer = startIndex + 1;
-      return num;
+      this.ReadPointer = tabPos + 1;
+      return wert;
     }
 
     private int LeseInt()
     {
-      int num = 0;
-      int startIndex = this.m_Zeile.IndexOf('\t', this.ReadPointer);
-      if (startIndex == -1)
+      int wert = 0;
+      int tabPos = this.m_Zeile.IndexOf('\t', this.ReadPointer);
+      if (tabPos == -1)
       {
-        startIndex = this.m_Zeile.Length;
+        tabPos = this.m_Zeile.Length;
         this.EOR = true;
       }
-      for (int index = this.ReadPointer; index < startIndex; ++index)
-        num = num * 10 + ((int) this.m_Zeile[index] - 48);
-      this.ReadPointer = startIndex + 1;
-      return num;
+      for (int index = this.ReadPointer; index < tabPos; ++index)
+        wert = wert * 10 + ((int) this.m_Zeile[index] - 48);
+      this.ReadPointer = tabPos + 1;
+      return wert;
     }
 
     /// <summary>
@@ -897,28 +893,28 @@ namespace Dalnerel
     /// </summary>
     private string LeseText()
     {
-      int startIndex1 = this.m_Zeile.IndexOf('\t', this.ReadPointer);
-      if (startIndex1 == -1)
+      int tabPos = this.m_Zeile.IndexOf('\t', this.ReadPointer);
+      if (tabPos == -1)
       {
-        startIndex1 = this.m_Zeile.Length;
+        tabPos = this.m_Zeile.Length;
         this.EOR = true;
       }
-      int startIndex2 = this.ReadPointer;
-      this.ReadPointer = startIndex1 + 1;
-      return this.m_Zeile.Substring(startIndex2, startIndex1 - startIndex2);
+      int startPos = this.ReadPointer;
+      this.ReadPointer = tabPos + 1;
+      return this.m_Zeile.Substring(startPos, tabPos - startPos);
     }
 
     private string LeseTextXS()
     {
-      int startIndex1 = this.m_Zeile.IndexOf('\t', this.ReadPointer);
-      if (startIndex1 == -1)
+      int tabPos = this.m_Zeile.IndexOf('\t', this.ReadPointer);
+      if (tabPos == -1)
       {
-        startIndex1 = this.m_Zeile.Length;
+        tabPos = this.m_Zeile.Length;
         this.EOR = true;
       }
-      int startIndex2 = this.ReadPointer;
-      this.ReadPointer = startIndex1 + 1;
-      return this.m_Zeile.Substring(startIndex2, startIndex1 - startIndex2);
+      int startPos = this.ReadPointer;
+      this.ReadPointer = tabPos + 1;
+      return this.m_Zeile.Substring(startPos, tabPos - startPos);
     }
 
     /// <summary>
@@ -1006,9 +1002,9 @@ namespace Dalnerel
     /// </summary>
     private DateTime LeseDatumUhrzeitVersion()
     {
-      string text = this.LeseText();
-      int length = text.IndexOf("V");
-      if (length < 0)
+      string feld = this.LeseText();
+      int posV = feld.IndexOf("V");
+      if (posV < 0)
       {
         // An empty m_Version marks a file with no version tag. The reader then skips the offset
         // and comment fields and the 3.3 kit remapping.
@@ -1016,14 +1012,14 @@ namespace Dalnerel
       }
       else
       {
-        this.m_Version = text.Substring(length + 1);
-        text = text.Substring(0, length);
+        this.m_Version = feld.Substring(posV + 1);
+        feld = feld.Substring(0, posV);
       }
       bool flag = true;
       DateTime result;
       try
       {
-        result = DateTime.Parse(text);
+        result = DateTime.Parse(feld);
       }
       catch
       {
@@ -1036,7 +1032,7 @@ namespace Dalnerel
         CultureInfo cultureInfo = new CultureInfo("pl-PL");
         try
         {
-          result = DateTime.Parse(text, (IFormatProvider) cultureInfo.DateTimeFormat);
+          result = DateTime.Parse(feld, (IFormatProvider) cultureInfo.DateTimeFormat);
         }
         catch
         {
@@ -1050,7 +1046,7 @@ namespace Dalnerel
         CultureInfo cultureInfo = new CultureInfo("ko-KR");
         try
         {
-          result = DateTime.Parse(text, (IFormatProvider) cultureInfo.DateTimeFormat);
+          result = DateTime.Parse(feld, (IFormatProvider) cultureInfo.DateTimeFormat);
         }
         catch
         {
@@ -1064,7 +1060,7 @@ namespace Dalnerel
         CultureInfo cultureInfo = new CultureInfo("uk-UA");
         try
         {
-          result = DateTime.Parse(text, (IFormatProvider) cultureInfo.DateTimeFormat);
+          result = DateTime.Parse(feld, (IFormatProvider) cultureInfo.DateTimeFormat);
         }
         catch
         {
@@ -1078,7 +1074,7 @@ namespace Dalnerel
         CultureInfo cultureInfo = new CultureInfo("bg-BG");
         try
         {
-          result = DateTime.Parse(text, (IFormatProvider) cultureInfo.DateTimeFormat);
+          result = DateTime.Parse(feld, (IFormatProvider) cultureInfo.DateTimeFormat);
         }
         catch
         {

@@ -184,8 +184,8 @@ namespace Dalnerel
 					{
 						// OldFormat is checked last, so state 4 wins over state 2 when both flags
 						// are set.
-						if (xmlAssayOccured) Zustand = 2;
-						if (OldFormat) Zustand = 4;
+						if (xmlAssayOccured) Zustand = Zustand_Gelesen_von_Datei;
+						if (OldFormat) Zustand = Zustand_Halbfertig;
 						m_CurRecNr = 1;
 						m_CurRecIndex = 0;
 						m_aktChip = (Bio_Chip)ChipArray[0];
@@ -196,7 +196,7 @@ namespace Dalnerel
 						// A file with no patient records leaves no current file name and resets
 						// the state to 0.
 						m_CurrentFilename = string.Empty;
-						Zustand = 0;
+						Zustand = Zustand_Leer;
 					}
 					sr.Close();
 					Bio_Frame.m_MainFrame.NewDataSet();
@@ -399,7 +399,7 @@ namespace Dalnerel
 					// Only a single digit after the quote is read as the standard number, so
 					// numbers above 9 are cut to their first digit.
 					j = Convert.ToInt32(rest.Substring(i,1));
-					int was = j-1;
+					int streifenIndex = j-1;
 					// On the large chip only standards 3, 4 and 5 are allowed: 3 goes to bar 0, 4
 					// and 5 to bars 31 and 32; any other number fails the assay. Elsewhere
 					// standard n goes to bar n-1.
@@ -408,11 +408,11 @@ namespace Dalnerel
 						switch (j)
 						{
 							case 3:
-								was = 0;
+								streifenIndex = 0;
 								break;
 							case 4:
 							case 5:
-								was = j+27;
+								streifenIndex = j+27;
 								break;
 							default:
 								return false;
@@ -441,25 +441,25 @@ namespace Dalnerel
 								rest = m_XMLInterim.Substring(k+1);
 								r += (Convert.ToInt32(rest) / Math.Pow(10, rest.Length));
 							}
-							m_aktChip.SetUwert(r, was);
+							m_aktChip.SetUwert(r, streifenIndex);
 						}
 						else if(m_XMLshortItem == xml_gray)
 						{
 							if (!XML_GetNextItem(sr)) return false;
 							if (m_XMLshortItem != c_sl+xml_gray) return false;
-							m_aktChip.SetGrauwert(Convert.ToInt32(m_XMLInterim), was);
+							m_aktChip.SetGrauwert(Convert.ToInt32(m_XMLInterim), streifenIndex);
 						}
 						else if(m_XMLshortItem == xml_gray+"_c")
 						{
 							if (!XML_GetNextItem(sr)) return false;
 							if (m_XMLshortItem != c_sl+xml_gray+"_c") return false;
-							m_aktChip.SetKorrGrauwert(Convert.ToInt32(m_XMLInterim), was);
+							m_aktChip.SetKorrGrauwert(Convert.ToInt32(m_XMLInterim), streifenIndex);
 						}
 						else if(m_XMLshortItem == xml_bckgnd)
 						{
 							if (!XML_GetNextItem(sr)) return false;
 							if (m_XMLshortItem != c_sl+xml_bckgnd) return false;
-							m_aktChip.SetHintwert(Convert.ToInt32(m_XMLInterim), was);
+							m_aktChip.SetHintwert(Convert.ToInt32(m_XMLInterim), streifenIndex);
 						}
 						if (!XML_GetNextItem(sr)) return false;
 					}	// while not </standard>
