@@ -21,7 +21,7 @@ public partial class Bio_DataSet
 
   // *** einzeiliger Abstand fuer die Schleifenausgabe
 
-  double dreihoehe      = 4.8 *  mmhoehe;
+  double zeilenhoehe      = 4.8 *  mmhoehe;
 
   // *** Grenzen innerhalb des Balkendiagramms bestimmen
 
@@ -83,8 +83,8 @@ public partial class Bio_DataSet
 // *************************************
 
 
-  XBrush luueberg = XPinsel(new System.Drawing.SolidBrush(System.Drawing.Color.LightGray));
-  pg.DrawRectangle(luueberg, einfteil, ergebnisrahmen.Top, ergebnisrahmen.Right-einfteil, RchHilfstxt.Height+2);
+  XBrush hellgrau = XPinsel(new System.Drawing.SolidBrush(System.Drawing.Color.LightGray));
+  pg.DrawRectangle(hellgrau, einfteil, ergebnisrahmen.Top, ergebnisrahmen.Right-einfteil, RchHilfstxt.Height+2);
 
 
   // ********* oberste Zeile :  Kit
@@ -124,7 +124,7 @@ public partial class Bio_DataSet
   RchHilfstxt.Width = ergebnisrahmen.Right - RchHilfstxt.Left;
   pg.DrawString("4", pkleinfettfont, XBrushes.Black, RchHilfstxt, Zentriert);
 
-  RchHilfstxt.Y += (int)dreihoehe + (int)mmhoehe;
+  RchHilfstxt.Y += (int)zeilenhoehe + (int)mmhoehe;
   RchHilfstxt.Height = (int)(5.0 * mmhoehe);
   RchHilfstxt.X = einspalte;
   RchHilfstxt.Width =   Ergebnisbalken_rechts - einspalte;
@@ -137,9 +137,9 @@ public partial class Bio_DataSet
   RchHilfstxt.X = Ergebnisbalken_rechts + (int)mmbreite;
   RchHilfstxt.Width = ergebnisrahmen.Right - RchHilfstxt.Left;
 
-  int hilf801top = (int)RchHilfstxt.Top - 1;
-  pg.DrawRectangle(luueberg, einfteil, hilf801top, einspalte-einfteil, RchHilfstxt.Bottom-hilf801top);
-  pg.DrawLine(Stift, einspalte,  hilf801top, ergebnisrahmen.Right, hilf801top);
+  int kopfzeileOben = (int)RchHilfstxt.Top - 1;
+  pg.DrawRectangle(hellgrau, einfteil, kopfzeileOben, einspalte-einfteil, RchHilfstxt.Bottom-kopfzeileOben);
+  pg.DrawLine(Stift, einspalte,  kopfzeileOben, ergebnisrahmen.Right, kopfzeileOben);
 
   RchHilfstxt.Y += mmhoehe;
   RchHilfstxt.Height -= mmhoehe;
@@ -188,7 +188,7 @@ public partial class Bio_DataSet
    // Each row is placed directly below the previous one, 1 unit further down, so the rows add up
    // from the header line.
    RchHilfstxt.Y =  RchHilfstxt.Bottom+1;
-   RchHilfstxt.Height = (int)dreihoehe;
+   RchHilfstxt.Height = (int)zeilenhoehe;
    RchHilfstxt.X = Ergebnisbalken_links;
    RchHilfstxt.Width = ergebnisrahmen.Right - Ergebnisbalken_links;
    if (Kit>=0)
@@ -197,40 +197,40 @@ public partial class Bio_DataSet
 
   // ************ Rahmen um die Testnamen
   ergebnisrahmen.Height  = (RchHilfstxt.Bottom - ergebnisrahmen.Top);
-  pg.DrawRectangle(luueberg, einfteil ,  unterzeile, einspalte-einfteil, ergebnisrahmen.Bottom  - unterzeile);
+  pg.DrawRectangle(hellgrau, einfteil ,  unterzeile, einspalte-einfteil, ergebnisrahmen.Bottom  - unterzeile);
   pg.DrawLine(Stift, ergebnisrahmen.Left,ergebnisrahmen.Top,ergebnisrahmen.Left,ergebnisrahmen.Bottom);
   pg.DrawLine(Stift, ergebnisrahmen.Left, ergebnisrahmen.Bottom, ergebnisrahmen.Right, ergebnisrahmen.Bottom);
   pg.DrawLine(Stift, ergebnisrahmen.Left, ergebnisrahmen.Top, ergebnisrahmen.Right, ergebnisrahmen.Top);
   pg.DrawLine(Stift, ergebnisrahmen.Right, ergebnisrahmen.Top, ergebnisrahmen.Right, ergebnisrahmen.Bottom);
   pg.DrawLine(Stift, einfteil, ergebnisrahmen.Top, einfteil, ergebnisrahmen.Bottom);
 
-  pg.DrawLine(Stift, einspalte,  hilf801top, einspalte, ergebnisrahmen.Bottom);
-  pg.DrawLine(Stift, Ergebnisbalken_rechts, ergebnisrahmen.Top,Ergebnisbalken_rechts, hilf801top);
+  pg.DrawLine(Stift, einspalte,  kopfzeileOben, einspalte, ergebnisrahmen.Bottom);
+  pg.DrawLine(Stift, Ergebnisbalken_rechts, ergebnisrahmen.Top,Ergebnisbalken_rechts, kopfzeileOben);
   pg.DrawLine(Stift, Ergebnisbalken_rechts, unterzeile,Ergebnisbalken_rechts, ergebnisrahmen.Bottom);
 
-  pg.DrawLine(Stift, aus_plot, ergebnisrahmen.Top,aus_plot, hilf801top);
+  pg.DrawLine(Stift, aus_plot, ergebnisrahmen.Top,aus_plot, kopfzeileOben);
   pg.DrawLine(Stift, aus_plot, unterzeile,aus_plot, ergebnisrahmen.Bottom);
-  pg.DrawLine(Stift, mit_plot, ergebnisrahmen.Top, mit_plot, hilf801top);
+  pg.DrawLine(Stift, mit_plot, ergebnisrahmen.Top, mit_plot, kopfzeileOben);
   pg.DrawLine(Stift, mit_plot, unterzeile, mit_plot, ergebnisrahmen.Bottom);
-  pg.DrawLine(Stift, stark_plot, ergebnisrahmen.Top, stark_plot, hilf801top);
+  pg.DrawLine(Stift, stark_plot, ergebnisrahmen.Top, stark_plot, kopfzeileOben);
   pg.DrawLine(Stift, stark_plot, unterzeile, stark_plot, ergebnisrahmen.Bottom);
-  pg.DrawLine(Stift, extrem_plot, ergebnisrahmen.Top, extrem_plot, hilf801top);
+  pg.DrawLine(Stift, extrem_plot, ergebnisrahmen.Top, extrem_plot, kopfzeileOben);
   pg.DrawLine(Stift, extrem_plot, unterzeile, extrem_plot, ergebnisrahmen.Bottom);
 
     // Rewinds to the first row so the value loop walks the same rows as the name loop.
-    RchHilfstxt.Y = (oberzeile - (int)dreihoehe);
-    string graduWert2 =string.Empty;
-    RchHilfstxt.Height = (int)dreihoehe;
+    RchHilfstxt.Y = (oberzeile - (int)zeilenhoehe);
+    string wertText =string.Empty;
+    RchHilfstxt.Height = (int)zeilenhoehe;
 
     // loop number of tests
-    for (int leerzeilenzaehler = 8 ; leerzeilenzaehler < StreifenMax ; leerzeilenzaehler++)
+    for (int zeilenzaehler = 8 ; zeilenzaehler < StreifenMax ; zeilenzaehler++)
     {
       RchHilfstxt.Y =  RchHilfstxt.Bottom+1;
-      RchHilfstxt.Height = (int)dreihoehe;
+      RchHilfstxt.Height = (int)zeilenhoehe;
       RchHilfstxt.X = einfteil;
       RchHilfstxt.Width = einspalte-einfteil;
 
-      double uwert = aktchip.GetUwert(leerzeilenzaehler);
+      double uwert = aktchip.GetUwert(zeilenzaehler);
 
       string graduWert = "0";
       System.Drawing.Color Schattierfarbe=System.Drawing.Color.DarkRed;
@@ -250,11 +250,11 @@ public partial class Bio_DataSet
       // gives about 120,112,112. Math.Max keeps every channel at 1 or more.
       Schattierfarbe =System.Drawing.Color.FromArgb(Math.Max(1,240-(int)((255-Schattierfarbe.R)*dunkelgrad)),Math.Max(1,240-(int)((256-Schattierfarbe.G)*dunkelgrad)),Math.Max(1,240-(int)((255-Schattierfarbe.B)*dunkelgrad)));
 
-      System.Drawing.SolidBrush m401_1 = new System.Drawing.SolidBrush(Schattierfarbe);
+      System.Drawing.SolidBrush schattierpinsel = new System.Drawing.SolidBrush(Schattierfarbe);
 
       // ***** Zeilen
       string illtext=string.Empty;
-      if (Kit>=0) illtext = Bio_Frame.Ini.m_Kits[Kit].Allergen[leerzeilenzaehler];
+      if (Kit>=0) illtext = Bio_Frame.Ini.m_Kits[Kit].Allergen[zeilenzaehler];
 
       // A row with no parameter name gets no grade and no bar, but its numeric value is still
       // printed.
@@ -265,39 +265,39 @@ public partial class Bio_DataSet
       RchHilfstxt.Width =  Ergebnisbalken_rechts - einspalte;
       if (uwert >100)
       { // Wertebereich Zeile 2, hier kann kein Balkendiagramm dargestellt werden  /  formatierte Ausgabe als String
-        graduWert2 = ">100 ";
+        wertText = ">100 ";
         RchHilfstxt.Width = 3 * RchHilfstxt.Width / 5;
-        pg.DrawString(graduWert2, pstdfont, XBrushes.Black, RchHilfstxt, Rechtsbuendig);
+        pg.DrawString(wertText, pstdfont, XBrushes.Black, RchHilfstxt, Rechtsbuendig);
 
       }
       else if (uwert > 10.0)
-      { graduWert2 = string.Format("{0:D}", (int)( uwert +0.4 ));
+      { wertText = string.Format("{0:D}", (int)( uwert +0.4 ));
         RchHilfstxt.Width = 3 * RchHilfstxt.Width / 5;
-        pg.DrawString(graduWert2, pstdfont, XBrushes.Black, RchHilfstxt, Rechtsbuendig);
+        pg.DrawString(wertText, pstdfont, XBrushes.Black, RchHilfstxt, Rechtsbuendig);
       }
       else
       {
 
-        if (uwert > 1.0) graduWert2 = string.Format("{0:F1}", uwert);
-        else if (uwert < sehrklein) graduWert2 = "<"+sehrklein.ToString("0.00");
-        else graduWert2 = string.Format("{0:F2}", uwert);
+        if (uwert > 1.0) wertText = string.Format("{0:F1}", uwert);
+        else if (uwert < sehrklein) wertText = "<"+sehrklein.ToString("0.00");
+        else wertText = string.Format("{0:F2}", uwert);
 
         // The culture may produce a comma as the decimal separator. The text is split at the
         // separator and rebuilt with a dot, so the report always shows a dot. A NaN value is
         // formatted without a separator and printed as it is.
-        int teilstrich1 = graduWert2.IndexOf('.');
-        if (teilstrich1 < 0) teilstrich1 = graduWert2.IndexOf(',');
-        if (teilstrich1 >= 0)
+        int trennstelle = wertText.IndexOf('.');
+        if (trennstelle < 0) trennstelle = wertText.IndexOf(',');
+        if (trennstelle >= 0)
         {
-          string vor1 = graduWert2.Substring(0, teilstrich1);
+          string vorkomma = wertText.Substring(0, trennstelle);
 
-          graduWert2 = vor1 + "." + graduWert2.Substring(teilstrich1 + 1);
+          wertText = vorkomma + "." + wertText.Substring(trennstelle + 1);
         }
         RchHilfstxt.Width = 3 * RchHilfstxt.Width / 5;
-        pg.DrawString(graduWert2, pstdfont, XBrushes.Black, RchHilfstxt, Rechtsbuendig);
+        pg.DrawString(wertText, pstdfont, XBrushes.Black, RchHilfstxt, Rechtsbuendig);
       }
     // The last row gets no separator line because the frame bottom line closes it.
-    if (leerzeilenzaehler != StreifenMax - 1)
+    if (zeilenzaehler != StreifenMax - 1)
         pg.DrawLine(Stift, ergebnisrahmen.Left, RchHilfstxt.Bottom - (int)(0.5 * mmhoehe), Ergebnisbalken_rechts, RchHilfstxt.Bottom - (int)(0.5 * mmhoehe));
 
       if (!istleer)
@@ -315,14 +315,14 @@ public partial class Bio_DataSet
         RchBalkens.Width = (int)(allergieabstand*uwert/Math.Log10(100.0/x1));
 
         if (uwert>0.0)
-          { pg.DrawRectangle(XPinsel(m401_1), RchBalkens);
+          { pg.DrawRectangle(XPinsel(schattierpinsel), RchBalkens);
             pg.DrawRectangle(Stift, RchBalkens);
             // Drawing the outline a second time, shifted by one unit, thickens the bar border.
             RchBalkens.Y++;RchBalkens.X++;
             pg.DrawRectangle(Stift, RchBalkens);
           }
       } // Ende Ausgabe Balkendgramm
-      m401_1.Dispose();
+      schattierpinsel.Dispose();
    } // Ende Schleife Zeilen
 
 // *************************************
@@ -343,7 +343,7 @@ public partial class Bio_DataSet
   int  x2st = x0st+(int)(RchErgebnisse.Width/2);
   int  x3st = x1st+(int)(RchErgebnisse.Width/2);
 
-  pg.DrawRectangle(luueberg, RchErgebnisse.Left, RchErgebnisse.Top, RchErgebnisse.Width, RchErgebnisse.Height/4);
+  pg.DrawRectangle(hellgrau, RchErgebnisse.Left, RchErgebnisse.Top, RchErgebnisse.Width, RchErgebnisse.Height/4);
   pg.DrawRectangle(Stift, RchErgebnisse);
   pg.DrawLine(Stift_duenn, x0st, RchErgebnisse.Top, x0st, RchErgebnisse.Bottom);
   pg.DrawLine(Stift_duenn, x1st, RchErgebnisse.Top, x1st, RchErgebnisse.Bottom);
@@ -469,16 +469,16 @@ public partial class Bio_DataSet
 //  Arzt  (kein Rahmen)
 // *************************************
 
-  RchHilfstxt.Y = RchKommentar.Bottom - 3 * (int)dreihoehe;
-  RchHilfstxt.Height = (int)(1.5 * dreihoehe);
+  RchHilfstxt.Y = RchKommentar.Bottom - 3 * (int)zeilenhoehe;
+  RchHilfstxt.Height = (int)(1.5 * zeilenhoehe);
   RchHilfstxt.X = divide;
   RchHilfstxt.Width = RchKommentar.Right - divide;
   pg.DrawString(Bio_Frame.Ini.m_Printtext[4], pstdfont, XBrushes.Black, RchHilfstxt, Linksbuendig);
 
   if (!string.IsNullOrEmpty(Bio_Frame.Ini.m_Arzt))
   {
-    RchHilfstxt.Y = RchKommentar.Bottom - (int)dreihoehe;
-    RchHilfstxt.Height = (int)dreihoehe;
+    RchHilfstxt.Y = RchKommentar.Bottom - (int)zeilenhoehe;
+    RchHilfstxt.Height = (int)zeilenhoehe;
     pg.DrawString("( " + Bio_Frame.Ini.m_Arzt + " )", pstdfont, XBrushes.Black, RchHilfstxt, Zentriert);
   }
 

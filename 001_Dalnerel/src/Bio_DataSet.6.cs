@@ -49,7 +49,7 @@ namespace Dalnerel
             textrahmen.Y = ergebnisrahmen.Top + 1.0;
             textrahmen.Height = 5.0 * mmhoehe;
             textrahmen.X = ergebnisrahmenLinks;
-            textrahmen.Width = ((double)linie0) - ergebnisrahmen.Left;
+            textrahmen.Width = linie0 - ergebnisrahmen.Left;
             textrahmen.Height *= 2.0;
             pg.DrawString(Bio_Frame.Ini.m_Formtext[12], pfettfont, XBrushes.Black, textrahmen, Linksbuendig);
             textrahmen.Height /= 2.0;
@@ -85,7 +85,7 @@ namespace Dalnerel
             pg.DrawString(Bio_Frame.Ini.m_Formtext[13], pfettfont, XBrushes.Black, textrahmen, LinksObenbuendig);
 
             //Wert-Spalten
-            int wertBeginn = (int)ergebnisrahmen.Right - mittelinie;
+            int balkenBereich = (int)ergebnisrahmen.Right - mittelinie;
             
             // Seven class columns, 0 to 6, share the right half of the result frame equally.
             double werteSpaltenBreite = (ergebnisrahmen.Right - mittelinie) / 7;
@@ -335,9 +335,9 @@ namespace Dalnerel
                 }
                 // Rows with no allergen name, or whose name contains IgE or CCD, get no class
                 // number and no bar. Their value is still printed.
-                bool isIgE = (string.IsNullOrEmpty(ustr) || ustr.IndexOf("IgE") >= 0) || (ustr.IndexOf("CCD") >= 0);
+                bool ohneKlasse = (string.IsNullOrEmpty(ustr) || ustr.IndexOf("IgE") >= 0) || (ustr.IndexOf("CCD") >= 0);
          
-                if (!isIgE)
+                if (!ohneKlasse)
                 {
                     pg.DrawString(evalNumber, pstdfont, XBrushes.Black, textrahmen, Zentriert);
                 }
@@ -384,7 +384,7 @@ namespace Dalnerel
                 if (uwert > max) uwert = max;
                 if (uwert < min) uwert = min;
 
-                if (!isIgE && uwert > 0.15)
+                if (!ohneKlasse && uwert > 0.15)
                 {
                     if (uwert > max) uwert = max;
 
@@ -416,10 +416,10 @@ namespace Dalnerel
                     }
                     else
                     {
-                        // Uses a single logarithmic scale from min to 100 across wertBeginn, so
+                        // Uses a single logarithmic scale from min to 100 across balkenBereich, so
                         // 100 kU/l and above reach the full width.
                         double xn = Math.Log10(Math.Min(uwert, 100.0) / min);
-                        rect.Width = (int)(wertBeginn * xn / Math.Log10(100.0 / min));
+                        rect.Width = (int)(balkenBereich * xn / Math.Log10(100.0 / min));
                     }
                     // Fills the bar, outlines it, then draws the outline again one unit lower and
                     // to the right to make the edge look thicker.
@@ -572,18 +572,18 @@ namespace Dalnerel
             double b_Saeule = b_Allergen + 0.28 * ergebnisrahmen.Width;
             double b_Menge = b_Saeule + 0.04 * ergebnisrahmen.Width;
             double b_Test = b_Menge + 0.08 * ergebnisrahmen.Width;
-            double myright = ergebnisrahmen.Right - b_Test;
+            double grafikBreite = ergebnisrahmen.Right - b_Test;
             double logbereich = Math.Log10(100 / 0.15);
 
             // Rows 0..7 are skipped in normal mode, as on screen.
-            int AllerCount = 8;
-            if (Bio_Frame.Ini.m_Testversion) AllerCount = 0;
+            int ersterStreifen = 8;
+            if (Bio_Frame.Ini.m_Testversion) ersterStreifen = 0;
 
             bool VetDilution = kit == 3;					// Haben wir das EuroVet-Testkit ???
-            double x_3i = b_Test + myright * Math.Log10(0.5 / 0.15) / logbereich;
-            double x_7i = b_Test + myright * Math.Log10(1.0 / 0.15) / logbereich;
-            double x_13i = b_Test + myright * Math.Log10(2.0 / 0.15) / logbereich;
-            double x_133i = b_Test + myright * Math.Log10(20 / 0.15) / logbereich;
+            double x_3i = b_Test + grafikBreite * Math.Log10(0.5 / 0.15) / logbereich;
+            double x_7i = b_Test + grafikBreite * Math.Log10(1.0 / 0.15) / logbereich;
+            double x_13i = b_Test + grafikBreite * Math.Log10(2.0 / 0.15) / logbereich;
+            double x_133i = b_Test + grafikBreite * Math.Log10(20 / 0.15) / logbereich;
 
             // Beschriftung der Grafikspalte
             XRect rc = ergebnisrahmen;
@@ -614,7 +614,7 @@ namespace Dalnerel
             rc.Y = rc.Bottom;
             rc.Height = Zeilenabstand;
             double tempTop = rc.Top;
-            for (int i = AllerCount; i < Bio_Frame.Ini.m_Kits[kit].Streifenzahl; i++)
+            for (int i = ersterStreifen; i < Bio_Frame.Ini.m_Kits[kit].Streifenzahl; i++)
             {
                 rc.Y = rc.Bottom + Zeilenabstand;				// Aktuelle Zeile
                 rc.Height = Zeilenhoehe;
@@ -645,7 +645,7 @@ namespace Dalnerel
 
                 // Balken auf 0.15 bis 100 kU/l abgeschnitten, von Grau nach Orangerot jenseits der 2.0-Marke
                 dw = Math.Log10(Math.Min(100.0, Math.Max(0.15, dw)) / 0.15);
-                XRect fl_rc = new XRect(b_Test, rc.Top + 1, myright * dw / logbereich, rc.Height - 2);
+                XRect fl_rc = new XRect(b_Test, rc.Top + 1, grafikBreite * dw / logbereich, rc.Height - 2);
                 int iw = (int)(63 * Math.Max(0, fl_rc.Right - x_13i) / (ergebnisrahmen.Right - x_13i));
                 graph.DrawRectangle(Stift, XPinsel(new SolidBrush(Color.FromArgb(192 + iw, 192 - iw * 2, 192 - iw * 3))), fl_rc);
             }

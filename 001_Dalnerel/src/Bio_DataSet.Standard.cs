@@ -26,12 +26,12 @@ namespace Dalnerel
 		    var faktorhoehe= 4.8 * mmhoehe;
 		    if(aktchip.Is_Chip33) faktorhoehe= 4.0 * mmhoehe;
 
-			var linkersendebereich= (int)(ergebnisrahmen.Left + 2.0 * mmbreite);
+			var allergenLinks= (int)(ergebnisrahmen.Left + 2.0 * mmbreite);
 
 			var frame0Boundary			= (int)((druckrahmen.Left + druckrahmen.Right) / 2.0);
 			// Splits the left half: the result column starts two thirds of the way from the left
 			// edge to the page middle, and the graphic column two thirds further on.
-			var frame1stResultBoundary	= (2 * frame0Boundary + linkersendebereich) / 3;
+			var frame1stResultBoundary	= (2 * frame0Boundary + allergenLinks) / 3;
 			var frame1stGraphicBoundary	= (2 * frame1stResultBoundary + frame0Boundary) / 3;
 			// Widens the result column by a quarter to the left. Example: graphic boundary 300 and
 			// result boundary 260 give 300 - 5*40/4 = 250.
@@ -41,7 +41,7 @@ namespace Dalnerel
 			r.Y= ergebnisrahmen.Top + 1;
 
 			r.Height= 5.0 * mmhoehe;
-		    r.X= linkersendebereich;
+		    r.X= allergenLinks;
 			r.Width= frame1stResultBoundary - ergebnisrahmen.Left;
 			// The title gets a double-height box; the height is halved again right after, so the
 			// rows below keep using 5 mm.
@@ -80,30 +80,30 @@ namespace Dalnerel
 
 			var maximumWert= 350;
 			var entscheidungswert= 0.35;
-			int l3; int l2; int l1; int l4; int l5; int l6;
+			int grenze1; int grenze2; int grenze3; int grenze4; int grenze5; int grenze6;
 			if (aktchip.Is_EuroBio)
 			{
 				maximumWert= 350;
 				entscheidungswert= 0.35;
-				l3= frame0Boundary;
-				l2= frame0Boundary + (int)(sechstel);
-				l1= frame0Boundary + (int)(2 * sechstel);
-				l4= frame0Boundary + (int)(3 * sechstel);
-				l5= frame0Boundary + (int)(4 * sechstel);
-				l6= frame0Boundary + (int)(5 * sechstel);
+				grenze1= frame0Boundary;
+				grenze2= frame0Boundary + (int)(sechstel);
+				grenze3= frame0Boundary + (int)(2 * sechstel);
+				grenze4= frame0Boundary + (int)(3 * sechstel);
+				grenze5= frame0Boundary + (int)(4 * sechstel);
+				grenze6= frame0Boundary + (int)(5 * sechstel);
 
 				r.X = frame0Boundary + (int)(mmbreite);
 				r.Width = (int)(sechstel);
 				pg.DrawString("1" , pkleinfettfont, XBrushes.Black, r, Zentriert);
-				r.X = l2 + (int)(mmbreite);
+				r.X = grenze2 + (int)(mmbreite);
 				pg.DrawString("2" , pkleinfettfont, XBrushes.Black, r, Zentriert);
-				r.X = l1 + (int)(mmbreite);
+				r.X = grenze3 + (int)(mmbreite);
 				pg.DrawString("3" , pkleinfettfont, XBrushes.Black, r, Zentriert);
-				r.X = l4 + (int)(mmbreite);
+				r.X = grenze4 + (int)(mmbreite);
 				pg.DrawString("4" , pkleinfettfont, XBrushes.Black, r, Zentriert);
-				r.X = l5 + (int)(mmbreite);
+				r.X = grenze5 + (int)(mmbreite);
 				pg.DrawString("5" , pkleinfettfont, XBrushes.Black, r, Zentriert);
-				r.X = l6 + (int)(mmbreite);
+				r.X = grenze6 + (int)(mmbreite);
 				pg.DrawString("6" , pkleinfettfont, XBrushes.Black, r, Zentriert);
 			}
 			else
@@ -113,28 +113,28 @@ namespace Dalnerel
 				// Class lines sit at log10(value/0.15) / log10(100/0.15) of the right half, so
 				// 0.35 lands at about 13 % of d and 17.5 at about 73 %. The values are scaled by
 				// 1000 to match maximumWert/entscheidungswert = 100/0.15.
-				l3= frame0Boundary + (int)(d * System.Math.Log10(350 / 150.0) / System.Math.Log10(maximumWert / entscheidungswert));
-				l2= frame0Boundary + (int)(d * System.Math.Log10(700 / 150.0) / System.Math.Log10(maximumWert/ entscheidungswert));
-				l1= frame0Boundary + (int)(d * System.Math.Log10(3500 / 150.0) / System.Math.Log10(maximumWert / entscheidungswert));
-				l4= frame0Boundary + (int)(d * System.Math.Log10(17500 / 150.0) / System.Math.Log10(maximumWert / entscheidungswert));
-				// With no class 5 or 6 line here, l5 and l6 fall on the right frame edge, so their
+				grenze1= frame0Boundary + (int)(d * System.Math.Log10(350 / 150.0) / System.Math.Log10(maximumWert / entscheidungswert));
+				grenze2= frame0Boundary + (int)(d * System.Math.Log10(700 / 150.0) / System.Math.Log10(maximumWert/ entscheidungswert));
+				grenze3= frame0Boundary + (int)(d * System.Math.Log10(3500 / 150.0) / System.Math.Log10(maximumWert / entscheidungswert));
+				grenze4= frame0Boundary + (int)(d * System.Math.Log10(17500 / 150.0) / System.Math.Log10(maximumWert / entscheidungswert));
+				// With no class 5 or 6 line here, grenze5 and grenze6 fall on the right frame edge, so their
 				// vertical lines below coincide with it.
-				l5= l6= (int)ergebnisrahmen.Right;
+				grenze5= grenze6= (int)ergebnisrahmen.Right;
 
-				r.X = (int)(frame0Boundary + (int)(mmbreite));
-				r.Width = (int)(l3 - frame0Boundary);
+				r.X = frame0Boundary + (int)(mmbreite);
+				r.Width = grenze1 - frame0Boundary;
 				pg.DrawString("0" , pkleinfettfont, XBrushes.Black, r, Zentriert);
-				r.X = (int)(l3 + (int)(mmbreite));
-				r.Width = (int)(l2 - r.Left);
+				r.X = grenze1 + (int)(mmbreite);
+				r.Width = (int)(grenze2 - r.Left);
 				pg.DrawString("1" , pkleinfettfont, XBrushes.Black, r, Zentriert);
-				r.X = (int)(l2 + (int)(mmbreite));
-				r.Width = (int)(l1 - r.Left);
+				r.X = grenze2 + (int)(mmbreite);
+				r.Width = (int)(grenze3 - r.Left);
 				pg.DrawString("2" , pkleinfettfont, XBrushes.Black, r, Zentriert);
-				r.X = (int)(l1 + (int)(mmbreite));
-				r.Width = l4 - r.Left;
+				r.X = grenze3 + (int)(mmbreite);
+				r.Width = grenze4 - r.Left;
 				pg.DrawString("3" , pkleinfettfont, XBrushes.Black, r, Zentriert);
-				r.X = l4 + (int)(mmbreite);
-				r.Width = ergebnisrahmen.Right - l4;
+				r.X = grenze4 + (int)(mmbreite);
+				r.Width = ergebnisrahmen.Right - grenze4;
 				pg.DrawString("4 + 5" , pkleinfettfont, XBrushes.Black, r, Zentriert);
 			}
 
@@ -149,32 +149,32 @@ namespace Dalnerel
 			// This y is the horizontal rule between the header and the scale row. The class lines
 			// are drawn above it and again below the result start, which leaves the scale labels
 			// uncrossed.
-			var yDrehpunkt= (int)(r.Top) - 1;
-			if (!aktchip.Is_EuroBio) pg.DrawRectangle(KastenBrush, frame1stResultBoundary, yDrehpunkt, frame1stGraphicBoundary - frame1stResultBoundary, r.Bottom - yDrehpunkt);
-			pg.DrawLine(Stift, frame1stGraphicBoundary, yDrehpunkt, ergebnisrahmen.Right, yDrehpunkt);
+			var kopfzeileOben= (int)(r.Top) - 1;
+			if (!aktchip.Is_EuroBio) pg.DrawRectangle(KastenBrush, frame1stResultBoundary, kopfzeileOben, frame1stGraphicBoundary - frame1stResultBoundary, r.Bottom - kopfzeileOben);
+			pg.DrawLine(Stift, frame1stGraphicBoundary, kopfzeileOben, ergebnisrahmen.Right, kopfzeileOben);
 
 			r.Y += 2 * mmhoehe;
 			r.Height -= 2 * mmhoehe;
 			if (!aktchip.Is_EuroBio) pg.DrawString("0.15" , pkleinfont, XBrushes.Black, r, Linksbuendig);
-			r.X = (int)(l3 - (int)(2.2 * mmbreite));
+			r.X = grenze1 - (int)(2.2 * mmbreite);
 			r.Width = ergebnisrahmen.Right - r.Left;
 			pg.DrawString("0.35" , pkleinfont, XBrushes.Black, r, Linksbuendig);
-			r.X = (int)(l2 - (int)(2.2 * mmbreite));
+			r.X = grenze2 - (int)(2.2 * mmbreite);
 			r.Width = ergebnisrahmen.Right - r.Left;
 			pg.DrawString("0.70" , pkleinfont, XBrushes.Black, r, Linksbuendig);
-			r.X = (int)(l1 - (int)(2.1 * mmbreite));
+			r.X = grenze3 - (int)(2.1 * mmbreite);
 			r.Width = ergebnisrahmen.Right - r.Left;
 			pg.DrawString("3.5" , pkleinfont, XBrushes.Black, r, Linksbuendig);
-			r.X = l4 - (int)(2.6 * mmbreite);
+			r.X = grenze4 - (int)(2.6 * mmbreite);
 			r.Width = ergebnisrahmen.Right - r.Left;
 			pg.DrawString("17.5" , pkleinfont, XBrushes.Black, r, Linksbuendig);
 
 			if (aktchip.Is_EuroBio)
 			{
-				r.X = l5 - (int)(1.6 * mmbreite);
+				r.X = grenze5 - (int)(1.6 * mmbreite);
 				r.Width = ergebnisrahmen.Right - r.Left;
 				pg.DrawString("50" , pkleinfont, XBrushes.Black, r, Linksbuendig);
-				r.X = l6 - (int)(2.0 * mmbreite);
+				r.X = grenze6 - (int)(2.0 * mmbreite);
 				r.Width = ergebnisrahmen.Right - r.Left;
 				pg.DrawString("100" , pkleinfont, XBrushes.Black, r, Linksbuendig);
 			}
@@ -209,8 +209,8 @@ namespace Dalnerel
 			}
 
 			r.Height = faktorhoehe;
-			r.X = linkersendebereich;
-			r.Width = ergebnisrahmen.Right - linkersendebereich;
+			r.X = allergenLinks;
+			r.Width = ergebnisrahmen.Right - allergenLinks;
 			r.Y += 3;
 			// Allergen names first, one per row. After the loop r.Bottom fixes the frame height
 			// used for all lines drawn below.
@@ -230,28 +230,28 @@ namespace Dalnerel
 			pg.DrawLine(Stift, ergebnisrahmen.Left, ergebnisrahmen.Bottom, ergebnisrahmen.Right, ergebnisrahmen.Bottom);
 			pg.DrawLine(Stift, ergebnisrahmen.Left, ergebnisrahmen.Top, ergebnisrahmen.Right, ergebnisrahmen.Top);
 			pg.DrawLine(Stift, frame1stResultBoundary, ergebnisrahmen.Top, frame1stResultBoundary, ergebnisrahmen.Bottom);
-			pg.DrawLine(Stift, frame1stGraphicBoundary, yDrehpunkt, frame1stGraphicBoundary, ergebnisrahmen.Bottom);
+			pg.DrawLine(Stift, frame1stGraphicBoundary, kopfzeileOben, frame1stGraphicBoundary, ergebnisrahmen.Bottom);
 
-			pg.DrawLine(Stift, frame0Boundary, ergebnisrahmen.Top, frame0Boundary, yDrehpunkt);
+			pg.DrawLine(Stift, frame0Boundary, ergebnisrahmen.Top, frame0Boundary, kopfzeileOben);
 			pg.DrawLine(Stift, frame0Boundary, yResultEntries, frame0Boundary, ergebnisrahmen.Bottom);
-			pg.DrawLine(Stift, l3, ergebnisrahmen.Top, l3, yDrehpunkt);
-			pg.DrawLine(Stift, l3, yResultEntries, l3, ergebnisrahmen.Bottom);
-			pg.DrawLine(Stift, l2, ergebnisrahmen.Top, l2, yDrehpunkt);
-			pg.DrawLine(Stift, l2, yResultEntries, l2, ergebnisrahmen.Bottom);
-			pg.DrawLine(Stift, l1,ergebnisrahmen.Top, l1, yDrehpunkt);
-			pg.DrawLine(Stift, l1, yResultEntries, l1, ergebnisrahmen.Bottom);
-			pg.DrawLine(Stift, l4,ergebnisrahmen.Top, l4, yDrehpunkt);
-			pg.DrawLine(Stift, l4, yResultEntries, l4, ergebnisrahmen.Bottom);
-			pg.DrawLine(Stift, l5,ergebnisrahmen.Top, l5, yDrehpunkt);
-			pg.DrawLine(Stift, l5, yResultEntries, l5, ergebnisrahmen.Bottom);
-			pg.DrawLine(Stift, l6,ergebnisrahmen.Top, l6, yDrehpunkt);
-			pg.DrawLine(Stift, l6, yResultEntries, l6, ergebnisrahmen.Bottom);
+			pg.DrawLine(Stift, grenze1, ergebnisrahmen.Top, grenze1, kopfzeileOben);
+			pg.DrawLine(Stift, grenze1, yResultEntries, grenze1, ergebnisrahmen.Bottom);
+			pg.DrawLine(Stift, grenze2, ergebnisrahmen.Top, grenze2, kopfzeileOben);
+			pg.DrawLine(Stift, grenze2, yResultEntries, grenze2, ergebnisrahmen.Bottom);
+			pg.DrawLine(Stift, grenze3,ergebnisrahmen.Top, grenze3, kopfzeileOben);
+			pg.DrawLine(Stift, grenze3, yResultEntries, grenze3, ergebnisrahmen.Bottom);
+			pg.DrawLine(Stift, grenze4,ergebnisrahmen.Top, grenze4, kopfzeileOben);
+			pg.DrawLine(Stift, grenze4, yResultEntries, grenze4, ergebnisrahmen.Bottom);
+			pg.DrawLine(Stift, grenze5,ergebnisrahmen.Top, grenze5, kopfzeileOben);
+			pg.DrawLine(Stift, grenze5, yResultEntries, grenze5, ergebnisrahmen.Bottom);
+			pg.DrawLine(Stift, grenze6,ergebnisrahmen.Top, grenze6, kopfzeileOben);
+			pg.DrawLine(Stift, grenze6, yResultEntries, grenze6, ergebnisrahmen.Bottom);
 			pg.DrawLine(Stift, ergebnisrahmen.Right, ergebnisrahmen.Top, ergebnisrahmen.Right, ergebnisrahmen.Bottom);
 
 		    // Starts one row above the first entry, because each pass advances r.Y by a row before
 		    // drawing.
 		    r.Y = yResultEntries - faktorhoehe;
-			var Messwert = string.Empty;
+			var wertText = string.Empty;
 			r.Height = faktorhoehe;
 
 			for (int si = streifenStart; si < streifenMax; ++si)
@@ -259,26 +259,26 @@ namespace Dalnerel
 				r.Y = r.Bottom + 1;
 				r.X = frame1stResultBoundary;
 				r.Width = frame1stGraphicBoundary - frame1stResultBoundary;
-		        double aufgerundet = aktchip.GetUwert(si);
-				var messwert = "0";
+		        double wert = aktchip.GetUwert(si);
+				var klasse = "0";
 
 				Color farbe = Color.FromArgb(254, 1, 1);				// rot pur
-				double farbeAnteilWeiß = 0.0;
+				double rotAnteil = 0.0;
 				// The checks run in ascending order, so the last threshold reached sets the class.
 				// Higher classes mix in more white: class 6 is almost pale.
-				if (aufgerundet >= 0.35) { messwert = "1"; farbeAnteilWeiß = 0.1; }
-				if (aufgerundet >= 0.7) { messwert = "2"; farbeAnteilWeiß = 0.2; }
-				if (aufgerundet >= 3.5) { messwert = "3"; farbeAnteilWeiß = 0.3; }
-				if (aufgerundet >= 17.5) { messwert = "4"; farbeAnteilWeiß = 0.5; }
-				if (aufgerundet >= 50) { messwert = "5"; farbeAnteilWeiß = 0.7; }
-				if (aufgerundet >= 100) { messwert = "6"; farbeAnteilWeiß = 0.95; }
+				if (wert >= 0.35) { klasse = "1"; rotAnteil = 0.1; }
+				if (wert >= 0.7) { klasse = "2"; rotAnteil = 0.2; }
+				if (wert >= 3.5) { klasse = "3"; rotAnteil = 0.3; }
+				if (wert >= 17.5) { klasse = "4"; rotAnteil = 0.5; }
+				if (wert >= 50) { klasse = "5"; rotAnteil = 0.7; }
+				if (wert >= 100) { klasse = "6"; rotAnteil = 0.95; }
 
 				// Example, class 3 (0.3): R = 240 - (int)(1*0.3) = 240 and G = 240 -
 				// (int)(255*0.3) = 164.
 				farbe = Color.FromArgb(
-					System.Math.Max(1, 240 - (int)((255 - farbe.R) * farbeAnteilWeiß)),
-					System.Math.Max(1, 240 - (int)((256 - farbe.G) * farbeAnteilWeiß)),
-					System.Math.Max(1, 240 - (int)((255 - farbe.B) * farbeAnteilWeiß))
+					System.Math.Max(1, 240 - (int)((255 - farbe.R) * rotAnteil)),
+					System.Math.Max(1, 240 - (int)((256 - farbe.G) * rotAnteil)),
+					System.Math.Max(1, 240 - (int)((255 - farbe.B) * rotAnteil))
 				);
 				SolidBrush balkenfg = new SolidBrush(farbe);
 				XBrush balken = XPinsel(balkenfg);
@@ -289,49 +289,49 @@ namespace Dalnerel
 				// nor a bar. The value is still printed.
 				var non_spec = string.IsNullOrEmpty(allergen)|| allergen.IndexOf("CCD") >= 0;
 
-				if (!non_spec) pg.DrawString(messwert, pstdfont, XBrushes.Black, r, Zentriert);
+				if (!non_spec) pg.DrawString(klasse, pstdfont, XBrushes.Black, r, Zentriert);
 
 				r.X = frame1stGraphicBoundary;
 				r.Width = frame0Boundary - frame1stGraphicBoundary;
-				if (aufgerundet > 100)
+				if (wert > 100)
 				{
 					// Mach mal Leerzeichen am Ende, damit es von der Ausrichtung her nicht passt
-					Messwert = ">100 ";
+					wertText = ">100 ";
 					r.Width = 3 * r.Width / 5;
-					pg.DrawString(Messwert, pstdfont, XBrushes.Black, r, Zentriert);
+					pg.DrawString(wertText, pstdfont, XBrushes.Black, r, Zentriert);
 				}
-				else if (aufgerundet >= 10)
+				else if (wert >= 10)
 				{
 					// Rounds up from .6 upward, so 12.6 prints as 13 and 12.5 as 12.
-					Messwert = string.Format("{0:D}", (int)(aufgerundet + .4));
+					wertText = string.Format("{0:D}", (int)(wert + .4));
 					r.Width = 3 * r.Width / 5;
-					pg.DrawString(Messwert, pstdfont, XBrushes.Black, r, Zentriert);
+					pg.DrawString(wertText, pstdfont, XBrushes.Black, r, Zentriert);
 				}
 				else
 				{
-					if(aufgerundet >= 1) Messwert = string.Format("{0:F1}", aufgerundet);
-					else if(aufgerundet < 0.15) Messwert = "<0.15";
-					else Messwert = string.Format("{0:F2}", aufgerundet);
+					if(wert >= 1) wertText = string.Format("{0:F1}", wert);
+					else if(wert < 0.15) wertText = "<0.15";
+					else wertText = string.Format("{0:F2}", wert);
 
 					// Forces a decimal point whatever the culture decimal separator is.
-					int komma= Messwert.IndexOf('.');
-					if(komma < 0) komma= Messwert.IndexOf(',');
-					var vorkomma= Messwert.Substring(0,komma);
-					Messwert = vorkomma + "." + Messwert.Substring(komma+1);
+					int komma= wertText.IndexOf('.');
+					if(komma < 0) komma= wertText.IndexOf(',');
+					var vorkomma= wertText.Substring(0,komma);
+					wertText = vorkomma + "." + wertText.Substring(komma+1);
 					r.Width = 3 * r.Width / 5;
-					pg.DrawString(Messwert, pstdfont, XBrushes.Black, r, Zentriert);
+					pg.DrawString(wertText, pstdfont, XBrushes.Black, r, Zentriert);
 				}
 
 				// Trennungsstrich im Ergebnisbereich
 				if(si != streifenMax-1) pg.DrawLine(Stift, ergebnisrahmen.Left, r.Bottom - 0.5 * mmhoehe, frame0Boundary, r.Bottom - 0.5 * mmhoehe);
 
 				// normale Streifen
-				if (aufgerundet > maximumWert) aufgerundet = maximumWert;
-				if (aufgerundet < entscheidungswert) aufgerundet = entscheidungswert;
+				if (wert > maximumWert) wert = maximumWert;
+				if (wert < entscheidungswert) wert = entscheidungswert;
 				// The bar starts only above 0.35, so class 0 draws nothing.
-				if (!non_spec && aufgerundet > 0.35)
+				if (!non_spec && wert > 0.35)
 				{
-					if (aufgerundet > maximumWert) aufgerundet = maximumWert;
+					if (wert > maximumWert) wert = maximumWert;
 					XRect s = r;
 					s.Y += 0.5 * mmhoehe;
 					s.Height -= 2 * mmhoehe;
@@ -340,17 +340,17 @@ namespace Dalnerel
 					{
 						// Each class band is a log interpolation across one sixth. Example: 1.4
 						// gives sechstel*(1 + log 2/log 5), about 1.43 sixths.
-						if (aufgerundet < 0.7) s.Width = (int)(sechstel * System.Math.Log10(aufgerundet / 0.35) / System.Math.Log10(2));
-						else if (aufgerundet < 3.5) s.Width = (int)(sechstel * (1 + System.Math.Log10(aufgerundet / 0.7) / System.Math.Log10(5)));
-						else if (aufgerundet < 17.5) s.Width = (int)(sechstel * (2 + System.Math.Log10(aufgerundet / 3.5) / System.Math.Log10(5)));
-						else if (aufgerundet < 50) s.Width = (int)(sechstel * (3 + System.Math.Log10(aufgerundet / 17.5) / System.Math.Log10(2.857142857142857)));
-						else if (aufgerundet < 100) s.Width = (int)(sechstel * (4 + System.Math.Log10(aufgerundet / 50.0) / System.Math.Log10(2)));
-						else s.Width = (int)(sechstel * (5 + System.Math.Log10(aufgerundet / 100.0) / System.Math.Log10(maximumWert / 100.0)));
+						if (wert < 0.7) s.Width = (int)(sechstel * System.Math.Log10(wert / 0.35) / System.Math.Log10(2));
+						else if (wert < 3.5) s.Width = (int)(sechstel * (1 + System.Math.Log10(wert / 0.7) / System.Math.Log10(5)));
+						else if (wert < 17.5) s.Width = (int)(sechstel * (2 + System.Math.Log10(wert / 3.5) / System.Math.Log10(5)));
+						else if (wert < 50) s.Width = (int)(sechstel * (3 + System.Math.Log10(wert / 17.5) / System.Math.Log10(2.857142857142857)));
+						else if (wert < 100) s.Width = (int)(sechstel * (4 + System.Math.Log10(wert / 50.0) / System.Math.Log10(2)));
+						else s.Width = (int)(sechstel * (5 + System.Math.Log10(wert / 100.0) / System.Math.Log10(maximumWert / 100.0)));
 					}
 					else
 					{
 						// For 100 this gives the full width d, and for 0.15 a width of zero.
-						double skal = System.Math.Log10(aufgerundet / entscheidungswert);
+						double skal = System.Math.Log10(wert / entscheidungswert);
 						s.Width = (int)((d) * skal / System.Math.Log10(maximumWert / entscheidungswert));
 					}
 					pg.DrawRectangle(balken, s);
@@ -377,9 +377,9 @@ namespace Dalnerel
 				pg.DrawString(legendenText, perklfont, XBrushes.Black, r3, LinksObenbuendig);
 			}
 
-			double unteresDrittel = ergebnisrahmen.Bottom + legendenstufen;
-			var r2 = new XRect(druckrahmen.Left,unteresDrittel + absatz,druckrahmen.Width,70);
-			var mittelwert = (druckrahmen.Left + druckrahmen.Right) / 2.0;
+			double legendeUnten = ergebnisrahmen.Bottom + legendenstufen;
+			var r2 = new XRect(druckrahmen.Left,legendeUnten + absatz,druckrahmen.Width,70);
+			var seitenmitte = (druckrahmen.Left + druckrahmen.Right) / 2.0;
 
 			r.X= r2.Left;
 			r.Width= r2.Width / 2;
@@ -392,7 +392,7 @@ namespace Dalnerel
 					pg.DrawString(Bio_Frame.Ini.m_Printtext[5], pstdfont, XBrushes.Black, r, Linksbuendig);
 				else pg.DrawString(Bio_Frame.Ini.m_Printtext[6], pstdfont, XBrushes.Black, r, Linksbuendig);
 				r.Y = druckrahmen.Bottom - 50;
-				r.X = mittelwert;
+				r.X = seitenmitte;
 				r.Width = r2.Width / 2;
 				r.Height = (int)(faktorhoehe);
 				pg.DrawString(Bio_Frame.Ini.m_Printtext[4], pstdfont, XBrushes.Black, r, Linksbuendig);
@@ -414,7 +414,7 @@ namespace Dalnerel
 				pg.DrawLine(Stift_duenn, frame1stGraphicBoundary, r2.Top, frame1stGraphicBoundary, r2.Bottom);
 				pg.DrawLine(Stift_duenn, frame0Boundary, r2.Top, frame0Boundary, r2.Bottom);
 				pg.DrawLine(Stift_duenn, u1, r2.Top, u1, r2.Bottom);
-				pg.DrawLine(Stift, mittelwert, r2.Top, mittelwert, r2.Bottom);
+				pg.DrawLine(Stift, seitenmitte, r2.Top, seitenmitte, r2.Bottom);
 				r.Y = r2.Top;
 				r.Height = r2.Height / 5;
 				r.X = r2.Left;
@@ -425,10 +425,10 @@ namespace Dalnerel
 				pg.DrawString(Bio_Frame.Ini.m_Printtext[2] + " IgE [kU/l]", perklfettfont, XBrushes.Black, r, Zentriert);
 				r.X = frame1stGraphicBoundary + 2;
 				r.Y += 2;
-				r.Width = mittelwert - frame1stGraphicBoundary;
+				r.Width = seitenmitte - frame1stGraphicBoundary;
 				pg.DrawString(Bio_Frame.Ini.m_Printtext[3], perklfettfont, XBrushes.Black, r, Linksbuendig);
 				r.Y -= 2;
-				r.X = mittelwert;
+				r.X = seitenmitte;
 				r.Width = frame0Boundary - r.Left;
 				pg.DrawString(Bio_Frame.Ini.m_Formtext[13], perklfettfont, XBrushes.Black, r, Zentriert);
 				r.X = frame0Boundary;
@@ -447,13 +447,13 @@ namespace Dalnerel
 					r.Width = frame1stResultBoundary - r.Left;
 					pg.DrawString(string.Format("{0:D}", u), perklfont, XBrushes.Black, r, Zentriert);
 					r.X = frame1stResultBoundary;
-					r.Width = (int)(frame1stGraphicBoundary - frame1stResultBoundary);
+					r.Width = frame1stGraphicBoundary - frame1stResultBoundary;
 					if (u == 0) pg.DrawString("<0.35", perklfont, XBrushes.Black, r, Zentriert);
 					else if (u == 1) pg.DrawString("0.35 - <0.7", perklfont, XBrushes.Black, r, Zentriert);
 					else if (u == 2) pg.DrawString("0.7 - <3.5", perklfont, XBrushes.Black, r, Zentriert);
 					else pg.DrawString("3.5 - <17.5", perklfont, XBrushes.Black, r, Zentriert);
 					r.X = frame1stGraphicBoundary + 2;
-					r.Width = mittelwert - frame1stGraphicBoundary;
+					r.Width = seitenmitte - frame1stGraphicBoundary;
 					r.Y += 2;
 					// Explanation texts are cut to 38 characters so they fit their table column.
 					if (Bio_Frame.Ini.m_Erklaertext[u].Length > 38)
@@ -464,7 +464,7 @@ namespace Dalnerel
 				for (int u = 4; u < 7; u++)
 				{
 					r.Y = r2.Top + (u - 3) * r2.Height / 5;
-					r.X = mittelwert;
+					r.X = seitenmitte;
 					r.Width = frame0Boundary - r.Left;
 					pg.DrawString(string.Format("{0:D}", u), perklfont, XBrushes.Black, r, Zentriert);
 					r.X = frame0Boundary;
@@ -513,7 +513,7 @@ namespace Dalnerel
 				double skal = 1;
 				if (r4.Height / vorhandzeilen < r.Height)
 				{
-					skal = (double)r4.Height / vorhandzeilen / r.Height;
+					skal = r4.Height / vorhandzeilen / r.Height;
 					r.Height = (int)(r.Height * skal);
 					// This replaces the shared field font, so every later use of pgrossfont keeps
 					// the smaller size.

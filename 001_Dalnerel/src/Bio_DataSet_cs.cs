@@ -111,24 +111,24 @@ namespace Dalnerel
                 for (int d = 0; d < 8; d++)
                 {
                     string wstr = Bio_Frame.Ini.m_Adresse[d];
-                    XFont x1 = pstdfont;
+                    XFont schrift = pstdfont;
                     arect.Height = rowheight + mmhoehe / 2;
 
                     if ((!string.IsNullOrEmpty(wstr)) && (wstr.Length > 1) && (wstr[0] == '/'))
                     {
-                        int z = wstr[1] & 3;
+                        int stil = wstr[1] & 3;
                         wstr = wstr.Substring(2);
-                        switch (z)
+                        switch (stil)
                         {
                             case 1:
-                                x1 = pgrossfont;
+                                schrift = pgrossfont;
                                 arect.Height += mmhoehe;
                                 break;
                             case 2:
-                                x1 = pfettfont;
+                                schrift = pfettfont;
                                 break;
                             case 3:
-                                x1 = pgrossfettfont;
+                                schrift = pgrossfettfont;
                                 arect.Height += mmhoehe;
                                 break;
                         };
@@ -141,7 +141,7 @@ namespace Dalnerel
                     }
                     else
                     {
-                        gr.DrawString(wstr, x1, XBrushes.Black, arect, Linksbuendig);
+                        gr.DrawString(wstr, schrift, XBrushes.Black, arect, Linksbuendig);
                         arect.Y = arect.Bottom;
                     }
                 }
@@ -149,31 +149,31 @@ namespace Dalnerel
 
             //***** Logo *****
 
-            Bitmap lb = null;
+            Bitmap logoBild = null;
             
             // A missing logo aborts the whole report before anything is saved.
-            try { lb = new Bitmap(Bio_Frame.Ini.m_LogoFile); }
+            try { logoBild = new Bitmap(Bio_Frame.Ini.m_LogoFile); }
             catch { Bio_Frame.m_MainFrame.Abort("Logo file " + Bio_Frame.Ini.m_LogoFile + " missing!"); return; }
 
             // Keeps the logo's aspect ratio: when the image is relatively wider than the box, only
             // the height shrinks; e.g. a 60 x 43 mm box with a 2:1 logo becomes 60 x 30 mm.
             // Otherwise only the width shrinks.
-            double scale = (double)lb.Width / (double) lb.Height;
-            if ((double)brect.Width / brect.Height < scale)
+            double scale = (double)logoBild.Width / (double) logoBild.Height;
+            if (brect.Width / brect.Height < scale)
             {
                 brect.Height = brect.Width / scale;
             }
             else brect.Width = brect.Height * scale;
 
-            gr.DrawImage(XBild(lb), brect);
-            lb.Dispose();
+            gr.DrawImage(XBild(logoBild), brect);
+            logoBild.Dispose();
 
             //***** Rahmen 1 gefuellt *****
 
             arect.Y = mrect.Top;
             arect.Height = 5 * mmhoehe;
             arect.X = mrect.Left;
-            arect.Width = (double)xmitte1;
+            arect.Width = xmitte1;
 
             // Form texts may hold a single '&' marker; the first one is removed before printing.
             int woffs = Bio_Frame.Ini.m_Formtext[3].IndexOf('&');
@@ -217,7 +217,7 @@ namespace Dalnerel
             }
 
             arect.Y = mrect.Top;
-            arect.X = (double)xmitte2;
+            arect.X = xmitte2;
             arect.Width = xmitte3 - arect.Left;
 
             woffs = Bio_Frame.Ini.m_Formtext[8].IndexOf('&');
@@ -258,8 +258,8 @@ namespace Dalnerel
             
             // Value column for the first label group: name, first name, then birth date or ID.
             arect.Y = mrect.Top;
-            arect.X = (double)xmitte1;
-            arect.Width = (double)(xmitte2 - xmitte1);
+            arect.X = xmitte1;
+            arect.Width = xmitte2 - xmitte1;
 
             gr.DrawString(chip.Name, pstdfont, XBrushes.Black, arect, Linksbuendig);
             arect.Y += rowheight;
@@ -318,7 +318,7 @@ namespace Dalnerel
             }
 
             arect.Y = mrect.Top;
-            arect.X = (double)xmitte3;
+            arect.X = xmitte3;
             arect.Width = mrect.Right - xmitte3;
             
             int testkit = chip.TestKit;
@@ -341,7 +341,7 @@ namespace Dalnerel
             dta = DateTime.Now;
             gr.DrawString(dta.ToShortDateString() + " (V. 6.03.03 )", pstdfont, XBrushes.Black, arect, Linksbuendig);
             arect.Y += rowheight * 1.1;
-            arect.X = (double)xmitte2;
+            arect.X = xmitte2;
             arect.Width = mrect.Right - xmitte2;
 
             if (chip.Is_EuroBio) { }
@@ -369,10 +369,10 @@ namespace Dalnerel
             {
                 // ZaldeVio naming gives "<kit short>_<order>", so repeated reports for the same
                 // order overwrite each other.
-                string bvorn = Bio_Frame.Ini.GetDasShort(chip.TestKit);
-                string cmitte = "_";
-                string dnachn = chip.AuftragsNummer;
-                filename = bvorn + cmitte + dnachn;
+                string kurzname = Bio_Frame.Ini.GetDasShort(chip.TestKit);
+                string trenner = "_";
+                string auftrag = chip.AuftragsNummer;
+                filename = kurzname + trenner + auftrag;
             }
             else
             {

@@ -24,7 +24,7 @@ namespace Dalnerel
             string kurzbezeichnung = string.Empty;
             if (testkit >= 0)
                 kurzbezeichnung = Bio_Frame.Ini.m_Kits[testkit].Bezeichnung.Substring(0, 3);
-            double mmhoehe2 = 4.8 * mmhoehe;    // Streifenhöhe bestimmen
+            double zeilenhoehe = 4.8 * mmhoehe;    // Streifenhöhe bestimmen
             double IgAnormal = 0.3;
             double IgAlow = 0.15;
             int allergenx = (int)(ergebnisrahmen.Left + (int)(2 * mmbreite));
@@ -82,14 +82,14 @@ namespace Dalnerel
             leftrahmen.Width = mittelx - messwertx + 40;
             pg.DrawString(Bio_Frame.Ini.m_Formtext[20], pfettfont, XBrushes.Black, leftrahmen, LinksObenbuendig);  // "Messwert"
 
-            int allergena0 = (int)(ergebnisrahmen.Right - mitte);
-            // Class boundaries on the same log scale as the bars: x = mitte + allergena0 *
+            int balkenbereich = (int)(ergebnisrahmen.Right - mitte);
+            // Class boundaries on the same log scale as the bars: x = mitte + balkenbereich *
             // log10(v/0.3) / log10(100/0.3). Because 0.30 equals IgAnormal, allergenx0 always
             // lands on mitte itself.
-            int allergenx0 = mitte + (int)(allergena0 * Math.Log10(0.30 / IgAnormal) / (Math.Log10(100 / IgAnormal)));
-            int allergenx1 = mitte + (int)(allergena0 * Math.Log10(0.80 / IgAnormal) / (Math.Log10(100 / IgAnormal)));
-            int allergenx2 = mitte + (int)(allergena0 * Math.Log10(4.50 / IgAnormal) / (Math.Log10(100 / IgAnormal)));
-            int allergenx3 = mitte + (int)(allergena0 * Math.Log10(10 / IgAnormal) / (Math.Log10(100 / IgAnormal)));
+            int allergenx0 = mitte + (int)(balkenbereich * Math.Log10(0.30 / IgAnormal) / (Math.Log10(100 / IgAnormal)));
+            int allergenx1 = mitte + (int)(balkenbereich * Math.Log10(0.80 / IgAnormal) / (Math.Log10(100 / IgAnormal)));
+            int allergenx2 = mitte + (int)(balkenbereich * Math.Log10(4.50 / IgAnormal) / (Math.Log10(100 / IgAnormal)));
+            int allergenx3 = mitte + (int)(balkenbereich * Math.Log10(10 / IgAnormal) / (Math.Log10(100 / IgAnormal)));
             // These thresholds must match the 0.3/0.8/4.5/10 used for allergenx0..3 and the legend
             // texts, or the class numbers will disagree with the drawn grid.
             double x1 = 0.3, x2 = 0.8, x3 = 4.5, x4 = 10.0;
@@ -107,7 +107,7 @@ namespace Dalnerel
             leftrahmen.Width = ergebnisrahmen.Right - leftrahmen.Left;
             pg.DrawString("4", pkleinfettfont, XBrushes.Black, leftrahmen, Zentriert);
             // Moves down past the class-number header row to the axis label row.
-            leftrahmen.Y += (int)mmhoehe2 + (int)mmhoehe;
+            leftrahmen.Y += (int)zeilenhoehe + (int)mmhoehe;
             leftrahmen.Height = (int)(5 * mmhoehe);
             leftrahmen.X = mittelx;
             leftrahmen.Width = mitte - mittelx;
@@ -162,7 +162,7 @@ namespace Dalnerel
             for (int gennr = 8; gennr < azahl; gennr++)  // Allergienamen listen
             {
                 leftrahmen.Y = leftrahmen.Bottom + 1;
-                leftrahmen.Height = (int)(mmhoehe2);
+                leftrahmen.Height = (int)(zeilenhoehe);
                 leftrahmen.X = allergenx;
                 leftrahmen.Width = ergebnisrahmen.Right - allergenx;
                 string aktallergen = string.Empty;
@@ -197,13 +197,13 @@ namespace Dalnerel
             pg.DrawLine(Stift, allergenx3, holdheallergie, allergenx3, ergebnisrahmen.Bottom);
 
             // Hier die Messergebnisse eintragen
-            leftrahmen.Y = holdheallergie - (int)mmhoehe2;	// Eine pseudo-Zeile haben wir ja noch...
+            leftrahmen.Y = holdheallergie - (int)zeilenhoehe;	// Eine pseudo-Zeile haben wir ja noch...
             string s = string.Empty;
-            leftrahmen.Height = (int)(mmhoehe2);
+            leftrahmen.Height = (int)(zeilenhoehe);
             for (int gennr = 8; gennr < azahl; gennr++)  // Allergie-Mittelwert-Listen
             {
                 leftrahmen.Y = leftrahmen.Bottom + 1;
-                leftrahmen.Height = (int)mmhoehe2;
+                leftrahmen.Height = (int)zeilenhoehe;
                 leftrahmen.X = messwertx;
                 leftrahmen.Width = mittelx - messwertx;
                 double wert = aktchip.GetUwert(gennr);
@@ -239,19 +239,19 @@ namespace Dalnerel
                 farbe = Color.FromArgb(Math.Max(1, 240 - (int)((255 - farbe.R) * faktor)),
                 Math.Max(1, 240 - (int)((256 - farbe.G) * faktor)),
                 Math.Max(1, 240 - (int)((255 - farbe.B) * faktor)));
-                SolidBrush barbe = new SolidBrush(farbe);
+                SolidBrush balkenpinsel = new SolidBrush(farbe);
                 string aktallergen = string.Empty;
                 if (testkit >= 0) aktallergen = Bio_Frame.Ini.m_Kits[testkit].Allergen[gennr];
 
                 // Rows whose item name is empty or contains "#tiga#" get no class number and no
                 // bar. Instead the value cell is filled red below 0.5 and silver below 0.8.
-                bool zeichenflag = string.IsNullOrEmpty(aktallergen) || aktallergen.ToLower().IndexOf("#tiga#") >= 0;
+                bool ohneKlasse = string.IsNullOrEmpty(aktallergen) || aktallergen.ToLower().IndexOf("#tiga#") >= 0;
                 aktallergen = aktallergen.Replace("#tiga#", "");
-                if (!zeichenflag)
+                if (!ohneKlasse)
                     pg.DrawString(wertdok, pstdfont, XBrushes.Black, leftrahmen, Zentriert);
                 leftrahmen.X = mittelx;
                 leftrahmen.Width = mitte - mittelx;
-                if (zeichenflag)
+                if (ohneKlasse)
                 {
                     XRect bereich = new XRect();
                     bereich.X = leftrahmen.X + 1;
@@ -290,12 +290,12 @@ namespace Dalnerel
                     // The decimal separator from the current culture, '.' or ',', is always
                     // rewritten to '.'. The "<0.15" text comes from ToString with the current
                     // culture, so it also passes through here.
-                    int ii = s.IndexOf('.');
-                    if (ii < 0) ii = s.IndexOf(',');
+                    int trennstelle = s.IndexOf('.');
+                    if (trennstelle < 0) trennstelle = s.IndexOf(',');
                     // Substring needs a separator in s. Every branch here formats with F1, F2 or
                     // "0.00", so one is always present.
-                    string s0 = s.Substring(0, ii);
-                    s = s0 + "." + s.Substring(ii + 1);
+                    string vorkomma = s.Substring(0, trennstelle);
+                    s = vorkomma + "." + s.Substring(trennstelle + 1);
                     leftrahmen.Width = 3 * leftrahmen.Width / 5;
                     pg.DrawString(s, pstdfont, XBrushes.Black, leftrahmen, Rechtsbuendig);
                 }
@@ -304,7 +304,7 @@ namespace Dalnerel
                 // closes it.
                 if (gennr != (azahl - 1))
                     pg.DrawLine(Stift, ergebnisrahmen.Left, leftrahmen.Bottom - (int)(0.5 * mmhoehe), mitte, leftrahmen.Bottom - (int)(0.5 * mmhoehe));
-                if (!zeichenflag)
+                if (!ohneKlasse)
                 {
                     // Nun zum Graphen!
                     if (wert > 100.0) wert = 100.0;	// s.o.
@@ -312,30 +312,30 @@ namespace Dalnerel
                     wert = Math.Log10(wert / IgAnormal);
                     XRect xrect = leftrahmen;
                     xrect.Y += (int)(0.5 * mmhoehe);
-                    // Each bar starts at mitte, and its width is allergena0 scaled by
+                    // Each bar starts at mitte, and its width is balkenbereich scaled by
                     // log10(wert/0.3)/log10(100/0.3), so 0.3 gives zero width and 100 fills the
                     // whole span to ergebnisrahmen.Right. For example, wert 3.0 gives
                     // log10(10)/log10(333.3), about 0.40 of the span.
                     xrect.Height -= (int)(2 * mmhoehe);
                     xrect.X = mitte;
-                    xrect.Width = (int)(allergena0 * wert / Math.Log10(100 / IgAnormal));
+                    xrect.Width = (int)(balkenbereich * wert / Math.Log10(100 / IgAnormal));
                     if (wert > 0)
                     {
-                        pg.DrawRectangle(XPinsel(barbe), xrect);
+                        pg.DrawRectangle(XPinsel(balkenpinsel), xrect);
                         pg.DrawRectangle(Stift, xrect);
                         xrect.Y++;
                         xrect.X++;
                         pg.DrawRectangle(Stift, xrect);
                     }
                 }
-                barbe.Dispose();
+                balkenpinsel.Dispose();
             }
 
             // The legend box is 70 units high and sits spalthoehe below the result frame. It is
             // split into four rows of equal height, with the first row as the gray header.
             double spalthoehe = 20.0;
-            double obenls = ergebnisrahmen.Bottom;
-            XRect erklaerung = new XRect(druckrahmen.Left, obenls + spalthoehe, druckrahmen.Width, 70.0);
+            double ergebnisUnten = ergebnisrahmen.Bottom;
+            XRect erklaerung = new XRect(druckrahmen.Left, ergebnisUnten + spalthoehe, druckrahmen.Width, 70.0);
             double erklaerungmitte = (druckrahmen.Left + druckrahmen.Right) / 2;
             leftrahmen.X = erklaerung.Left;
             leftrahmen.Width = erklaerung.Width / 2;
@@ -471,16 +471,16 @@ namespace Dalnerel
 
             // The signature text sits three row heights above the box bottom. The physician name,
             // when set, goes in the last row.
-            leftrahmen.Y = bemerkung.Bottom - 3 * (int)mmhoehe2;
-            leftrahmen.Height = (int)(1.5 * mmhoehe2);
+            leftrahmen.Y = bemerkung.Bottom - 3 * (int)zeilenhoehe;
+            leftrahmen.Height = (int)(1.5 * zeilenhoehe);
             leftrahmen.X = erklaerungmitte;
             leftrahmen.Width = bemerkung.Right - erklaerungmitte;
             pg.DrawString(Bio_Frame.Ini.m_Printtext[4], pstdfont, XBrushes.Black, leftrahmen, Linksbuendig);
 
             if (!string.IsNullOrEmpty(Bio_Frame.Ini.m_Arzt))
             {
-                leftrahmen.Y = bemerkung.Bottom - (int)mmhoehe2;
-                leftrahmen.Height = (int)mmhoehe2;
+                leftrahmen.Y = bemerkung.Bottom - (int)zeilenhoehe;
+                leftrahmen.Height = (int)zeilenhoehe;
                 pg.DrawString("( " + Bio_Frame.Ini.m_Arzt + " )", pstdfont, XBrushes.Black, leftrahmen, Zentriert);
             }
 

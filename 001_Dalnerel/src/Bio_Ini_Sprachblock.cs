@@ -155,8 +155,8 @@ namespace Dalnerel
         /// </summary>
         public void AddAllergen(string kit, string token, String value)
         {
-            Kit newKit = GetKit(kit);
-            newKit.AllergeneNeu.Add(token, value);
+            Kit existingKit = GetKit(kit);
+            existingKit.AllergeneNeu.Add(token, value);
         }
 
         /// <summary>
@@ -214,16 +214,16 @@ namespace Dalnerel
 		/// </summary>
 		public void AddDASShort(String kit, String value)
 		{
-			Kit newKit = GetKit(kit);
+			Kit existingKit = GetKit(kit);
 
-			newKit.DAS_short = value;
+			existingKit.DAS_short = value;
 		}
 
 		public void AddDASShort2(String kit, String value)
 		{
-			Kit newKit = GetKit(kit);
+			Kit existingKit = GetKit(kit);
 
-			newKit.DAS_short2 = value;
+			existingKit.DAS_short2 = value;
 		}
 
 		/// <summary>
@@ -231,9 +231,9 @@ namespace Dalnerel
 		/// </summary>
 		public void AddColor(String kit, int value)
 		{
-			Kit newKit = GetKit(kit);
+			Kit existingKit = GetKit(kit);
 
-			newKit.Farbe = value;
+			existingKit.Farbe = value;
 		}
 
         // Lesezugriffe für Bio_Ini: jeweils das Wörterbuch einer Textart, Schlüssel ist das Token.
