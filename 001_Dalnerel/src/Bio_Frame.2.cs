@@ -281,16 +281,16 @@ namespace Dalnerel
                 Ueberschrift_Messung_vom.Text = String.Format
                   (conntext + "{0:d}", c.LfdNr);
 
-                int divVal = c.Invalid;
+                int fehler = c.Invalid;
                 string qtext;
                 // The Invalid count is graded against rising limits from Ini; a value equal to a
                 // limit falls into the next worse grade, and anything at or above the fair limit
                 // gets the last text.
-                if (divVal < Ini.qualityLimitVeryGood)
+                if (fehler < Ini.qualityLimitVeryGood)
                     qtext = Ini.m_Qualtext[0];
-                else if (divVal < Ini.qualityLimitGood)
+                else if (fehler < Ini.qualityLimitGood)
                     qtext = Ini.m_Qualtext[1];
-                else if (divVal < Ini.qualityLimitFair)
+                else if (fehler < Ini.qualityLimitFair)
                     qtext = Ini.m_Qualtext[2];
                 else
                     qtext = Ini.m_Qualtext[3];

@@ -167,17 +167,17 @@ namespace Dalnerel
 				if (max > u_max) max = u_max;
 				if (max < 0.15) max = 0.15;
 				// Status-Bewertung
-				int sum = 0;
+				int status = 0;
 				if (min <= Wert && Wert <= max)
-					sum = 1;
+					status = 1;
 				else if (Wert < min * 0.94)
-					sum = 2;
+					status = 2;
 				else if (Wert > max * 1.06)
-					sum = 3;
+					status = 3;
 				else if (Wert <= min)
-					sum = 4;
+					status = 4;
 				else
-					sum = 5;
+					status = 5;
 
 				// From here Wert, min and max hold log10(x/0.15) rather than kU/l, so every later
 				// position is a fraction of log10(u_max/0.15).
@@ -195,7 +195,7 @@ namespace Dalnerel
 				pg.DrawRectangle(GreenPen, rect);
 
 				//-------------Bereich darüber / darunter------------------------
-				switch (sum)
+				switch (status)
 				{
 					case 2://Ly_low
 						rect.X = left_rest + (int)(breite_balken * Wert / Math.Log10(u_max / 0.15));
@@ -286,19 +286,19 @@ namespace Dalnerel
 			// Column widths are first worked out in relative units summing to Rest_breite and then
 			// scaled to the frame width; the result column gets at least 50 units so long allergen
 			// names cannot squeeze out the bar.
-			int testinmm = Ini.m_Kits[chip.TestKit].MaxAllergenChars * FontSize / 12;
+			int breite_name = Ini.m_Kits[chip.TestKit].MaxAllergenChars * FontSize / 12;
 			int margin = 9;
 			int marg_klsse = 9;           //breite klasse
-			int breite_restwert = Math.Max(50, 100 - margin - marg_klsse - testinmm);                //Spalten IgXY
-			int Rest_breite = testinmm + margin + marg_klsse + breite_restwert;
+			int breite_restwert = Math.Max(50, 100 - margin - marg_klsse - breite_name);                //Spalten IgXY
+			int Rest_breite = breite_name + margin + marg_klsse + breite_restwert;
 
-			testinmm = testinmm * Rahmen_rc.Width / Rest_breite;   
+			breite_name = breite_name * Rahmen_rc.Width / Rest_breite;   
 			marg_klsse = marg_klsse * Rahmen_rc.Width / Rest_breite;
 			margin = margin * Rahmen_rc.Width / Rest_breite;
 
-			int left_rest = Rahmen_rc.Left + testinmm + marg_klsse + margin;//ergebnis
-			int left_test = Rahmen_rc.Left + testinmm + margin;         //ergebnis der Spalte Test
-			int left_klsse = Rahmen_rc.Left + testinmm;                 //ergebnis der Spalte Klasse
+			int left_rest = Rahmen_rc.Left + breite_name + marg_klsse + margin;//ergebnis
+			int left_test = Rahmen_rc.Left + breite_name + margin;         //ergebnis der Spalte Test
+			int left_klsse = Rahmen_rc.Left + breite_name;                 //ergebnis der Spalte Klasse
 			margin = Rahmen_rc.Left;
 
 			Rectangle rc = Rahmen_rc;

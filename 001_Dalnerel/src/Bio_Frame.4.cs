@@ -25,12 +25,12 @@ namespace Dalnerel
             Bio_Chip Chip = Data_Set.GetCurRecord();
             if (Chip.TestKit == -1)
                 return;
-            int k = Chip.TestKit;
+            int kitNr = Chip.TestKit;
             //die Kit abhängige Anzahl der Streifen
             int StreifenStart = 8;
 
-            if (Ini.m_Kits[k].StreifenStart != 0)
-                StreifenStart = Ini.m_Kits[k].StreifenStart;
+            if (Ini.m_Kits[kitNr].StreifenStart != 0)
+                StreifenStart = Ini.m_Kits[kitNr].StreifenStart;
 
             // Chip33 always starts at strip 1, overriding the kit setting.
             if (Chip.Is_Chip33)
@@ -39,7 +39,7 @@ namespace Dalnerel
             // Testname schreiben
             Label_Test.Text = "Test (" + Ini.m_Formtext[22] + "):";
 
-            int StreifenZahl = Ini.m_Kits[k].Streifenzahl;
+            int StreifenZahl = Ini.m_Kits[kitNr].Streifenzahl;
 
             // The test version shows every strip from index 0. Otherwise the leading strips are
             // skipped, and Chip33 drops a fixed three.
@@ -54,36 +54,36 @@ namespace Dalnerel
             }
 
             //der Text in der Tabelle
-            int f = (int)Math.Max(Zeilenhoehe / 2.8, 8);
+            int schriftgroesseTabelle = (int)Math.Max(Zeilenhoehe / 2.8, 8);
 
             //der Text in den Zeilen des Tests
-            int g = (int)Math.Max(Zeilenhoehe / 2, 8);
+            int schriftgroesseZeilen = (int)Math.Max(Zeilenhoehe / 2, 8);
 
             //Zeilenhoehe anpassen
-            int a = (Ini.m_Kits[Chip.TestKit].MaxAllergenChars * g) / 12;
-            int b = 9; //Borderbreite      
-            int c = 9; //der Pfeil für den Wert
+            int spalteName = (Ini.m_Kits[Chip.TestKit].MaxAllergenChars * schriftgroesseZeilen) / 12;
+            int spalteKlasse = 9; //Borderbreite      
+            int spalteWert = 9; //der Pfeil für den Wert
             // The bar column keeps at least 50 units even when long allergen names eat the width.
-            int d = Math.Max(50, 100 - b - c - a); //der Balken
+            int spalteBalken = Math.Max(50, 100 - spalteKlasse - spalteWert - spalteName); //der Balken
 
             // Column widths are relative units first, then scaled to the frame width and turned
-            // into absolute x positions. d must be computed from the scaled a, b and c before c, b
-            // and a are overwritten, so keep this order.
-            int m = a + b + c + d;
-            a = a * Rahmen_rc.Width / m;
-            c = c * Rahmen_rc.Width / m;
-            b = b * Rahmen_rc.Width / m;
-            d = Rahmen_rc.Left + a + c + b;
-            c = Rahmen_rc.Left + a + b;
-            b = Rahmen_rc.Left + a;
-            a = Rahmen_rc.Left;
+            // into absolute x positions. spalteBalken must be computed from the scaled spalteName,
+            // spalteKlasse and spalteWert before these are overwritten, so keep this order.
+            int gesamtBreite = spalteName + spalteKlasse + spalteWert + spalteBalken;
+            spalteName = spalteName * Rahmen_rc.Width / gesamtBreite;
+            spalteWert = spalteWert * Rahmen_rc.Width / gesamtBreite;
+            spalteKlasse = spalteKlasse * Rahmen_rc.Width / gesamtBreite;
+            spalteBalken = Rahmen_rc.Left + spalteName + spalteWert + spalteKlasse;
+            spalteWert = Rahmen_rc.Left + spalteName + spalteKlasse;
+            spalteKlasse = Rahmen_rc.Left + spalteName;
+            spalteName = Rahmen_rc.Left;
 
             // Caps the row font so text still fits narrow frames: one point per 50 px of width.
-            g = Math.Min(g, Rahmen_rc.Width / 50);
+            schriftgroesseZeilen = Math.Min(schriftgroesseZeilen, Rahmen_rc.Width / 50);
             
             // Fonts
-            Font fkleinNormal = new Font(Ini.m_Font.FontFamily, g);
-            Font fNormal = new Font(Ini.m_Font.FontFamily, f);
+            Font fkleinNormal = new Font(Ini.m_Font.FontFamily, schriftgroesseZeilen);
+            Font fNormal = new Font(Ini.m_Font.FontFamily, schriftgroesseTabelle);
             Font fFett = new Font(fkleinNormal, FontStyle.Bold);
             Font fFettNormal = new Font(fNormal, FontStyle.Bold);
             Font fkleiner = new Font(fkleinNormal.FontFamily, fkleinNormal.GetHeight() / 2);
@@ -97,32 +97,32 @@ namespace Dalnerel
                 FontStyle.Bold);
 
             //Abscissen Skalierung           
-            int w, x, y, z;
+            int Skala0_30, Skala0_8, Skala4_5, Skala10;
             double min, max;
             double anzeigeMin = 0.15;
             if (Chip.Is_EuroBio)
             {
                 // EuroBio splits the bar area into four equal quarters, so each class interval
                 // gets the same width whatever its numeric span.
-                double xx = (Rahmen_rc.Right - d) / 4d;
-                w = d;
-                x = d + (int)(xx);
-                y = d + (int)(2 * xx);
-                z = d + (int)(3 * xx);
+                double viertel = (Rahmen_rc.Right - spalteBalken) / 4d;
+                Skala0_30 = spalteBalken;
+                Skala0_8 = spalteBalken + (int)(viertel);
+                Skala4_5 = spalteBalken + (int)(2 * viertel);
+                Skala10 = spalteBalken + (int)(3 * viertel);
                 min = 0.30;
                 max = 100;
             }
             else
             {
-                int xxx = Rahmen_rc.Right - d;
+                int balkenBreite = Rahmen_rc.Right - spalteBalken;
                 min = 0.30; max = 100;
-                // Log scale from min to max over the bar area. Since the first mark equals min, w
-                // always lands on d. Example with 300 px and max/min = 333.3 (log 2.523): 0.8
+                // Log scale from min to max over the bar area. Since the first mark equals min,
+                // Skala0_30 always lands on spalteBalken. Example with 300 px and max/min = 333.3 (log 2.523): 0.8
                 // gives about 50 px, 4.5 about 139 px, 10 about 181 px.
-                w = d + (int)(xxx * Math.Log10(0.30 / min) / Math.Log10(max / min));
-                x = d + (int)(xxx * Math.Log10(0.8 / min) / Math.Log10(max / min));
-                y = d + (int)(xxx * Math.Log10(4.5 / min) / Math.Log10(max / min));
-                z = d + (int)(xxx * Math.Log10(10 / min) / Math.Log10(max / min));
+                Skala0_30 = spalteBalken + (int)(balkenBreite * Math.Log10(0.30 / min) / Math.Log10(max / min));
+                Skala0_8 = spalteBalken + (int)(balkenBreite * Math.Log10(0.8 / min) / Math.Log10(max / min));
+                Skala4_5 = spalteBalken + (int)(balkenBreite * Math.Log10(4.5 / min) / Math.Log10(max / min));
+                Skala10 = spalteBalken + (int)(balkenBreite * Math.Log10(10 / min) / Math.Log10(max / min));
             }
 
             // grau
@@ -130,7 +130,7 @@ namespace Dalnerel
             int y1 = Rahmen_rc.Top + Zeilenhoehe;
             int y3 = y1 + Zeilenhoehe;
             if (!Chip.Is_EuroBio)
-                pg.FillRectangle(HellGrauBrush, b, Rahmen_rc.Top, Rahmen_rc.Right - b, Zeilenhoehe);
+                pg.FillRectangle(HellGrauBrush, spalteKlasse, Rahmen_rc.Top, Rahmen_rc.Right - spalteKlasse, Zeilenhoehe);
 
             // Rahmen
             pg.DrawLine(BlackPen, Rahmen_rc.Left, Rahmen_rc.Top, Rahmen_rc.Right, Rahmen_rc.Top);
@@ -139,13 +139,13 @@ namespace Dalnerel
             Rectangle r = Rahmen_rc;
             r.Y = r.Y + Zeilenabstand;
             r.Height = 3 * Zeilenhoehe / 2;
-            r.Width = b - Rahmen_rc.Left;
+            r.Width = spalteKlasse - Rahmen_rc.Left;
             pg.DrawString(Ini.m_Formtext[19], fFett, Ini.m_Brush, r, Linksbuendig);
 
             // der Pfeil
-            r.Width = c - b;
-            r.X = b;
-            r.Width = c - b;
+            r.Width = spalteWert - spalteKlasse;
+            r.X = spalteKlasse;
+            r.Width = spalteWert - spalteKlasse;
             // Header arrow text is nudged up 4 px with a smaller height, then restored for the
             // following rows.
             r.Y = r.Y - 4;
@@ -157,56 +157,56 @@ namespace Dalnerel
             // die Zahlenwerte darüber
             r.Height = Zeilenhoehe;
 
-            r.X = w;
-            r.Width = x - r.Left;
+            r.X = Skala0_30;
+            r.Width = Skala0_8 - r.Left;
             pg.DrawString("1", fkleiner, Ini.m_Brush, r, Zentriert);
 
-            r.X = x;
-            r.Width = y - r.Left;
+            r.X = Skala0_8;
+            r.Width = Skala4_5 - r.Left;
             pg.DrawString("2", fkleiner, Ini.m_Brush, r, Zentriert);
 
-            r.X = y;
-            r.Width = z - r.Left;
+            r.X = Skala4_5;
+            r.Width = Skala10 - r.Left;
             pg.DrawString("3", fkleiner, Ini.m_Brush, r, Zentriert);
 
-            r.X = z;
+            r.X = Skala10;
             r.Width = Rahmen_rc.Right - r.Left;
             pg.DrawString("4", fkleiner, Ini.m_Brush, r, Zentriert);
 
             // die Spaltenbeschriftung
             r.Y = y1;
-            r.X = c;
-            r.Width = d - c - 10;
+            r.X = spalteWert;
+            r.Width = spalteBalken - spalteWert - 10;
             pg.DrawString("IgA [kU/l]", fkleiner, Ini.m_Brush, r, Zentriert);
 
             // einzelne Intervallen markieren
             int y4 = y1 + Zeilenhoehe;
-            if (!Chip.Is_EuroBio) pg.FillRectangle(HellGrauBrush, b, y1, c - b, y4 - y1);
+            if (!Chip.Is_EuroBio) pg.FillRectangle(HellGrauBrush, spalteKlasse, y1, spalteWert - spalteKlasse, y4 - y1);
 
             //Linien
-            pg.DrawLine(BlackPen, c, r.Top, Rahmen_rc.Right, r.Top);
+            pg.DrawLine(BlackPen, spalteWert, r.Top, Rahmen_rc.Right, r.Top);
 
             // die 4er Intervalle schreiben
             r.Height = Zeilenhoehe;
             string s = "0.30";
-            // Interval labels start g left of their mark so the number sits over the line, not
+            // Interval labels start schriftgroesseZeilen left of their mark so the number sits over the line, not
             // after it.
-            r.X = w - g;
-            r.Width = x - r.Left;
+            r.X = Skala0_30 - schriftgroesseZeilen;
+            r.Width = Skala0_8 - r.Left;
             pg.DrawString(s, fkleiner, Ini.m_Brush, r, Linksbuendig);
 
             s = "0.8";
-            r.X = x - g;
-            r.Width = y - r.Left;
+            r.X = Skala0_8 - schriftgroesseZeilen;
+            r.Width = Skala4_5 - r.Left;
             pg.DrawString(s, fkleiner, Ini.m_Brush, r, Linksbuendig);
 
             s = "4.5";
-            r.X = y - g;
-            r.Width = z - r.Left;
+            r.X = Skala4_5 - schriftgroesseZeilen;
+            r.Width = Skala10 - r.Left;
             pg.DrawString(s, fkleiner, Ini.m_Brush, r, Linksbuendig);
 
             s = "10.0";
-            r.X = z - g;
+            r.X = Skala10 - schriftgroesseZeilen;
             r.Width = Rahmen_rc.Right - r.Left;
             pg.DrawString(s, fkleiner, Ini.m_Brush, r, Linksbuendig);
             pg.DrawLine(BlackPen, Rahmen_rc.Left, y3, Rahmen_rc.Right, y3);
@@ -237,12 +237,12 @@ namespace Dalnerel
 
                 // der Allergennamen
                 string Allergen = string.Empty;
-                if (k >= 0)
-                    Allergen = Ini.m_Kits[k].Allergen[i];
+                if (kitNr >= 0)
+                    Allergen = Ini.m_Kits[kitNr].Allergen[i];
 
                 // Hintergrund grau
-                r.X = b;
-                r.Width = c - b;
+                r.X = spalteKlasse;
+                r.Width = spalteWert - spalteKlasse;
                 int tt = r.Top;
                 // The first row's grey starts just below the header line at y3, so that line is
                 // not painted over.
@@ -257,7 +257,7 @@ namespace Dalnerel
 
                 // die EU-Klassen
                 string strKlasse = string.Format("{0:D} ", Chip.GetKlasse(i));
-                string s1 = Allergen;
+                string anzeigeName = Allergen;
                 if (!Allergen.Contains("#tiga#"))
                 {
                     //die Skaleneinteilung
@@ -270,13 +270,13 @@ namespace Dalnerel
                     {
                         // The marker is stripped only for display; the original name still carries
                         // it for the checks below.
-                        s1 = Allergen.Replace("#tiga#", "");
+                        anzeigeName = Allergen.Replace("#tiga#", "");
 
                         Rectangle rb = new Rectangle
                         {
-                            X = c,
+                            X = spalteWert,
                             Y = r.Y - 4,
-                            Width = d - c,
+                            Width = spalteBalken - spalteWert,
                             Height = r.Height + 4
                         };
 
@@ -290,13 +290,13 @@ namespace Dalnerel
                 }
 
                 // Den Allergennamen schreiben
-                r.X = a;
-                r.Width = c - a;
-                pg.DrawString(s1, fkleinNormal, Ini.m_Brush, r);
+                r.X = spalteName;
+                r.Width = spalteWert - spalteName;
+                pg.DrawString(anzeigeName, fkleinNormal, Ini.m_Brush, r);
 
                 // den Wert schreiben
-                r.X = c;
-                r.Width = d - c;
+                r.X = spalteWert;
+                r.Width = spalteBalken - spalteWert;
                 if (!notested)
                 {
                     // Above 10 shows ">10", 1..10 one decimal, below anzeigeMin (0.15) "<0.15",
@@ -317,7 +317,7 @@ namespace Dalnerel
 
                 // No separator under the last row, because the bottom frame line goes there.
                 if (i != (StreifenStart + StreifenZahl - 1))
-                    pg.DrawLine(BlackPen, Rahmen_rc.Left, r.Bottom - (int) (0.5 * mmhoehe), d, r.Bottom - (int)(0.5 * mmhoehe));
+                    pg.DrawLine(BlackPen, Rahmen_rc.Left, r.Bottom - (int) (0.5 * mmhoehe), spalteBalken, r.Bottom - (int)(0.5 * mmhoehe));
 
                 if (!Allergen.Contains("#tiga#"))
                     //die Auswertung an die gewünschte Stelle malen
@@ -330,45 +330,45 @@ namespace Dalnerel
 
                         //der Balken
                         Rectangle Barre_rc = r;
-                        Barre_rc.X = d;
+                        Barre_rc.X = spalteBalken;
                         Barre_rc.Y = r.Top + 1;
                         Barre_rc.Height = r.Height - 2;
                         if (!Chip.Is_EuroBio)
                         {
                             wert = Math.Log10(wert / min);
-                            Barre_rc.Width = (int)((Rahmen_rc.Right - d) * wert / (Math.Log10(max / min)));
+                            Barre_rc.Width = (int)((Rahmen_rc.Right - spalteBalken) * wert / (Math.Log10(max / min)));
                         }
                         else
                         {
-                            double x5 = (Rahmen_rc.Right - d) / 4d;
+                            double viertel = (Rahmen_rc.Right - spalteBalken) / 4d;
                             if (wert < 0.8)
                             {
                                 // Each interval is log-scaled inside its own quarter. The divisors
                                 // are the interval ratios 0.8/0.30, 4.5/0.8 and 10/4.5, so every
-                                // band fills exactly one quarter. Example: 2.0 gives x5 * (1 +
-                                // log(2.5)/log(5.625)), about 1.53 * x5.
-                                Barre_rc.Width = (int)((x5) * Math.Log10(wert / 0.30) / Math.Log10(2.666666666666667));
+                                // band fills exactly one quarter. Example: 2.0 gives viertel * (1 +
+                                // log(2.5)/log(5.625)), about 1.53 * viertel.
+                                Barre_rc.Width = (int)((viertel) * Math.Log10(wert / 0.30) / Math.Log10(2.666666666666667));
                             }
                             else if (wert < 4.5)
                             {
-                                Barre_rc.Width = (int)((x5) * (1 + Math.Log10(wert / 0.8) / Math.Log10(5.625)));
+                                Barre_rc.Width = (int)((viertel) * (1 + Math.Log10(wert / 0.8) / Math.Log10(5.625)));
                             }
                             else if(wert < 10)
                             {
-                                Barre_rc.Width = (int)((x5) * (2 + Math.Log10(wert / 4.5) / Math.Log10(2.2222222222222223)));
+                                Barre_rc.Width = (int)((viertel) * (2 + Math.Log10(wert / 4.5) / Math.Log10(2.2222222222222223)));
                             }
                             else
                             {
-                                Barre_rc.Width = (int)((x5) * (3+ Math.Log10(wert / 10) / Math.Log10(max / 10)));
+                                Barre_rc.Width = (int)((viertel) * (3+ Math.Log10(wert / 10) / Math.Log10(max / 10)));
                             }
                         }
-                        // Bar colour shifts from grey toward red by how far the bar reaches past x
-                        // (0.8). gewicht runs 0..63, so R goes 192..255, G 192..66 and B 192..3.
+                        // Bar colour shifts from grey toward red by how far the bar reaches past
+                        // Skala0_8 (0.8). gewicht runs 0..63, so R goes 192..255, G 192..66 and B 192..3.
                         // This stays inside the byte range only while the bar ends at or before
                         // Rahmen_rc.Right.
-                        int gewicht = Barre_rc.Right - x;
+                        int gewicht = Barre_rc.Right - Skala0_8;
                         if (gewicht < 0) gewicht = 0;
-                        if (x != 0) gewicht = 63 * gewicht / (Rahmen_rc.Right - x);
+                        if (Skala0_8 != 0) gewicht = 63 * gewicht / (Rahmen_rc.Right - Skala0_8);
                         Color farbe = Color.FromArgb(192 + gewicht, 192 - gewicht*2, 192-gewicht*3);
                         SolidBrush BarreBrush = new SolidBrush(farbe);
                         pg.FillRectangle(BarreBrush, Barre_rc);
@@ -384,23 +384,23 @@ namespace Dalnerel
             pg.DrawLine(BlackPen, Rahmen_rc.Left, Rahmen_rc.Top, Rahmen_rc.Left, Rahmen_rc.Bottom);
             pg.DrawLine(BlackPen, Rahmen_rc.Right, Rahmen_rc.Top, Rahmen_rc.Right, Rahmen_rc.Bottom);
 
-            pg.DrawLine(BlackPen, a, Rahmen_rc.Top, a, Rahmen_rc.Bottom);
-            pg.DrawLine(BlackPen, b, Rahmen_rc.Top, b, Rahmen_rc.Bottom);
-            pg.DrawLine(BlackPen, c, y1, c, Rahmen_rc.Bottom);
+            pg.DrawLine(BlackPen, spalteName, Rahmen_rc.Top, spalteName, Rahmen_rc.Bottom);
+            pg.DrawLine(BlackPen, spalteKlasse, Rahmen_rc.Top, spalteKlasse, Rahmen_rc.Bottom);
+            pg.DrawLine(BlackPen, spalteWert, y1, spalteWert, Rahmen_rc.Bottom);
             if (!Chip.Is_EuroBio)
             {
-                pg.DrawLine(BlackPen, d, Rahmen_rc.Top, d, y1);
-                pg.DrawLine(BlackPen, d, y3, d, Rahmen_rc.Bottom);
+                pg.DrawLine(BlackPen, spalteBalken, Rahmen_rc.Top, spalteBalken, y1);
+                pg.DrawLine(BlackPen, spalteBalken, y3, spalteBalken, Rahmen_rc.Bottom);
             }
 
-            pg.DrawLine(BlackPen, w, Rahmen_rc.Top, w, y1);
-            pg.DrawLine(BlackPen, w, y3, w, Rahmen_rc.Bottom);
-            pg.DrawLine(BlackPen, x, Rahmen_rc.Top, x, y1);
-            pg.DrawLine(BlackPen, x, y3, x, Rahmen_rc.Bottom);
-            pg.DrawLine(BlackPen, y, Rahmen_rc.Top, y, y1);
-            pg.DrawLine(BlackPen, y, y3, y, Rahmen_rc.Bottom);
-            pg.DrawLine(BlackPen, z, Rahmen_rc.Top, z, y1);
-            pg.DrawLine(BlackPen, z, y3, z, Rahmen_rc.Bottom);
+            pg.DrawLine(BlackPen, Skala0_30, Rahmen_rc.Top, Skala0_30, y1);
+            pg.DrawLine(BlackPen, Skala0_30, y3, Skala0_30, Rahmen_rc.Bottom);
+            pg.DrawLine(BlackPen, Skala0_8, Rahmen_rc.Top, Skala0_8, y1);
+            pg.DrawLine(BlackPen, Skala0_8, y3, Skala0_8, Rahmen_rc.Bottom);
+            pg.DrawLine(BlackPen, Skala4_5, Rahmen_rc.Top, Skala4_5, y1);
+            pg.DrawLine(BlackPen, Skala4_5, y3, Skala4_5, Rahmen_rc.Bottom);
+            pg.DrawLine(BlackPen, Skala10, Rahmen_rc.Top, Skala10, y1);
+            pg.DrawLine(BlackPen, Skala10, y3, Skala10, Rahmen_rc.Bottom);
 
             //unterer Rand
             pg.DrawLine(BlackPen, Rahmen_rc.Left, Rahmen_rc.Bottom, Rahmen_rc.Right, Rahmen_rc.Bottom);
@@ -412,14 +412,14 @@ namespace Dalnerel
             if (Chip.Invalid > Ini.qualityLimitGood)
             {
                 r.Y = y3 + 3 * Zeilenhoehe;
-                r.X = d;
+                r.X = spalteBalken;
                 r.Width = Rahmen_rc.Right - r.Left;
                 r.Height = Rahmen_rc.Height / 2;
-                String ss;
+                String warnText;
                 if (Chip.Invalid > Ini.qualityLimitFair)
-                    ss = "\n" + Ini.m_Formtext[14] + "\n\n" + Ini.m_Formtext[15];
+                    warnText = "\n" + Ini.m_Formtext[14] + "\n\n" + Ini.m_Formtext[15];
                 else
-                    ss = "\n" + Ini.m_Formtext[16] + "\n\n" + Ini.m_Formtext[17];
+                    warnText = "\n" + Ini.m_Formtext[16] + "\n\n" + Ini.m_Formtext[17];
                 // Kits with more than 18 strips have a taller table, so the warning uses the
                 // larger font.
                 if (StreifenZahl > 18)
@@ -427,7 +427,7 @@ namespace Dalnerel
                     System.Drawing.Drawing2D.GraphicsPath gp = new System.Drawing.Drawing2D.GraphicsPath();
                     // GraphicsPath.AddString takes an em size in device units, so points are
                     // converted with DpiY/72.
-                    gp.AddString(ss, fkleinNormal.FontFamily, (int)FontStyle.Bold, (pg.DpiY * fAuswertung.Size) / 72, r, new StringFormat());
+                    gp.AddString(warnText, fkleinNormal.FontFamily, (int)FontStyle.Bold, (pg.DpiY * fAuswertung.Size) / 72, r, new StringFormat());
                     pg.FillPath(Brushes.Red, gp);
                     pg.DrawPath(Pens.Black, gp);
                     gp.Dispose();
@@ -435,7 +435,7 @@ namespace Dalnerel
                 else
                 {
                     System.Drawing.Drawing2D.GraphicsPath gp = new System.Drawing.Drawing2D.GraphicsPath();
-                    gp.AddString(ss, fkleinNormal.FontFamily, (int)FontStyle.Bold, (pg.DpiY * fAuswertung2.Size) / 72, r, new StringFormat());
+                    gp.AddString(warnText, fkleinNormal.FontFamily, (int)FontStyle.Bold, (pg.DpiY * fAuswertung2.Size) / 72, r, new StringFormat());
                     pg.FillPath(Brushes.Red, gp);
                     pg.DrawPath(Pens.Black, gp);
                     gp.Dispose();
@@ -469,23 +469,23 @@ namespace Dalnerel
             Rectangle r2 = new Rectangle(),txtmark_rc = new Rectangle();
             r2.Y = Infobox_rc.Top + 5;
             r2.Height = Zeilenhoehe;
-            r2.X = a + 5;
-            r2.Width = Infobox_rc.Right - a;
+            r2.X = spalteName + 5;
+            r2.Width = Infobox_rc.Right - spalteName;
             // infx is the midpoint of the name column; legend ranges go left of it and their
             // meaning to the right.
-            int infx = (b - a) / 2 + a;
+            int infx = (spalteKlasse - spalteName) / 2 + spalteName;
 
             //Überschrift
-            r2.X = a + 5;            
+            r2.X = spalteName + 5;            
             pg.DrawString(Ini.GetTotalIGATexts(8, Chip.TestKit), fkleiner, BlackBrush, r2, Linksbuendig);
             r2.Y += (int)(1.0 * Zeilenhoehe);
 
             //die 3. Spalte
-            r2.X = a + 5;
+            r2.X = spalteName + 5;
             txtmark_rc = r2;
             // Colour marker width stops 10 px short of infx so it does not run under the
             // explanation text.
-            txtmark_rc.Width = (infx - a - 10);
+            txtmark_rc.Width = (infx - spalteName - 10);
             pg.FillRectangle(Globals.GreyPrintSaveRed, txtmark_rc);
             pg.DrawString(strMin + " - < " + strMid, fkleiner, BlackBrush, r2, Linksbuendig);
             r2.X = infx;            
@@ -493,9 +493,9 @@ namespace Dalnerel
             r2.Y += (int)(1.0 * Zeilenhoehe) + 1;
 
             //die 4. Spalte
-            r2.X = a + 5;
+            r2.X = spalteName + 5;
             txtmark_rc = r2;
-            txtmark_rc.Width = (infx - a - 10);
+            txtmark_rc.Width = (infx - spalteName - 10);
             pg.FillRectangle(Globals.GreyPrintSaveGrey, txtmark_rc);
 
             //die Texte
@@ -505,7 +505,7 @@ namespace Dalnerel
             r2.Y += (int)(1.0 * Zeilenhoehe);
 
             //die letzte Spalte
-            r2.X = a + 5;
+            r2.X = spalteName + 5;
             pg.DrawString("> " + strMax, fkleiner, BlackBrush, r2, Linksbuendig);
             r2.X = infx;            
             pg.DrawString(Ini.GetTotalIGATexts(13, Chip.TestKit) + " " + Ini.GetTotalIGATexts(14, Chip.TestKit), fkleiner, BlackBrush, r2, Linksbuendig);

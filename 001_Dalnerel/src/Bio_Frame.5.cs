@@ -48,7 +48,7 @@ namespace Dalnerel
                     anzahl_Streifen -= (erster_Streifen);
             }
 
-            int zeilenhoehe = (int)Math.Max(Zeilenhoehe / 2.8, 8);
+            int kleinSchrifthoehe = (int)Math.Max(Zeilenhoehe / 2.8, 8);
             int schrifthoehe = (int)Math.Max(Zeilenhoehe / 2.0, 8);
 
             int spalte_x = (Ini.m_Kits[probendaten.TestKit].MaxAllergenChars) * schrifthoehe / 12;
@@ -80,7 +80,7 @@ namespace Dalnerel
             schrifthoehe = Math.Min(schrifthoehe, 22);
 
             Font font = new Font(Ini.m_Font.FontFamily, schrifthoehe);
-            Font kleinfnt = new Font(Ini.m_Font.FontFamily, zeilenhoehe);
+            Font kleinfnt = new Font(Ini.m_Font.FontFamily, kleinSchrifthoehe);
             Font fett = new Font(font, FontStyle.Bold);
             Font fettklein = new Font(kleinfnt, FontStyle.Bold);
             Font subfont = new Font(font.FontFamily, font.GetHeight() / 2); // subfont for "1" and "2"
@@ -90,7 +90,7 @@ namespace Dalnerel
             //
             // Die Skalieerung der Balken wird direkt über IgG-Antikörper definiert und muss dem Spektrum entsprechen, das die ZALDEVIO-CodeKarten in IgG definieren. Gleiches gilt für die Klasseneinteilung.
             int Skala0_35, Skala1, Skala4_5, Skala10;
-            double factor = 0.15;
+            double anzeigeMin = 0.15;
             int SkalenRechtsBreite = Rahmen_rc.Right - pos_rest;
             double minValue = 0.35;
             double maxValue = 100.0;
@@ -98,16 +98,16 @@ namespace Dalnerel
             // pos_rest + width * log10(v/0.35) / log10(100/0.35). With a scale width of 500 px,
             // 0.70 lands at about 500 * 0.301 / 2.456 = 61 px, 4.5 at about 226 px and 10 at about
             // 296 px; 0.35 always lands at pos_rest itself.
-            Skala0_35 = pos_rest + (int)(((double)SkalenRechtsBreite
+            Skala0_35 = pos_rest + (int)((SkalenRechtsBreite
                             * Math.Log10(0.35 / minValue)
                             / Math.Log10(maxValue / minValue)));
-            Skala1 = pos_rest + (int)(((double)SkalenRechtsBreite
+            Skala1 = pos_rest + (int)((SkalenRechtsBreite
                             * Math.Log10(0.70 / minValue)
                             / Math.Log10(maxValue / minValue)));
-            Skala4_5 = pos_rest + (int)(((double)SkalenRechtsBreite
+            Skala4_5 = pos_rest + (int)((SkalenRechtsBreite
                             * Math.Log10(4.5 / minValue)
                             / Math.Log10(maxValue / minValue)));
-            Skala10 = pos_rest + (int)(((double)SkalenRechtsBreite
+            Skala10 = pos_rest + (int)((SkalenRechtsBreite
                             * Math.Log10(10.0 / minValue)
                             / Math.Log10(maxValue / minValue)));
 
@@ -176,9 +176,9 @@ namespace Dalnerel
             Mess_rc.Y = SkalenZeile;
             Mess_rc.Height = Zeilenabstand;
             msg = "00";
-            string swtest;
-            string srel;
-            string sbuf;
+            string allergen;
+            string wertText;
+            string klassenText;
             string ug = "0.00";
             string og = "0.35";
             string mg = "0.70";
@@ -195,9 +195,9 @@ namespace Dalnerel
                 // outside this method. With a single strip only m_PosErsteZeile is set.
                 if (y == erster_Streifen) m_PosErsteZeile = Mess_rc.Top + Mess_rc.Height / 2;
                 else m_PosLetzteZeile = Mess_rc.Top + Mess_rc.Height / 2;
-                swtest = string.Empty;
+                allergen = string.Empty;
                 if (PanelNr >= 0)
-                    swtest = Ini.m_Kits[PanelNr].Allergen[y];
+                    allergen = Ini.m_Kits[PanelNr].Allergen[y];
 
                 Mess_rc.X = spalte_y;
                 Mess_rc.Width = Intervall_y - spalte_y;
@@ -216,44 +216,44 @@ namespace Dalnerel
                 // The chart has only classes 0 to 2, so higher classes from the record are shown
                 // as 2 to match the three-row legend.
                 if (klasse > 2) klasse = 2;
-                sbuf = string.Format("{0:D} ", klasse);
-                pg.DrawString(sbuf, font, Ini.m_Brush, Mess_rc, Zentriert);
+                klassenText = string.Format("{0:D} ", klasse);
+                pg.DrawString(klassenText, font, Ini.m_Brush, Mess_rc, Zentriert);
 
 
                 Mess_rc.X = spalte_x;
                 Mess_rc.Width = Intervall_y - spalte_x;
-                pg.DrawString(swtest, font, Ini.m_Brush, Mess_rc);
+                pg.DrawString(allergen, font, Ini.m_Brush, Mess_rc);
 
 
                 Mess_rc.X = Intervall_y;
                 Mess_rc.Width = pos_rest - Intervall_y;
                 if (wert > 100.0)
                 {
-                    srel = ">100 ";
-                    pg.DrawString(srel, font, Ini.m_Brush, Mess_rc, Zentriert);
+                    wertText = ">100 ";
+                    pg.DrawString(wertText, font, Ini.m_Brush, Mess_rc, Zentriert);
                 }
                 else if (wert >= 10.0)
                 {
-                    srel = string.Format("{0:F0}", wert);
-                    pg.DrawString(srel, font, Ini.m_Brush, Mess_rc, Zentriert);
+                    wertText = string.Format("{0:F0}", wert);
+                    pg.DrawString(wertText, font, Ini.m_Brush, Mess_rc, Zentriert);
                 }
                 else
                 {
-                    // Values are printed with fewer decimals as they grow: below 0.15 ("factor")
+                    // Values are printed with fewer decimals as they grow: below 0.15 ("anzeigeMin")
                     // the text is "<0.15", below 1 it has two decimals, below 10 one decimal, up
                     // to 100 none, and above 100 the text is ">100". The comma replace keeps a
                     // decimal point under cultures that format with a comma.
-                    if (wert >= 1.0) srel = string.Format("{0:f1}", wert);
-                    else if (wert < factor) srel = "<" + factor.ToString("0.00");
-                    else srel = string.Format(" {0:f2}", wert);
-                    srel = srel.Replace(',', '.');
-                    pg.DrawString(srel, font, Ini.m_Brush, Mess_rc, Zentriert);
+                    if (wert >= 1.0) wertText = string.Format("{0:f1}", wert);
+                    else if (wert < anzeigeMin) wertText = "<" + anzeigeMin.ToString("0.00");
+                    else wertText = string.Format(" {0:f2}", wert);
+                    wertText = wertText.Replace(',', '.');
+                    pg.DrawString(wertText, font, Ini.m_Brush, Mess_rc, Zentriert);
                 }
                 if (y != erster_Streifen + anzahl_Streifen - 1)
                     pg.DrawLine(BlackPen, Rahmen_rc.Left, Mess_rc.Bottom - (int)(0.5 * mmhoehe), pos_rest, Mess_rc.Bottom - (int)(0.5 * mmhoehe));
 
                 // Rows whose allergen text contains "#tiga#" get a value and a class but no bar.
-                if (!swtest.Contains("#tiga#"))
+                if (!allergen.Contains("#tiga#"))
                 {
                     if (wert > maxValue) wert = maxValue;
                     else if (wert < minValue) wert = minValue;
@@ -264,7 +264,7 @@ namespace Dalnerel
                     // 0 and the full scale width. Values under 0.35 therefore draw a zero-width
                     // bar, and values over 100 draw a full-width bar.
                     wert = Math.Log10(wert / minValue);
-                    bar_rc.Width = (int)(((double)((double)(Rahmen_rc.Right - pos_rest) * wert) / Math.Log10(maxValue / minValue)));
+                    bar_rc.Width = (int)((Rahmen_rc.Right - pos_rest) * wert / Math.Log10(maxValue / minValue));
                     bar_rc.Y = Mess_rc.Top + 1;
                     bar_rc.Height = Mess_rc.Height - 2;
 
@@ -419,11 +419,11 @@ namespace Dalnerel
             }
             catch
             {
-                System.Windows.Forms.MessageBoxButtons buttons1 = MessageBoxButtons.OK;
+                System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
 
-                System.Windows.Forms.DialogResult result1 = System.Windows.Forms.MessageBox.Show(Ini.m_MsgBoxText[4] /* Kein Image-Aquisition-Dienst vorhanden! */,
+                System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(Ini.m_MsgBoxText[4] /* Kein Image-Aquisition-Dienst vorhanden! */,
                                             Ini.m_MsgBoxCaption[4] /* Warnung! */,
-                                            buttons1,
+                                            buttons,
                                             System.Windows.Forms.MessageBoxIcon.Warning);
                 return;
             }
@@ -438,11 +438,11 @@ namespace Dalnerel
             }
             catch
             {
-                System.Windows.Forms.MessageBoxButtons buttons1 = MessageBoxButtons.OK;
+                System.Windows.Forms.MessageBoxButtons buttons = MessageBoxButtons.OK;
 
-                System.Windows.Forms.DialogResult result1 = System.Windows.Forms.MessageBox.Show(Ini.m_MsgBoxText[4],
+                System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(Ini.m_MsgBoxText[4],
                                             Ini.m_MsgBoxCaption[4] /* Warnung! */,
-                                            buttons1,
+                                            buttons,
                                             System.Windows.Forms.MessageBoxIcon.Warning);
                 return;
             }
@@ -571,9 +571,9 @@ namespace Dalnerel
 
         private void Menu_Ansicht_Stdkurve_Click(object sender, System.EventArgs e)
         {
-            bool local = mnuStatusTestversion.Checked;
+            bool testversion = mnuStatusTestversion.Checked;
             Bio_Chip probendaten = Data_Set.GetCurRecord();
-            StdKurve stdForm = new StdKurve(probendaten,local);
+            StdKurve stdForm = new StdKurve(probendaten,testversion);
             stdForm.Show();
 
         }
@@ -651,14 +651,14 @@ namespace Dalnerel
                 if (s2x5 == 0)
                 {
                     MessageBoxButtons btn = MessageBoxButtons.YesNoCancel; //Declare MessageBox Buttons
-                    MessageBoxDefaultButton mBox = MessageBoxDefaultButton.Button1; //Declare DefaultButton
+                    MessageBoxDefaultButton defaultButton = MessageBoxDefaultButton.Button1; //Declare DefaultButton
 
 
                     DialogResult dialogResult = MessageBox.Show(Ini.m_MsgBoxText[19] /* Sollen 10 Streifen in zwei Blöcken zu je 5 Streifen gedruckt werden? */,
                                                     Ini.m_MsgBoxCaption[19] /* Hinweis */,
                                                     btn,
                                                     MessageBoxIcon.Question,
-                                                    mBox);
+                                                    defaultButton);
                     if (dialogResult == DialogResult.No)
                     {
                         rkDalnerel.SetValue("Print2x5", 2);

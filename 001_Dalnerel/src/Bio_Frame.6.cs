@@ -28,8 +28,8 @@ namespace Dalnerel
             // Device units per millimetre on A4 (210 x 297 mm). Every later offset is given in mm
             // and scaled by these factors, e.g. the margins of 20 mm left, 15 mm right and 10 mm
             // top and bottom.
-            mmbreite = pbounds.Width / 210f;
-            mmhoehe = pbounds.Height / 297f;
+            mmbreite = pbounds.Width / (float)DINA4_Breite;
+            mmhoehe = pbounds.Height / (float)DINA4_Hoehe;
             pbounds.X += (int)(20f * mmbreite);
             pbounds.Width -= (int)(35f * mmbreite);
             pbounds.Y += (int)(10f * mmhoehe);
@@ -65,13 +65,13 @@ namespace Dalnerel
             if (Record.TestKit == -1) return;
 
             string tempstr = string.Empty;
-            string tempstr2 = string.Empty;
+            string paneltyp = string.Empty;
             int additionalleft = 0;
-            // tempstr2 holds the panel-type label appended to the test heading. Infectology panels
+            // paneltyp holds the panel-type label appended to the test heading. Infectology panels
             // also push the third column 10 mm further right.
-            if (Globals.AutoImmunPanels.Contains(Record.TestKit)) tempstr2 = Ini.m_Formtext[22];
-            else if (Globals.InfectologyPanels.Contains(Record.TestKit)) { tempstr2 = Ini.m_Formtext[23]; additionalleft = 10; }
-            else tempstr2 = Ini.m_Formtext[21];
+            if (Globals.AutoImmunPanels.Contains(Record.TestKit)) paneltyp = Ini.m_Formtext[22];
+            else if (Globals.InfectologyPanels.Contains(Record.TestKit)) { paneltyp = Ini.m_Formtext[23]; additionalleft = 10; }
+            else paneltyp = Ini.m_Formtext[21];
 
             //Kalkulation der Druckbereiche
             Rectangle DRaddress, DRLogo, DRPatinfo, DRTestinfo;
@@ -115,9 +115,9 @@ namespace Dalnerel
                     // plain. The two marker characters are removed before printing.
                     if (!string.IsNullOrEmpty(tempstr) && tempstr.Length > 1 && tempstr[0] == '/')
                     {
-                        int tempint = tempstr[1] & 3;
+                        int stil = tempstr[1] & 3;
                         tempstr = tempstr.Substring(2);
-                        switch (tempint)
+                        switch (stil)
                         {
                             case 1:
                                 laborfont = pgrossfont;
@@ -200,7 +200,7 @@ namespace Dalnerel
                 // This assumes the label ends in a colon. The colon is cut off and added back
                 // after the panel type. An empty label would make Substring throw.
                 tempstr = tempstr.Substring(0, tempstr.Length - 1);  //remove colon
-                tempstr = tempstr + " (" + tempstr2 + "):"; 
+                tempstr = tempstr + " (" + paneltyp + "):"; 
             }
             pg.DrawString(tempstr, pfettfont, BlackBrush, RectangleI, Linksbuendig);
             RectangleI.Y += (int)(Zeilenabstand);
@@ -231,9 +231,9 @@ namespace Dalnerel
             {
                 // In the vet version, the year of the birth-date field carries a number stored as
                 // an offset from 1980, printed with the sex flag.
-                int female = Record.GeburtsDatum.Year - 1980;
-                string male; if (Record.Sex_Male) male = "m"; else male = "f";
-                pg.DrawString(string.Format("{0:D}(", female) + male + ")", pstdfont, BlackBrush, RectangleI, Linksbuendig);
+                int nummer = Record.GeburtsDatum.Year - 1980;
+                string geschlecht; if (Record.Sex_Male) geschlecht = "m"; else geschlecht = "f";
+                pg.DrawString(string.Format("{0:D}(", nummer) + geschlecht + ")", pstdfont, BlackBrush, RectangleI, Linksbuendig);
             }
             else
             {
@@ -321,14 +321,14 @@ namespace Dalnerel
 
             //Gültigkeit prüfen
             Rectangle RectangleA = new Rectangle(pbounds.Left + 100, DRPatinfo.Bottom, pbounds.Width - 100, (int)(100 * mmhoehe));
-            int valid = Record.Invalid;
+            int fehler = Record.Invalid;
             // The quality warning is drawn over the results in large red text. Above
             // qualityLimitGood it shows the milder text; above qualityLimitFair it shows the
             // stronger one.
-            if (valid > Ini.qualityLimitGood)
+            if (fehler > Ini.qualityLimitGood)
             {
                 string warningText = string.Empty;
-                if (valid > Ini.qualityLimitFair) warningText = Ini.m_Formtext[14] + "\n\n" + Ini.m_Formtext[15];
+                if (fehler > Ini.qualityLimitFair) warningText = Ini.m_Formtext[14] + "\n\n" + Ini.m_Formtext[15];
                 else warningText = Ini.m_Formtext[16] + "\n\n" + Ini.m_Formtext[17];
                 pg.DrawString(warningText, fntWarning, Brushes.Red, RectangleA, Zentriert);
             }
@@ -397,7 +397,7 @@ namespace Dalnerel
             RectangleI.Width = ergebnisrahmen.Right - RectangleI.Left;
             pg.DrawString("0.15", pkleinfont, BlackBrush, RectangleI, Linksbuendig);
 
-            double minuwert = 113;
+            double maxuwert = 113;
             double minwert = 0.135;
             int plotwidth = ergebnisrahmen.Right - SpaltenPosX4;
             // Tick positions on a log axis from 0.15 to 100 kU/l, so 100/0.15 = 666.67 spans the
@@ -458,7 +458,7 @@ namespace Dalnerel
             pg.DrawLine(BlackPen, plot1175, newtop, plot1175, ergebnisrahmen.Bottom);
             pg.DrawLine(BlackPen, ergebnisrahmen.Right, newtop, ergebnisrahmen.Right, ergebnisrahmen.Bottom);
 
-            Rectangle braue_kal_rect = new Rectangle(druckrahmen.Left, ergebnisrahmen.Bottom + (int)(4 * mmhoehe), druckrahmen.Width, 0);
+            Rectangle kalib_rect = new Rectangle(druckrahmen.Left, ergebnisrahmen.Bottom + (int)(4 * mmhoehe), druckrahmen.Width, 0);
 
             //Ergebnisse
             RectangleI.Height = testtop - RectangleI.Top;
@@ -497,10 +497,10 @@ namespace Dalnerel
                         // ToString follows the current culture. "<0.15" also contains a '.', so it
                         // splits as "<0" and ".15".
                         int indexP = tempstr.IndexOf('.'); if (indexP < 0) indexP = tempstr.IndexOf(',');
-                        string tempstr2 = tempstr.Substring(0, indexP);
+                        string vorkomma = tempstr.Substring(0, indexP);
                         tempstr = "." + tempstr.Substring(indexP + 1);
                         RectangleI.Width = 3 * RectangleI.Width / 5;
-                        pg.DrawString(tempstr2, pstdfont, BlackBrush, RectangleI, Rechtsbuendig);
+                        pg.DrawString(vorkomma, pstdfont, BlackBrush, RectangleI, Rechtsbuendig);
                         RectangleI.X = RectangleI.Right - 2;
                         RectangleI.Width = SpaltenPosX3 - RectangleI.Left;
                         pg.DrawString(tempstr, pstdfont, BlackBrush, RectangleI, Linksbuendig);
@@ -510,14 +510,14 @@ namespace Dalnerel
                 // Values above 113 are pinned to just under 113 and values below 0.15 to just
                 // above 0.135. This keeps the pointer near the plot ends without making the log
                 // undefined. The printed number above still shows the unclamped value.
-                if (uwert > minuwert) uwert = minuwert * 0.99;
+                if (uwert > maxuwert) uwert = maxuwert * 0.99;
                 // The test uses 0.15, but the replacement uses minwert (0.135) * 1.01, which is
                 // about 0.136. So the pointer of a "<0.15" result lands slightly left of the axis
                 // origin.
                 if (uwert < 0.15) uwert = minwert * 1.01;
                 if (untergrenze > 100) untergrenze = 100;
                 if (untergrenze < 0.15) untergrenze = minwert;
-                if (obergrenze > minuwert) obergrenze = minuwert;
+                if (obergrenze > maxuwert) obergrenze = maxuwert;
                 if (obergrenze < 0.15) obergrenze = 0.15;
 
                 int zeigerfarbe = 0;
@@ -539,11 +539,11 @@ namespace Dalnerel
                 obergrenze = Math.Log10(obergrenze / 0.15);
                 // Pixels per decade of the log axis. Multiplying a log10(x/0.15) offset by this
                 // maps 0.15 to SpaltenPosX4 and 100 to the right edge of the plot.
-                double func = plotwidth / Math.Log10(666.666666666);
+                double pixelProDekade = plotwidth / Math.Log10(666.666666666);
                 Rectangle zeiger = RectangleI;
                 zeiger.Height = zeiger.Height - (int)mmhoehe;
                 Rectangle ref_rect = new Rectangle();
-                ref_rect.X = SpaltenPosX4 + (int)(untergrenze * func); ref_rect.Width = (int)((obergrenze - untergrenze) * func);
+                ref_rect.X = SpaltenPosX4 + (int)(untergrenze * pixelProDekade); ref_rect.Width = (int)((obergrenze - untergrenze) * pixelProDekade);
                 ref_rect.Y = zeiger.Top + 1; ref_rect.Height = zeiger.Bottom - ref_rect.Top - 1;
                 pg.FillRectangle(GreenBrush, ref_rect); pg.DrawRectangle(GreenPen, ref_rect);
                 switch (zeigerfarbe)
@@ -551,15 +551,15 @@ namespace Dalnerel
                     // The red or yellow bar spans from the range edge to the value, so its width
                     // stays positive only because zeigerfarbe already fixes which side of the
                     // range the value lies on.
-                    case 2: ref_rect.X = SpaltenPosX4 + (int)(uwert * func); ref_rect.Width = (int)((untergrenze - uwert) * func); pg.FillRectangle(Redbrush, ref_rect); pg.DrawRectangle(RedPen, ref_rect); break;
-                    case 3: ref_rect.X = SpaltenPosX4 + (int)(obergrenze * func); ref_rect.Width = (int)((uwert - obergrenze) * func); pg.FillRectangle(Redbrush, ref_rect); pg.DrawRectangle(RedPen, ref_rect); break;
-                    case 4: ref_rect.X = SpaltenPosX4 + (int)(uwert * func); ref_rect.Width = (int)((untergrenze - uwert) * func); pg.FillRectangle(YellowBrush, ref_rect); pg.DrawRectangle(YellowPen, ref_rect); break;
-                    case 5: ref_rect.X = SpaltenPosX4 + (int)(obergrenze * func); ref_rect.Width = (int)((uwert - obergrenze) * func); pg.FillRectangle(YellowBrush, ref_rect); pg.DrawRectangle(YellowPen, ref_rect); break;
+                    case 2: ref_rect.X = SpaltenPosX4 + (int)(uwert * pixelProDekade); ref_rect.Width = (int)((untergrenze - uwert) * pixelProDekade); pg.FillRectangle(Redbrush, ref_rect); pg.DrawRectangle(RedPen, ref_rect); break;
+                    case 3: ref_rect.X = SpaltenPosX4 + (int)(obergrenze * pixelProDekade); ref_rect.Width = (int)((uwert - obergrenze) * pixelProDekade); pg.FillRectangle(Redbrush, ref_rect); pg.DrawRectangle(RedPen, ref_rect); break;
+                    case 4: ref_rect.X = SpaltenPosX4 + (int)(uwert * pixelProDekade); ref_rect.Width = (int)((untergrenze - uwert) * pixelProDekade); pg.FillRectangle(YellowBrush, ref_rect); pg.DrawRectangle(YellowPen, ref_rect); break;
+                    case 5: ref_rect.X = SpaltenPosX4 + (int)(obergrenze * pixelProDekade); ref_rect.Width = (int)((uwert - obergrenze) * pixelProDekade); pg.FillRectangle(YellowBrush, ref_rect); pg.DrawRectangle(YellowPen, ref_rect); break;
 
                 }
                 // The pointer is a 4-pixel-wide double blue frame, filled white, centred on the
                 // value. It is drawn last so it sits on top of the range bars.
-                ref_rect.X = SpaltenPosX4 + (int)(uwert * func) - 2; ref_rect.Width = 4; ref_rect.Y -= 1; ref_rect.Height += 2;
+                ref_rect.X = SpaltenPosX4 + (int)(uwert * pixelProDekade) - 2; ref_rect.Width = 4; ref_rect.Y -= 1; ref_rect.Height += 2;
                 pg.DrawRectangle(BluePen, ref_rect);
                 ref_rect.X += 1; ref_rect.Width -= 2; ref_rect.Y += 1; ref_rect.Height -= 2;
                 pg.DrawRectangle(BluePen, ref_rect);
@@ -567,31 +567,31 @@ namespace Dalnerel
             }
 
             //Kalibrierung am Ende des Ausdrucks
-            RectangleI.Y = braue_kal_rect.Top + (int)Zeilenabstand + 2;
+            RectangleI.Y = kalib_rect.Top + (int)Zeilenabstand + 2;
             RectangleI.Height = (int)Zeilenabstand - 2;
-            RectangleI.X = braue_kal_rect.Left + (int)Zeilenabstand + 2;
+            RectangleI.X = kalib_rect.Left + (int)Zeilenabstand + 2;
             RectangleI.Width = RectangleI.Height;
             pg.DrawRectangle(BlackPen, RectangleI);
             RectangleI.Y -= 1; RectangleI.Height += 2; RectangleI.X -= 1; RectangleI.Width += 2;
             pg.DrawRectangle(BlackPen, RectangleI);
             RectangleI.X = RectangleI.Right + 15;
-            RectangleI.Width = braue_kal_rect.Right - 5 - RectangleI.Left;
+            RectangleI.Width = kalib_rect.Right - 5 - RectangleI.Left;
             pg.DrawString(Ini.m_Kalibtext[1], pstdfont, BlackBrush, RectangleI, Linksbuendig);
             RectangleI.Y = RectangleI.Bottom + (int)Zeilenabstand;
             RectangleI.Height = (int)Zeilenabstand - 2;
-            RectangleI.X = braue_kal_rect.Left + (int)Zeilenabstand + 2;
+            RectangleI.X = kalib_rect.Left + (int)Zeilenabstand + 2;
             RectangleI.Width = RectangleI.Height;
             pg.DrawRectangle(BlackPen, RectangleI);
             RectangleI.Y -= 1; RectangleI.Height += 2; RectangleI.X -= 1; RectangleI.Width += 2;
             pg.DrawRectangle(BlackPen, RectangleI);
             RectangleI.X = RectangleI.Right + 15;
-            RectangleI.Width = braue_kal_rect.Right - 5 - RectangleI.Left;
+            RectangleI.Width = kalib_rect.Right - 5 - RectangleI.Left;
             pg.DrawString(Ini.m_Kalibtext[2], pstdfont, BlackBrush, RectangleI, Linksbuendig);
 
             RectangleI.Y = RectangleI.Bottom + (int)Zeilenabstand;
             RectangleI.Height = (int)Zeilenabstand;
-            RectangleI.X = braue_kal_rect.Left + (int)Zeilenabstand;
-            RectangleI.Width = braue_kal_rect.Right - 5 - RectangleI.Left;
+            RectangleI.X = kalib_rect.Left + (int)Zeilenabstand;
+            RectangleI.Width = kalib_rect.Right - 5 - RectangleI.Left;
             // SplitString with limit 80 returns 0 when the text fits on one line. Otherwise it
             // returns the index of the break character, which is dropped; the second line starts
             // at indexS + 1.

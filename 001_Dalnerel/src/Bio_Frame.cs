@@ -307,10 +307,10 @@ namespace Dalnerel
 			Ini.ProgramRoot = System.Windows.Forms.Application.StartupPath + System.IO.Path.DirectorySeparatorChar;
 			// Opens HKCU\Software\<Ini.RegSubkey>\Dalnerel for writing. CreateSubKey opens the key
 			// if it exists and creates it if not, so the first run needs no prepared registry.
-			Microsoft.Win32.RegistryKey neuKey = Microsoft.Win32.Registry.CurrentUser;
-			Microsoft.Win32.RegistryKey uKey = neuKey.OpenSubKey("Software", true);
-			Microsoft.Win32.RegistryKey buKey = uKey.CreateSubKey(Ini.RegSubkey);
-			rkDalnerel = buKey.CreateSubKey("Dalnerel");
+			Microsoft.Win32.RegistryKey userKey = Microsoft.Win32.Registry.CurrentUser;
+			Microsoft.Win32.RegistryKey softwareKey = userKey.OpenSubKey("Software", true);
+			Microsoft.Win32.RegistryKey herstellerKey = softwareKey.CreateSubKey(Ini.RegSubkey);
+			rkDalnerel = herstellerKey.CreateSubKey("Dalnerel");
 
 			InitializeComponent();
 
