@@ -212,9 +212,9 @@ namespace Dalnerel
             Rectangle rc = ergebnisrahmen;
 
             // Rows 0..7 are skipped in normal mode, as on screen.
-            int AllerCount = 8;
+            int startStreifen = 8;
             if (Ini.m_Testversion)
-                AllerCount = 0;
+                startStreifen = 0;
             int myright = ergebnisrahmen.Right - b_Test;
 
             bool VetDilution = myChip.TestKit == 3;					// Haben wir das EuroVet-Testkit ???
@@ -289,7 +289,7 @@ namespace Dalnerel
             int _numStreifen = 33;
             if (_testkit >= 0)
                 _numStreifen = Ini.m_Kits[_testkit].Streifenzahl;
-            for (int i = AllerCount; i < _numStreifen; i++)
+            for (int i = startStreifen; i < _numStreifen; i++)
             {
                 rc.Y = rc.Bottom + Zeilenabstand;				// Aktuelle Zeile
                 rc.Height = Zeilenhoehe;
@@ -298,7 +298,7 @@ namespace Dalnerel
                 rc.Width = b_Menge - b_Allergen;
                 gTxt = string.Empty;
                 if (_testkit >= 0)
-                    gTxt = (string)(Ini.m_Kits[_testkit].Allergen[i]);
+                    gTxt = Ini.m_Kits[_testkit].Allergen[i];
                 pg.DrawString(gTxt, pstdfont, BlackBrush, rc);
 
                 rc.X = b_Saeule;									// Säulenspalte ausgeben
@@ -455,21 +455,21 @@ namespace Dalnerel
 
         private void Menu_Scanner_Messen_Click(object sender, System.EventArgs e)
         {
-            string strBN = (string)rkDalnerel.GetValue("ScannerID", string.Empty);
+            string scannerId = (string)rkDalnerel.GetValue("ScannerID", string.Empty);
             // Ohne gespeicherten Scanner zuerst den Scanner auswählen lassen
-            if (strBN == string.Empty)
+            if (scannerId == string.Empty)
             {
                 Menu_Scanner_Auswaehlen_Click(sender, e);
-                strBN = (string)rkDalnerel.GetValue("ScannerID", string.Empty);
-                if (strBN == string.Empty) return;
+                scannerId = (string)rkDalnerel.GetValue("ScannerID", string.Empty);
+                if (scannerId == string.Empty) return;
             }
-            string m_Manufacturer = (string)rkDalnerel.GetValue("ScannerManufacturer", string.Empty);
-            string m_Description = (string)rkDalnerel.GetValue("ScannerDescription", string.Empty);
-            string strBM = m_Manufacturer + " | " + m_Description;
-            if (m_Manufacturer == string.Empty)
-                strBM = "unknown scanner";
+            string manufacturer = (string)rkDalnerel.GetValue("ScannerManufacturer", string.Empty);
+            string description = (string)rkDalnerel.GetValue("ScannerDescription", string.Empty);
+            string scannerName = manufacturer + " | " + description;
+            if (manufacturer == string.Empty)
+                scannerName = "unknown scanner";
 
-            checkForValidScanner(m_Manufacturer, m_Description);
+            checkForValidScanner(manufacturer, description);
 
             // A scanner chosen in the Expert menu gives the OCR correction; otherwise the ini
             // value is used, or 1 when the ini has none (-1).
@@ -490,7 +490,7 @@ namespace Dalnerel
                 WIA.Device wiaDevice = null;
                 foreach (WIA.DeviceInfo info in new WIA.DeviceManager().DeviceInfos)
                 {
-                    if (info.DeviceID == strBN)
+                    if (info.DeviceID == scannerId)
                     {
                         wiaDevice = info.Connect();
                         break;
@@ -524,7 +524,7 @@ namespace Dalnerel
 
             b_out = new BMP(sOutTempPath);
             b_in = new BMPRead(ref b_out);
-            BMP_auswerten(ref b_in, strBM, 0, ocrCorrection);
+            BMP_auswerten(ref b_in, scannerName, 0, ocrCorrection);
             // The bitmap is released so scan_in.bmp is not locked for the next scan.
             b_out.AktBitmap.Dispose();
             b_out = null;

@@ -105,9 +105,9 @@ namespace Dalnerel
 			pg.DrawString("IgG [kU/l]", PmittelfettFont, BlackBrush, fruleRechteck, Linksbuendig);
 			fruleRechteck.X = midX + (int)mmbreite;
 			fruleRechteck.Width = ergebnisrahmen.Right - fruleRechteck.Left;
-			int y2500 = fruleRechteck.Top - 1;
-			pg.FillRectangle(grauBrush, left4wellX, y2500, left4rangeX - left4wellX, fruleRechteck.Bottom - y2500);
-			pg.DrawLine(BlackPen, left4rangeX, y2500, ergebnisrahmen.Right, y2500);
+			int yIgGZeile = fruleRechteck.Top - 1;
+			pg.FillRectangle(grauBrush, left4wellX, yIgGZeile, left4rangeX - left4wellX, fruleRechteck.Bottom - yIgGZeile);
+			pg.DrawLine(BlackPen, left4rangeX, yIgGZeile, ergebnisrahmen.Right, yIgGZeile);
 
 			fruleRechteck.X = xmintable - (int)(4.2 * mmbreite);
 			fruleRechteck.Width = ergebnisrahmen.Right - fruleRechteck.Left;
@@ -125,7 +125,7 @@ namespace Dalnerel
 			hrulemidY += (int)(0.5 * mmhoehe);
 			int hruleEndY = hrulemidY;
 			pg.DrawLine(BlackPen, ergebnisrahmen.Left, hrulemidY, ergebnisrahmen.Right, hrulemidY);
-			int y0050 = hrulemidY;
+			int yTabelleOben = hrulemidY;
 			int yMessungStart = fruleRechteck.Bottom;
 			int maxStreifen = 33;
 			// Rows run from StreifenStart (default 8) up to, but not including, Streifenzahl
@@ -170,11 +170,11 @@ namespace Dalnerel
 			pg.DrawLine(BlackPen, ergebnisrahmen.Right, ergebnisrahmen.Top, ergebnisrahmen.Right, ergebnisrahmen.Bottom);
 
 			pg.DrawLine(BlackPen, left4wellX, ergebnisrahmen.Top, left4wellX, ergebnisrahmen.Bottom);
-			pg.DrawLine(BlackPen, left4rangeX, y2500, left4rangeX, ergebnisrahmen.Bottom);
-			pg.DrawLine(BlackPen, midX, ergebnisrahmen.Top, midX, y2500);
+			pg.DrawLine(BlackPen, left4rangeX, yIgGZeile, left4rangeX, ergebnisrahmen.Bottom);
+			pg.DrawLine(BlackPen, midX, ergebnisrahmen.Top, midX, yIgGZeile);
 			pg.DrawLine(BlackPen, midX, hrulemidY, midX, ergebnisrahmen.Bottom);
 			//
-			pg.DrawLine(BlackPen, xgrenze2, ergebnisrahmen.Top, xgrenze2, y2500);
+			pg.DrawLine(BlackPen, xgrenze2, ergebnisrahmen.Top, xgrenze2, yIgGZeile);
 			pg.DrawLine(BlackPen, xgrenze2, hrulemidY, xgrenze2, ergebnisrahmen.Bottom);
 
 			//        Ergebnisse
@@ -223,21 +223,21 @@ namespace Dalnerel
 
 				if (TestName_eq_lz)
 				{
-					Rectangle rec_zeff_brush = new Rectangle();
-					rec_zeff_brush.X = fruleRechteck.X + 1;
-					rec_zeff_brush.Y = fruleRechteck.Y - 1;
-					rec_zeff_brush.Width = fruleRechteck.Width - 2;
-					rec_zeff_brush.Height = fruleRechteck.Height;
+					Rectangle faerbungsRechteck = new Rectangle();
+					faerbungsRechteck.X = fruleRechteck.X + 1;
+					faerbungsRechteck.Y = fruleRechteck.Y - 1;
+					faerbungsRechteck.Width = fruleRechteck.Width - 2;
+					faerbungsRechteck.Height = fruleRechteck.Height;
 
 					// Tinting uses the same limits as the classes: below 0.35 is class 0 and below
 					// 0.70 is class 1. Class 2 rows get no fill.
 					if (tempval4Result < zielInfoDbl)
 					{
-						pg.FillRectangle(Globals.GreyPrintSaveRed, rec_zeff_brush);
+						pg.FillRectangle(Globals.GreyPrintSaveRed, faerbungsRechteck);
 					}
 					else if (tempval4Result < zielRisikoDbl)
 					{
-						pg.FillRectangle(Globals.GreyPrintSaveGrey, rec_zeff_brush);
+						pg.FillRectangle(Globals.GreyPrintSaveGrey, faerbungsRechteck);
 					}
 				}
 
@@ -306,36 +306,36 @@ namespace Dalnerel
 				innenfarb_brush.Dispose();
 			}
 			pg.DrawLine(BlackPen, ergebnisrahmen.Left, hruleEndY, ergebnisrahmen.Right, hruleEndY);
-			int textLeft4Y = left4wellX;
+			int textLeft4X = left4wellX;
 			int left4kitkey = left4KittextX;
 
 			//
-			int baro = 10;
+			int abstand = 10;
 			// besitzt die Demo nicht 
-			if (chip.Is_EuroBio) baro = 10;
-			System.Drawing.Rectangle ogroundrect = new System.Drawing.Rectangle(druckrahmen.Left, ergebnisrahmen.Bottom + baro + 5, druckrahmen.Width, 20);
-			pg.DrawString(Ini.m_Printtext[30], pfettfont, BlackBrush, ogroundrect, Linksbuendig);
+			if (chip.Is_EuroBio) abstand = 10;
+			System.Drawing.Rectangle legendenTitelRahmen = new System.Drawing.Rectangle(druckrahmen.Left, ergebnisrahmen.Bottom + abstand + 5, druckrahmen.Width, 20);
+			pg.DrawString(Ini.m_Printtext[30], pfettfont, BlackBrush, legendenTitelRahmen, Linksbuendig);
 			//
-			System.Drawing.Rectangle ogroundrectB = new System.Drawing.Rectangle(druckrahmen.Left, ergebnisrahmen.Bottom + 4 * baro, druckrahmen.Width, 60);
+			System.Drawing.Rectangle legendenRahmen = new System.Drawing.Rectangle(druckrahmen.Left, ergebnisrahmen.Bottom + 4 * abstand, druckrahmen.Width, 60);
 			int middle4B = (druckrahmen.Left + druckrahmen.Right) / 2;
-			fruleRechteck.X = ogroundrectB.Left;
-			fruleRechteck.Width = ogroundrectB.Width / 2;
+			fruleRechteck.X = legendenRahmen.Left;
+			fruleRechteck.Width = legendenRahmen.Width / 2;
 			//
-			left4wellX = ogroundrectB.Left + (int)(ogroundrectB.Width / 2 * 0.14);
-			left4rangeX = ogroundrectB.Left + (int)(ogroundrectB.Width / 2 * 0.40);
-			midX = left4rangeX + (int)(ogroundrectB.Width / 2 * 0.20);
+			left4wellX = legendenRahmen.Left + (int)(legendenRahmen.Width / 2 * 0.14);
+			left4rangeX = legendenRahmen.Left + (int)(legendenRahmen.Width / 2 * 0.40);
+			midX = left4rangeX + (int)(legendenRahmen.Width / 2 * 0.20);
 
-			pg.FillRectangle(grauBrush, ogroundrectB.Left, ogroundrectB.Top, ogroundrectB.Width, ogroundrectB.Height / 4);
+			pg.FillRectangle(grauBrush, legendenRahmen.Left, legendenRahmen.Top, legendenRahmen.Width, legendenRahmen.Height / 4);
 			grauBrush.Dispose();
 
-			pg.DrawRectangle(BlackPen, ogroundrectB);
-			pg.DrawLine(BlackThinPen, left4wellX, ogroundrectB.Top, left4wellX, ogroundrectB.Bottom);
-			pg.DrawLine(BlackThinPen, left4rangeX, ogroundrectB.Top, left4rangeX, ogroundrectB.Bottom);
-			pg.DrawLine(BlackThinPen, midX, ogroundrectB.Top, midX, ogroundrectB.Bottom);
+			pg.DrawRectangle(BlackPen, legendenRahmen);
+			pg.DrawLine(BlackThinPen, left4wellX, legendenRahmen.Top, left4wellX, legendenRahmen.Bottom);
+			pg.DrawLine(BlackThinPen, left4rangeX, legendenRahmen.Top, left4rangeX, legendenRahmen.Bottom);
+			pg.DrawLine(BlackThinPen, midX, legendenRahmen.Top, midX, legendenRahmen.Bottom);
 
-			fruleRechteck.Y = ogroundrectB.Top;
-			fruleRechteck.Height = ogroundrectB.Height / 4;
-			fruleRechteck.X = ogroundrectB.Left;
+			fruleRechteck.Y = legendenRahmen.Top;
+			fruleRechteck.Height = legendenRahmen.Height / 4;
+			fruleRechteck.X = legendenRahmen.Left;
 			fruleRechteck.Width = left4wellX - fruleRechteck.Left;
 			pg.DrawString(Ini.m_Formtext[20], perklfettfont, BlackBrush, fruleRechteck, Zentriert);
 			fruleRechteck.X = left4wellX;
@@ -345,15 +345,15 @@ namespace Dalnerel
 			fruleRechteck.Width = midX - left4rangeX;
 			pg.DrawString(Ini.m_Printtext[3], perklfettfont, BlackBrush, fruleRechteck, Zentriert);
 			fruleRechteck.X = midX;
-			fruleRechteck.Width = ogroundrectB.Right - midX;
+			fruleRechteck.Width = legendenRahmen.Right - midX;
 			pg.DrawString("  " + Ini.m_Printtext[38], perklfettfont, BlackBrush, fruleRechteck, Linksbuendig);
 			for (int kommentarindex = 0; kommentarindex < 3; kommentarindex++)
 			{
-				pg.DrawLine(BlackThinPen, ogroundrectB.Left, fruleRechteck.Bottom, ogroundrectB.Right, fruleRechteck.Bottom);
+				pg.DrawLine(BlackThinPen, legendenRahmen.Left, fruleRechteck.Bottom, legendenRahmen.Right, fruleRechteck.Bottom);
 				// Each legend row takes a quarter of the box height. The top quarter is the grey
 				// header, so there are three class rows, numbered 0 to 2.
-				fruleRechteck.Y = ogroundrectB.Top + (kommentarindex + 1) * ogroundrectB.Height / 4;
-				fruleRechteck.X = ogroundrectB.Left;
+				fruleRechteck.Y = legendenRahmen.Top + (kommentarindex + 1) * legendenRahmen.Height / 4;
+				fruleRechteck.X = legendenRahmen.Left;
 				fruleRechteck.Width = left4wellX - fruleRechteck.Left;
 				pg.DrawString(kommentarindex.ToString("D"), perklfont, BlackBrush, fruleRechteck, Zentriert);
 				fruleRechteck.X = left4wellX;
@@ -366,7 +366,7 @@ namespace Dalnerel
 				fruleRechteck.Width = midX - left4rangeX;
 				pg.DrawString(Ini.m_ErklaertextInfectology[kommentarindex], perklfont, BlackBrush, fruleRechteck, Zentriert);
 				fruleRechteck.X = midX;
-				fruleRechteck.Width = ogroundrectB.Right - midX;
+				fruleRechteck.Width = legendenRahmen.Right - midX;
 				pg.DrawString("  " + Ini.m_KommentartextInfectology[kommentarindex], perklfont, BlackBrush, fruleRechteck, Linksbuendig);
 			}
 			// 
@@ -375,12 +375,12 @@ namespace Dalnerel
 			//
 			fruleRechteck.Y = fruleRechteck.Bottom + 40;
 			fruleRechteck.Height = (int)(dy);
-			fruleRechteck.X = textLeft4Y;
-			fruleRechteck.Width = ergebnisrahmen.Right - textLeft4Y;
-			int caretton = (left4kitkey - textLeft4Y) / 2 + textLeft4Y;
+			fruleRechteck.X = textLeft4X;
+			fruleRechteck.Width = ergebnisrahmen.Right - textLeft4X;
+			int kitWellMitteX = (left4kitkey - textLeft4X) / 2 + textLeft4X;
 			//
 			fruleRechteck.Y = fruleRechteck.Y - (int)(1.5 * dy);
-			fruleRechteck.X = ogroundrectB.Left;
+			fruleRechteck.X = legendenRahmen.Left;
 			pg.DrawString(Ini.m_Printtext[31], pfettfont, BlackBrush, fruleRechteck, Linksbuendig);
 
 			fruleRechteck.Y += (int)(1.5 * dy);
@@ -411,7 +411,7 @@ namespace Dalnerel
 																							druckrahmen.Width, remarkstop - detectWhenReportStarts + 10));
 			ergebnisrahmen.Height += remarkstop - detectWhenReportStarts + 40;
 			//
-			kommentarrahmen = new System.Drawing.Rectangle(druckrahmen.Left, fruleRechteck.Bottom + 3 * baro,
+			kommentarrahmen = new System.Drawing.Rectangle(druckrahmen.Left, fruleRechteck.Bottom + 3 * abstand,
 														   druckrahmen.Width, 0);
 			// maximales Kommentarfeld
 			kommentarrahmen.Height = druckrahmen.Bottom - kommentarrahmen.Y;

@@ -775,13 +775,13 @@ namespace Dalnerel
 
                 float background = strip.hintergrund;
                 float overrideBackground = strip.korrigierterHintergrund;
-                int x = strip.LfdNr;
-                int y = strip.Invalid;
-                int z = strip.TestKit;
-                bool k = strip.Is_Chip33;
+                int lfdNr = strip.LfdNr;
+                int invalid = strip.Invalid;
+                int testKit = strip.TestKit;
+                bool isChip33 = strip.Is_Chip33;
                 Bio_Chip.Graustreifen[] stripes = strip.MessStreifen;
 
-                string zeile = string.Join(";", background.ToString(inv), overrideBackground.ToString(inv), x, y, z, k);
+                string zeile = string.Join(";", background.ToString(inv), overrideBackground.ToString(inv), lfdNr, invalid, testKit, isChip33);
                 for (int i = 0; i < strip.StreifenZahl; i++)
                     zeile += ";" + stripes[i].Grauwert.ToString(inv);
                 csv.WriteLine(zeile);
@@ -1028,27 +1028,27 @@ namespace Dalnerel
         {
             switch (nFormat)
             {
-                case 0:
+                case ICube.MODE_320x240:
                     return "320x240";
-                case 1:
+                case ICube.MODE_640x480:
                     return "640x480";
-                case 2:
+                case ICube.MODE_752x480:
                     return "752x480";
-                case 3:
+                case ICube.MODE_800x600:
                     return "800x600";
-                case 4:
+                case ICube.MODE_1024x768:
                     return "1024x768";
-                case 5:
+                case ICube.MODE_1280x1024:
                     return "1280x1024";
-                case 6:
+                case ICube.MODE_1600x1200:
                     return "1600x1200";
-                case 7:
+                case ICube.MODE_2048x1536:
                     return "2048x1536";
-                case 8:
+                case ICube.MODE_2592x1944:
                     return "2592x1944";
-                case 9:
+                case ICube.MODE_3840x2748:
                     return "3840x2748";
-                case 10:
+                case ICube.MODE_1920x1200:
                     return "1920x1200";
             }
             return "0x0";
@@ -1060,7 +1060,7 @@ namespace Dalnerel
             int nModListNum = 10;
             int Result = ICube.ICubeSDK_Open(g_iCurrentCam);
             // -25 from Open is accepted as well as 0. Any other code stops the camera set-up.
-            if (Result != 0 && Result != -25)
+            if (Result != 0 && Result != ICube.IC_CONFIG_DATA)
             {
                 MessageBox.Show("Error: ICubeSDK_Open " + Result);
                 return;
@@ -1069,7 +1069,7 @@ namespace Dalnerel
             if (ICube.ICubeSDK_GetMode(g_iCurrentCam, ref g_iCurrentFormat) != 0) { MessageBox.Show("Error: ICubeSDK_GetMode"); }
             InitParameterControl(g_iCurrentParam);
             uint pValue = 0;
-            if (ICube.ICubeSDK_GetCamParameter(g_iCurrentCam, 117, ref pValue) != 0) { MessageBox.Show("Error: ICubeSDK_GetCamParameter"); }
+            if (ICube.ICubeSDK_GetCamParameter(g_iCurrentCam, ICube.REG_COLOR_PROCESSING, ref pValue) != 0) { MessageBox.Show("Error: ICubeSDK_GetCamParameter"); }
         }
         #endregion
     }

@@ -69,18 +69,18 @@ namespace Dalnerel
 				{
 					//error getting name -> camera not connected
 					ICubePresent = false;
-					if (nRetVal == -11) // driver version wrong
+					if (nRetVal == ICube.IC_DRIVER_VERSION) // driver version wrong
 						System.Windows.Forms.MessageBox.Show("Error: driver version mismatch");
 					else
 						System.Windows.Forms.MessageBox.Show("Error getting model name");
 				}
 				else
 				{
-					string szTmp;
-					szTmp = chName.ToString();
+					string modelName;
+					modelName = chName.ToString();
 					// Only this model is accepted. Even after this error the camera is still
 					// opened below.
-					if (szTmp != "NET 11000 CU")
+					if (modelName != "NET 11000 CU")
 					{
 						System.Windows.Forms.MessageBox.Show("Error: Wrong ICube camera model");
 						ICubePresent = false;
@@ -91,7 +91,7 @@ namespace Dalnerel
 					OpenCam();
 					// activate exposure
 					uint uValue = 0;
-					int nParam = 7; // exposure
+					int nParam = ICube.REG_EXPOSURE_TIME; // exposure
 					ICube.PARAM_PROPERTY prop;
 					prop = new ICube.PARAM_PROPERTY();
 					nRetVal = ICube.ICubeSDK_GetCamParameterRange(g_iCurrentCam, nParam, ref prop);
@@ -130,13 +130,13 @@ namespace Dalnerel
 		private void iCubeSetBrightness(uint nVal)
 		{
 			// brightness
-			g_iCurrentParam = 1;
+			g_iCurrentParam = ICube.REG_BRIGHTNESS;
 			int nRetVal = ICube.ICubeSDK_SetCamParameter(g_iCurrentCam, g_iCurrentParam, nVal);
 			if (nRetVal != 0)
 			{
-				if (nRetVal == -9)
+				if (nRetVal == ICube.IC_IF_NOT_ENABLED)
 					MessageBox.Show("Error: Parameter not enabled!");
-				else if (nRetVal == -10)
+				else if (nRetVal == ICube.IC_COLOR_CAM_ONLY)
 					MessageBox.Show("Error: Parameter only for color models!");
 				else
 					MessageBox.Show("Error: Set Parameter brightness!");
@@ -148,13 +148,13 @@ namespace Dalnerel
 		private void iCubeSetContrast(uint nVal)
 		{
 			// contrast
-			g_iCurrentParam = 2;
+			g_iCurrentParam = ICube.REG_CONTRAST;
 			int nRetVal = ICube.ICubeSDK_SetCamParameter(g_iCurrentCam, g_iCurrentParam, nVal);
 			if (nRetVal != 0)
 			{
-				if (nRetVal == -9)
+				if (nRetVal == ICube.IC_IF_NOT_ENABLED)
 					MessageBox.Show("Error: Parameter not enabled!");
-				else if (nRetVal == -10)
+				else if (nRetVal == ICube.IC_COLOR_CAM_ONLY)
 					MessageBox.Show("Error: Parameter only for color models!");
 				else
 					MessageBox.Show("Error: Set Parameter contrast!");
@@ -165,7 +165,7 @@ namespace Dalnerel
 		private void iCubeSetExposure(uint nVal)
 		{
 			// exposure
-			g_iCurrentParam = 7;
+			g_iCurrentParam = ICube.REG_EXPOSURE_TIME;
 			// Auto exposure must be switched off first, otherwise the manual value is not used.
 			int nRetVal = ICube.ICubeSDK_SetParamAuto(g_iCurrentCam, g_iCurrentParam, 0);
 			if (nRetVal != 0)
@@ -174,9 +174,9 @@ namespace Dalnerel
 			nRetVal = ICube.ICubeSDK_SetCamParameter(g_iCurrentCam, g_iCurrentParam, nVal);
 			if (nRetVal != 0)
 			{
-				if (nRetVal == -9)
+				if (nRetVal == ICube.IC_IF_NOT_ENABLED)
 					MessageBox.Show("Error: Parameter not enabled!");
-				else if (nRetVal == -10)
+				else if (nRetVal == ICube.IC_COLOR_CAM_ONLY)
 					MessageBox.Show("Error: Parameter only for color models!");
 				else
 					MessageBox.Show("Error: Set Parameter exposure!");
@@ -186,7 +186,7 @@ namespace Dalnerel
 		private void iCubeSetStrobeDelay(uint nVal)
 		{
 			// strobe delay
-			g_iCurrentParam = 17;
+			g_iCurrentParam = ICube.REG_STROBE_DELAY;
 			int nRetVal = ICube.ICubeSDK_SetCamParameter(g_iCurrentCam, g_iCurrentParam, nVal);
 			if (nRetVal != 0)
 			{
@@ -198,7 +198,7 @@ namespace Dalnerel
 		private void iCubeSetStrobeLength(uint nVal)
 		{
 			// strobe length
-			g_iCurrentParam = 16;
+			g_iCurrentParam = ICube.REG_STROBE_LENGHT;
 			int nRetVal = ICube.ICubeSDK_SetCamParameter(g_iCurrentCam, g_iCurrentParam, nVal);
 			if (nRetVal != 0)
 			{
@@ -212,7 +212,7 @@ namespace Dalnerel
 			StartCam();
 
 			// stop background triggering
-			int nRetVal = ICube.ICubeSDK_SetTrigger(g_iCurrentCam, 0);
+			int nRetVal = ICube.ICubeSDK_SetTrigger(g_iCurrentCam, ICube.TRIG_SW_START);
 
 			// set camera parameters
 			iCubeSetBrightness(ICubeBrightness);
@@ -222,13 +222,13 @@ namespace Dalnerel
 			iCubeSetStrobeLength(3000);
 
 			// one-shot trigger
-			nRetVal = ICube.ICubeSDK_SetTrigger(g_iCurrentCam, 1);
+			nRetVal = ICube.ICubeSDK_SetTrigger(g_iCurrentCam, ICube.TRIG_SW_DO);
 
 			// wait for trigger execution
 			System.Threading.Thread.Sleep(1000);
 
 			// switch back to non-trigger mode
-			nRetVal = ICube.ICubeSDK_SetTrigger(g_iCurrentCam, 3);
+			nRetVal = ICube.ICubeSDK_SetTrigger(g_iCurrentCam, ICube.TRIG_STOP);
 
 
 			// save to file
@@ -407,7 +407,7 @@ namespace Dalnerel
 		/// </summary>
 		public int pcCassetteFromRight(Bitmap bitmap, int scanPosition, int startX) {
 			int max = int.MinValue;
-			int sP = int.MinValue;
+			int maxPosition = int.MinValue;
 			for (int x=startX-1;x>3150;x--) {
 				Color c = bitmap.GetPixel(x, scanPosition);
 				Color r = bitmap.GetPixel(x-1,scanPosition);
@@ -416,10 +416,10 @@ namespace Dalnerel
 				int diff = bb1 - bb2;
 				if(diff > max) {
 					max = diff;
-					sP = x;
+					maxPosition = x;
 				}
 			}
-			return sP;
+			return maxPosition;
 		}
 
 		/// <summary>
@@ -499,18 +499,18 @@ namespace Dalnerel
 		}
 
 		private void polyCubeEvaluation() {
-			string m_Manufacturer = (string)rkDalnerel.GetValue("ScannerManufacturer",string.Empty);
-			string m_Description = (string)rkDalnerel.GetValue("ScannerDescription",string.Empty);
-			string strBM = m_Manufacturer + " | " + m_Description;
-			if (m_Manufacturer == string.Empty)
-				strBM = "unknown scanner";
+			string manufacturer = (string)rkDalnerel.GetValue("ScannerManufacturer",string.Empty);
+			string description = (string)rkDalnerel.GetValue("ScannerDescription",string.Empty);
+			string scannerName = manufacturer + " | " + description;
+			if (manufacturer == string.Empty)
+				scannerName = "unknown scanner";
 
 			RegistryKey hkcu = Registry.CurrentUser;
 			// rkDalnerel is reopened writable here, replacing the key object used for the two
 			// reads above.
 			rkDalnerel = hkcu.OpenSubKey("Software\\" + Ini.RegSubkey + "\\Dalnerel",true);
 
-			string strBN = (string)rkDalnerel.GetValue("ScannerID",string.Empty);
+			string scannerId = (string)rkDalnerel.GetValue("ScannerID",string.Empty);
 
 			BMP b_out;
 			BMPRead b_in;
@@ -529,7 +529,7 @@ namespace Dalnerel
 			else
 				b_out = new BMP(sScanPath);
 			b_in = new BMPRead(ref b_out);
-			BMP_auswerten(ref b_in,strBM,0,1D);
+			BMP_auswerten(ref b_in,scannerName,0,1D);
 			// The bitmap is released so ICube.bmp is not locked for the next capture.
 			b_out.AktBitmap.Dispose();
 			b_out = null;	
