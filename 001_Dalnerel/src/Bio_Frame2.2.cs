@@ -17,7 +17,7 @@ namespace Dalnerel
 
 			double vs = 4.8 * mmhoehe;
 
-			double Riss = 0.3;
+			double skalenanfang = 0.3;
 			double Grenze = 0.15;
 
 			int randlinks = ergebnisrahmen.Left + (int)(2 * mmbreite);
@@ -70,10 +70,10 @@ namespace Dalnerel
 			rx.Width = 30;
 
 			// Resize the image proportionately within rectangle rx.
-			double rat = (double)autoimmun.Width / (double)autoimmun.Height;
+			double rat = (double)autoimmun.Width / autoimmun.Height;
 			// Only an image wider than the 30x30 box gets a reduced height. Any other image is
 			// drawn into the full box.
-			if ((double)rx.Width / (double)rx.Height < rat)
+			if ((double)rx.Width / rx.Height < rat)
 			{
 				// proportinately change the height
 				rx.Height = (int)(rx.Width / rat);
@@ -93,14 +93,14 @@ namespace Dalnerel
 
 			int ende_uw = ergebnisrahmen.Right - mitte;
 
-			// Log scale from Riss (0.3) at mitte to 100 at the right frame: x = mitte + ende_uw *
+			// Log scale from skalenanfang (0.3) at mitte to 100 at the right frame: x = mitte + ende_uw *
 			// log10(v/0.3) / log10(100/0.3). So bk equals mitte, and 10.0 lands at about 0.60 of
 			// ende_uw. Bar widths below use the same mapping, so the bars line up with these
 			// marks.
-			int bk = mitte + (int)(ende_uw * Math.Log10(0.3 / Riss) / Math.Log10(100 / Riss));
-			int gr = mitte + (int)(ende_uw * Math.Log10(0.8 / Riss) / Math.Log10(100 / Riss));
-			int sg = mitte + (int)(ende_uw * Math.Log10(4.5 / Riss) / Math.Log10(100 / Riss));
-			int aw = mitte + (int)(ende_uw * Math.Log10(10.0 / Riss) / Math.Log10(100 / Riss));
+			int bk = mitte + (int)(ende_uw * Math.Log10(0.3 / skalenanfang) / Math.Log10(100 / skalenanfang));
+			int gr = mitte + (int)(ende_uw * Math.Log10(0.8 / skalenanfang) / Math.Log10(100 / skalenanfang));
+			int sg = mitte + (int)(ende_uw * Math.Log10(4.5 / skalenanfang) / Math.Log10(100 / skalenanfang));
+			int aw = mitte + (int)(ende_uw * Math.Log10(10.0 / skalenanfang) / Math.Log10(100 / skalenanfang));
 
 			// These must match the values fed into the tick positions above and the class bounds
 			// printed in the legend.
@@ -167,10 +167,10 @@ namespace Dalnerel
 			int dtop = r.Bottom;
 
 			// IgA total : Zeilen
-			int totalmacht = 33;
-			if (assayindx >= 0) totalmacht = Ini.m_Kits[assayindx].Streifenzahl;
+			int streifenzahl = 33;
+			if (assayindx >= 0) streifenzahl = Ini.m_Kits[assayindx].Streifenzahl;
 			int totalstart = 8;
-			if (assayindx >= 0 && Ini.m_Kits[assayindx].StreifenStart != 0) totalstart = (int)Ini.m_Kits[assayindx].StreifenStart;
+			if (assayindx >= 0 && Ini.m_Kits[assayindx].StreifenStart != 0) totalstart = Ini.m_Kits[assayindx].StreifenStart;
 			string tigagrenze = Ini.GetTotalIGATexts(16, chp.TestKit);
 			string tigabereich = Ini.GetTotalIGATexts(17, chp.TestKit);
 			string tigayellowcutoff = Ini.GetTotalIGATexts(18, chp.TestKit);
@@ -181,9 +181,9 @@ namespace Dalnerel
 			double dblbereich = Convert.ToDouble(tigabereich, System.Globalization.CultureInfo.InvariantCulture);
 			double dblYellowcutoff = Convert.ToDouble(tigayellowcutoff, System.Globalization.CultureInfo.InvariantCulture);
 
-			// Rows run from totalstart up to totalmacht - 1. Without a kit, the defaults 8 and 33
+			// Rows run from totalstart up to streifenzahl - 1. Without a kit, the defaults 8 and 33
 			// apply, but no names are drawn.
-			for (int i = totalstart; i < totalmacht; i++)
+			for (int i = totalstart; i < streifenzahl; i++)
 			{
 				r.Y = r.Bottom + 1;
 				r.Height = (int)vs;
@@ -239,7 +239,7 @@ namespace Dalnerel
 			r.Y = skaly - (int)vs;
 			string cs = string.Empty;
 			r.Height = (int)vs;
-			for (int i = totalstart; i < totalmacht; i++)
+			for (int i = totalstart; i < streifenzahl; i++)
 			{
 				//
 				//	Texte
@@ -251,21 +251,21 @@ namespace Dalnerel
 				r.Width = aus_ende - aus_links;
 
 				double w = chp.GetUwert(i);
-				string cs1 = "0";
+				string klasse = "0";
 				Color c = Color.DarkRed;
-				double weiss = 0;
+				double faktor = 0;
 				// The checks are cumulative and must stay in ascending order, so the last
-				// threshold met sets the class. A value below 0.3 keeps class 0 with weiss 0.
-				if (w >= wbk) { cs1 = "1"; weiss = 0.1; }
-				if (w >= wgr) { cs1 = "2"; weiss = 0.2; }
-				if (w >= wsg) { cs1 = "3"; weiss = 0.3; }
-				if (w >= waw) { cs1 = "4"; weiss = 0.5; }
-				// Lightens the base color from 240 downward by weiss. With DarkRed (139,0,0) and
-				// weiss 0.5 this gives (182,112,113). With weiss 0 it gives (240,240,240).
+				// threshold met sets the class. A value below 0.3 keeps class 0 with faktor 0.
+				if (w >= wbk) { klasse = "1"; faktor = 0.1; }
+				if (w >= wgr) { klasse = "2"; faktor = 0.2; }
+				if (w >= wsg) { klasse = "3"; faktor = 0.3; }
+				if (w >= waw) { klasse = "4"; faktor = 0.5; }
+				// Lightens the base color from 240 downward by faktor. With DarkRed (139,0,0) and
+				// faktor 0.5 this gives (182,112,113). With faktor 0 it gives (240,240,240).
 				// Math.Max keeps each channel at 1 or more.
-				c = Color.FromArgb(Math.Max(1, 240 - (int)((255 - c.R) * weiss)),
-					Math.Max(1, 240 - (int)((256 - c.G) * weiss)),
-					Math.Max(1, 240 - (int)((255 - c.B) * weiss)));
+				c = Color.FromArgb(Math.Max(1, 240 - (int)((255 - c.R) * faktor)),
+					Math.Max(1, 240 - (int)((256 - c.G) * faktor)),
+					Math.Max(1, 240 - (int)((255 - c.B) * faktor)));
 				SolidBrush sb = new SolidBrush(c);
 
 				string txt = string.Empty;
@@ -284,7 +284,7 @@ namespace Dalnerel
 
 				txt = txt.Replace("#tiga#", "");
 
-				if (!istiga) pg.DrawString(cs1, pstdfont, BlackBrush, r, Zentriert);
+				if (!istiga) pg.DrawString(klasse, pstdfont, BlackBrush, r, Zentriert);
 
 				r.X = aus_ende;
 				r.Width = mitte - aus_ende;
@@ -330,14 +330,14 @@ namespace Dalnerel
 							if (w < Grenze) txt = "<" + Grenze.ToString("0.00");
 							else txt = String.Format("{0:F2}", w);
 
-						int po = txt.IndexOf('.');
-						if (po < 0) po = txt.IndexOf(',');
+						int kommapos = txt.IndexOf('.');
+						if (kommapos < 0) kommapos = txt.IndexOf(',');
 
-						string txt1 = txt.Substring(0, po);
-						txt = "." + txt.Substring(po + 1);
+						string vorkomma = txt.Substring(0, kommapos);
+						txt = "." + txt.Substring(kommapos + 1);
 
 						r.Width = 3 * r.Width / 5;
-						pg.DrawString(txt1, pstdfont, BlackBrush, r, Rechtsbuendig);
+						pg.DrawString(vorkomma, pstdfont, BlackBrush, r, Rechtsbuendig);
 
 						r.X = r.Right - 2;
 						r.Width = mitte - r.Left;
@@ -347,7 +347,7 @@ namespace Dalnerel
 
 				// No separator follows the last row, since the bottom frame line already closes it
 				// there.
-				if (i != totalmacht - 1)
+				if (i != streifenzahl - 1)
 					pg.DrawLine(BlackPen, ergebnisrahmen.Left, r.Bottom - (int)(0.5 * mmhoehe), mitte, r.Bottom - (int)(0.5 * mmhoehe));
 
 				//
@@ -355,20 +355,20 @@ namespace Dalnerel
 				//
 				if (!istiga)
 				{
-					// Clamping to [Riss, 100] keeps the log at zero or above and the bar width
+					// Clamping to [skalenanfang, 100] keeps the log at zero or above and the bar width
 					// within 0..ende_uw. For example, 5.0 gives log10(16.7)/log10(333.3), about
 					// 0.48 of ende_uw.
 					if (w > 100.0) w = 100.0;
-					if (w < Riss) w = Riss;
+					if (w < skalenanfang) w = skalenanfang;
 
-					w = Math.Log10(w / Riss);
+					w = Math.Log10(w / skalenanfang);
 
 					Rectangle r2 = r;
 					r2.Y += (int)(0.5 * mmhoehe);
 					r2.Height -= (int)(2 * mmhoehe);
 
 					r2.X = mitte;
-					r2.Width = (int)(ende_uw * w / Math.Log10(100.0 / Riss));
+					r2.Width = (int)(ende_uw * w / Math.Log10(100.0 / skalenanfang));
 
 					pg.FillRectangle(sb, r2);
 					pg.DrawRectangle(BlackPen, r2);
@@ -595,7 +595,7 @@ namespace Dalnerel
 				double size = 1;
 				if (ar.Height / li < r.Height)
 				{
-					size = ((double)ar.Height / (double)(li) / r.Height);
+					size = ((double)ar.Height / li / r.Height);
 					r.Height = (int)(r.Height * size);
 					pgrossfont = new Font(pstdfont.FontFamily, (float)(pgrossfont.Size * size));
 				}

@@ -19,7 +19,7 @@ namespace Dalnerel
             if (testkit >= 0)
                 code = Ini.m_Kits[testkit].Bezeichnung.Substring(0,3);
             double cursh = 4.8 * mmhoehe; // distance between lines
-            double log10 = 0.30;          // lower limit of log scale
+            double skalenanfang = 0.30;          // lower limit of log scale
             double nullscale = 0.15;      // if AS < nullscale --> 0.00
             // ergebnisrahmen as auto immun format has more columns
             int linkes_na = ergebnisrahmen.Left + (int)(2.0*mmbreite);
@@ -65,13 +65,13 @@ namespace Dalnerel
             rc.Width = mitteanz - linkesdiagramm + 40; // to get the word on the grey background
             pg.DrawString(Ini.m_Formtext[20], pfettfont, BlackBrush, rc, LinksObenbuendig);
             int x0 = ergebnisrahmen.Right - linkes_wert;
-            // Class boundaries on a log scale from log10 (0.30) to 100 across width x0: position =
+            // Class boundaries on a log scale from skalenanfang (0.30) to 100 across width x0: position =
             // x0 * log(v/0.30) / log(100/0.30). 0.3 lands at the left edge (graf1 == linkes_wert);
             // 10.0 lands at about 60% of x0, because log(33.3)/log(333.3) is about 0.60.
-            graf1 = linkes_wert + (int)(x0 * Math.Log10(0.3 / log10) / Math.Log10(100.0 / log10));
-            graf2 = linkes_wert + (int)(x0 * Math.Log10(0.8 / log10) / Math.Log10(100.0 / log10));
-            graf3 = linkes_wert + (int)(x0 * Math.Log10(4.5 / log10) / Math.Log10(100.0 / log10));
-            graf4 = linkes_wert + (int)(x0 * Math.Log10(10.0 / log10) / Math.Log10(100.0 / log10));
+            graf1 = linkes_wert + (int)(x0 * Math.Log10(0.3 / skalenanfang) / Math.Log10(100.0 / skalenanfang));
+            graf2 = linkes_wert + (int)(x0 * Math.Log10(0.8 / skalenanfang) / Math.Log10(100.0 / skalenanfang));
+            graf3 = linkes_wert + (int)(x0 * Math.Log10(4.5 / skalenanfang) / Math.Log10(100.0 / skalenanfang));
+            graf4 = linkes_wert + (int)(x0 * Math.Log10(10.0 / skalenanfang) / Math.Log10(100.0 / skalenanfang));
             // draw x axis labels
             double grenz1 = 0.3;
             double grenz2 = 0.8;
@@ -192,25 +192,25 @@ namespace Dalnerel
                 // Math.Max(1, ...) keeps each channel in range. Class 0 uses faktor 0 and gives
                 // 240,240,240.
                 eintrag = Color.FromArgb(
-                    Math.Max(1, 240 - (int)((255 - (int)eintrag.R) * faktor)),
-                    Math.Max(1, 240 - (int)((256 - (int)eintrag.G) * faktor)),
-                    Math.Max(1, 240 - (int)((255 - (int)eintrag.B) * faktor))
+                    Math.Max(1, 240 - (int)((255 - eintrag.R) * faktor)),
+                    Math.Max(1, 240 - (int)((256 - eintrag.G) * faktor)),
+                    Math.Max(1, 240 - (int)((255 - eintrag.B) * faktor))
                     );
                 SolidBrush Vielfarbenpinsel = new SolidBrush(eintrag);
                 string eintragtext = string.Empty;
                 if (testkit >= 0)
                     eintragtext = Ini.m_Kits[testkit].Allergen[i];
-                bool isempty1 = string.IsNullOrEmpty(eintragtext);
-                bool isempty2 = string.IsNullOrEmpty(eintragtext);
+                bool unterdrueckeSiegel = string.IsNullOrEmpty(eintragtext);
+                bool unterdrueckeWert = string.IsNullOrEmpty(eintragtext);
                 // A record whose Invalid is above qualityLimitFair prints antigen names but no
                 // class, value or bar.
-                isempty1 = isempty1 || (rec.Invalid > Ini.qualityLimitFair);
-                isempty2 = isempty2 || (rec.Invalid > Ini.qualityLimitFair);
-                if (!isempty1)
+                unterdrueckeSiegel = unterdrueckeSiegel || (rec.Invalid > Ini.qualityLimitFair);
+                unterdrueckeWert = unterdrueckeWert || (rec.Invalid > Ini.qualityLimitFair);
+                if (!unterdrueckeSiegel)
                     pg.DrawString(swert, pstdfont, BlackBrush, rc, Zentriert);
                 rc.X = mitteanz;
                 rc.Width = linkes_wert - mitteanz;
-                if (!isempty2)
+                if (!unterdrueckeWert)
                 {
                     if (uwert > 10.0)
                     {
@@ -250,23 +250,23 @@ namespace Dalnerel
                 // already closes the table.
                 if (i != streifenzahl - 1)
                     pg.DrawLine(BlackPen, ergebnisrahmen.Left, rc.Bottom - (int)(0.5 * mmhoehe), linkes_wert, rc.Bottom - (int)(0.5 * mmhoehe));
-                if (!isempty1)
+                if (!unterdrueckeSiegel)
                 {
-                    // The value is clamped to [log10, 100] before the log is taken, so the bar
+                    // The value is clamped to [skalenanfang, 100] before the log is taken, so the bar
                     // width stays between 0 and x0. A value of 0.30 or less gives a zero-width
                     // bar, drawn only as its outline.
                     if (uwert > 100.0)
                         uwert = 100.0;
-                    if (uwert < log10)
-                        uwert = log10;
-                    uwert = Math.Log10(uwert / log10);
+                    if (uwert < skalenanfang)
+                        uwert = skalenanfang;
+                    uwert = Math.Log10(uwert / skalenanfang);
                     Rectangle drc = rc;
                     drc.Y += (int)(0.5 * mmhoehe);
                     drc.Height -= (int)(2.0 * mmhoehe);
                     drc.X = linkes_wert;
                     // Same mapping as graf1..graf4, so the bar end falls on the class gridlines;
                     // for example 4.5 ends exactly at graf3.
-                    drc.Width = (int)(x0 * uwert / Math.Log10(100.0 / log10));
+                    drc.Width = (int)(x0 * uwert / Math.Log10(100.0 / skalenanfang));
                     pg.FillRectangle(Vielfarbenpinsel, drc);
                     pg.DrawRectangle(BlackPen, drc);
                     // The outline is drawn a second time, shifted by one pixel, so it prints
@@ -414,7 +414,7 @@ namespace Dalnerel
                 }
             }
             pg.DrawRectangle(BlackPen, drucknotiz);
-            int drucknzeit = rc.Bottom;
+            int unterkante = rc.Bottom;
             // The signature label sits three lines above the box bottom, and the doctor's name,
             // when set, sits two lines above it.
             rc.Y = drucknotiz.Bottom - 3 * (int)cursh;
@@ -422,7 +422,7 @@ namespace Dalnerel
             rc.X = (drucknotiz.Left + 2 * drucknotiz.Right) / 3;
             rc.Width = drucknotiz.Right - rc.Left;
             pg.DrawString(Ini.m_Printtext[4], pstdfont, BlackBrush, rc, Linksbuendig);
-            drucknzeit = rc.Bottom;
+            unterkante = rc.Bottom;
             if (!string.IsNullOrEmpty(Ini.m_Arzt))
             {
                 rc.Y = drucknotiz.Bottom - 2 * (int)cursh;

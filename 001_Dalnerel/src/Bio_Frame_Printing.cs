@@ -62,8 +62,8 @@ namespace Dalnerel
             recLogo.Width = 30;
             // The logo is shrunk in height only when it is wider than the 30x30 box, which keeps
             // its aspect ratio.
-            double logowide = (double)logo.Width / (double)logo.Height;
-            if ((double)recLogo.Width / (double)recLogo.Height < logowide)
+            double logowide = (double)logo.Width / logo.Height;
+            if ((double)recLogo.Width / recLogo.Height < logowide)
             {
                 recLogo.Height = (int)(recLogo.Width / logowide);
             }
@@ -147,10 +147,10 @@ namespace Dalnerel
 
             rec.X = xAllergia - (int)(2.2 * mmbreite);
             rec.Width = ergebnisrahmen.Right - rec.Left;
-            int linkeBoxKante = rec.Top - 1;
+            int obereBoxKante = rec.Top - 1;
             if (!pRec.Is_EuroBio)
-                pg.FillRectangle(sb, xGesamt, linkeBoxKante, xAllerg - xGesamt, rec.Bottom - linkeBoxKante);
-            pg.DrawLine(BlackPen, xAllerg, linkeBoxKante, ergebnisrahmen.Right, linkeBoxKante);
+                pg.FillRectangle(sb, xGesamt, obereBoxKante, xAllerg - xGesamt, rec.Bottom - obereBoxKante);
+            pg.DrawLine(BlackPen, xAllerg, obereBoxKante, ergebnisrahmen.Right, obereBoxKante);
             if (!pRec.Is_EuroBio)
                 pg.DrawString("0.15", pkleinfont, BlackBrush, rec, Linksbuendig);
             rec.X = xStufe1 - (int)(2.2 * mmbreite);
@@ -249,20 +249,20 @@ namespace Dalnerel
             pg.DrawLine(BlackPen, ergebnisrahmen.Left, ergebnisrahmen.Bottom, ergebnisrahmen.Right, ergebnisrahmen.Bottom);
             pg.DrawLine(BlackPen, ergebnisrahmen.Left, ergebnisrahmen.Top, ergebnisrahmen.Right, ergebnisrahmen.Top);
             pg.DrawLine(BlackPen, xGesamt, ergebnisrahmen.Top, xGesamt, ergebnisrahmen.Bottom);
-            pg.DrawLine(BlackPen, xAllerg, linkeBoxKante, xAllerg, ergebnisrahmen.Bottom);
-            pg.DrawLine(BlackPen, xAllergia, ergebnisrahmen.Top, xAllergia, linkeBoxKante);
+            pg.DrawLine(BlackPen, xAllerg, obereBoxKante, xAllerg, ergebnisrahmen.Bottom);
+            pg.DrawLine(BlackPen, xAllergia, ergebnisrahmen.Top, xAllergia, obereBoxKante);
             pg.DrawLine(BlackPen, xAllergia, yAllerRow, xAllergia, ergebnisrahmen.Bottom);
-            pg.DrawLine(BlackPen, xStufe1, ergebnisrahmen.Top, xStufe1, linkeBoxKante);
+            pg.DrawLine(BlackPen, xStufe1, ergebnisrahmen.Top, xStufe1, obereBoxKante);
             pg.DrawLine(BlackPen, xStufe1, yAllerRow, xStufe1, ergebnisrahmen.Bottom);
-            pg.DrawLine(BlackPen, xStufe2, ergebnisrahmen.Top, xStufe2, linkeBoxKante);
+            pg.DrawLine(BlackPen, xStufe2, ergebnisrahmen.Top, xStufe2, obereBoxKante);
             pg.DrawLine(BlackPen, xStufe2, yAllerRow, xStufe2, ergebnisrahmen.Bottom);
-            pg.DrawLine(BlackPen, xStufe3, ergebnisrahmen.Top, xStufe3, linkeBoxKante);
+            pg.DrawLine(BlackPen, xStufe3, ergebnisrahmen.Top, xStufe3, obereBoxKante);
             pg.DrawLine(BlackPen, xStufe3, yAllerRow, xStufe3, ergebnisrahmen.Bottom);
-            pg.DrawLine(BlackPen, xStufe4, ergebnisrahmen.Top, xStufe4, linkeBoxKante);
+            pg.DrawLine(BlackPen, xStufe4, ergebnisrahmen.Top, xStufe4, obereBoxKante);
             pg.DrawLine(BlackPen, xStufe4, yAllerRow, xStufe4, ergebnisrahmen.Bottom);
-            pg.DrawLine(BlackPen, xStufe5, ergebnisrahmen.Top, xStufe5, linkeBoxKante);
+            pg.DrawLine(BlackPen, xStufe5, ergebnisrahmen.Top, xStufe5, obereBoxKante);
             pg.DrawLine(BlackPen, xStufe5, yAllerRow, xStufe5, ergebnisrahmen.Bottom);
-            pg.DrawLine(BlackPen, xStufe6, ergebnisrahmen.Top, xStufe6, linkeBoxKante);
+            pg.DrawLine(BlackPen, xStufe6, ergebnisrahmen.Top, xStufe6, obereBoxKante);
             pg.DrawLine(BlackPen, xStufe6, yAllerRow, xStufe6, ergebnisrahmen.Bottom);
             pg.DrawLine(BlackPen, ergebnisrahmen.Right, ergebnisrahmen.Top, ergebnisrahmen.Right, ergebnisrahmen.Bottom);
 
@@ -374,10 +374,10 @@ namespace Dalnerel
                         // "<0.15", so kommapos is never negative.
                         int kommapos = wertstring.IndexOf('.');
                         if (kommapos < 0) kommapos = wertstring.IndexOf(',');
-                        string m_haupt = wertstring.Substring(0, kommapos); // Stellen vor dem Komma-Zeichen
+                        string vorkomma = wertstring.Substring(0, kommapos); // Stellen vor dem Komma-Zeichen
                         wertstring = "." + wertstring.Substring(kommapos + 1);
                         rec.Width = rec.Width * 3 / 5;
-                        pg.DrawString(m_haupt, pstdfont, BlackBrush, rec, Rechtsbuendig);
+                        pg.DrawString(vorkomma, pstdfont, BlackBrush, rec, Rechtsbuendig);
                         rec.X = rec.Right - 2;
                         rec.Width = xAllergia - rec.Left;
                         pg.DrawString(wertstring, pstdfont, BlackBrush, rec, Linksbuendig);
@@ -440,7 +440,7 @@ namespace Dalnerel
             if (pRec.Is_EuroBio)
                 legendeVSpace = 10;
 
-            int legendeAnzahlZeilen = 0;
+            int legendeHoehe = 0;
             string legendeDrugsStr = string.Empty;
 
             if (pRec.Is_EuroBio)
@@ -451,29 +451,29 @@ namespace Dalnerel
                 {
                     // Legend height is 12 units per legend line, matching a 12pt font. The patient
                     // block below is placed after this height.
-                    legendeAnzahlZeilen = numberOfDrugLegendsForKit(kit) * 12; // 12 von 12pt
+                    legendeHoehe = numberOfDrugLegendsForKit(kit) * 12; // 12 von 12pt
                     Rectangle recFrame = new Rectangle(
-                        druckrahmen.Left, ergebnisrahmen.Bottom + 5, druckrahmen.Width, legendeAnzahlZeilen);
+                        druckrahmen.Left, ergebnisrahmen.Bottom + 5, druckrahmen.Width, legendeHoehe);
                     legendeDrugsStr = getDrugLegendsForKit(kit);
                     pg.DrawString(legendeDrugsStr, perklfont, BlackBrush, recFrame, LinksObenbuendig);
                 }
                 else
                 {
-                    legendeAnzahlZeilen = numberOfLegendsForKit(kit) * 12; // 12 von 12pt
+                    legendeHoehe = numberOfLegendsForKit(kit) * 12; // 12 von 12pt
                     Rectangle recFrame = new Rectangle(
-                        druckrahmen.Left, ergebnisrahmen.Bottom + 5, druckrahmen.Width, legendeAnzahlZeilen);
+                        druckrahmen.Left, ergebnisrahmen.Bottom + 5, druckrahmen.Width, legendeHoehe);
                     legendeDrugsStr = getLegendsForKit(kit);
                     pg.DrawString(legendeDrugsStr, perklfont, BlackBrush, recFrame, LinksObenbuendig);
                 }
             }
 
-            int yUnterBefundGraph = ergebnisrahmen.Bottom + legendeAnzahlZeilen;
+            int yUnterBefundGraph = ergebnisrahmen.Bottom + legendeHoehe;
             Rectangle pzentral = new Rectangle(
                 druckrahmen.Left,
                 yUnterBefundGraph + legendeVSpace,
                 druckrahmen.Width,
                 80);
-            int i0 = (druckrahmen.Left + druckrahmen.Right) / 2;
+            int xMitte = (druckrahmen.Left + druckrahmen.Right) / 2;
 
             rec.X = pzentral.Left;
             rec.Width = pzentral.Width / 2;
@@ -488,7 +488,7 @@ namespace Dalnerel
                 else
                     pg.DrawString(Ini.m_Printtext[6], pstdfont, BlackBrush, rec, Linksbuendig);
                 rec.Y = druckrahmen.Bottom - 40;
-                rec.X = i0;
+                rec.X = xMitte;
                 rec.Width = pzentral.Width / 2;
                 rec.Height = (int)(hoehekurz);
                 pg.DrawString(Ini.m_Printtext[4], pstdfont, BlackBrush, rec, Linksbuendig);
@@ -509,7 +509,7 @@ namespace Dalnerel
                 pg.DrawLine(BlackThinPen, xAllerg, pzentral.Top, xAllerg, pzentral.Bottom);
                 pg.DrawLine(BlackThinPen, xAllergia, pzentral.Top, xAllergia, pzentral.Bottom);
                 pg.DrawLine(BlackThinPen, xAllerg2, pzentral.Top, xAllerg2, pzentral.Bottom);
-                pg.DrawLine(BlackPen, i0, pzentral.Top, i0, pzentral.Bottom);
+                pg.DrawLine(BlackPen, xMitte, pzentral.Top, xMitte, pzentral.Bottom);
 
                 rec.Y = pzentral.Top;
                 rec.Height = pzentral.Height / 5;
@@ -520,9 +520,9 @@ namespace Dalnerel
                 rec.Width = xAllerg - rec.Left;
                 pg.DrawString(Ini.m_Printtext[2] + " IgE [kU/l]", perklfettfont, BlackBrush, rec, Zentriert);
                 rec.X = xAllerg;
-                rec.Width = i0 - xAllerg;
+                rec.Width = xMitte - xAllerg;
                 pg.DrawString(Ini.m_Printtext[3], perklfettfont, BlackBrush, rec, Linksbuendig);
-                rec.X = i0;
+                rec.X = xMitte;
                 rec.Width = xAllergia - rec.Left;
                 pg.DrawString(Ini.m_Formtext[13], perklfettfont, BlackBrush, rec, Zentriert);
                 rec.X = xAllergia;
@@ -556,7 +556,7 @@ namespace Dalnerel
                         pg.DrawString("3.5 - <17.5", perklfont, BlackBrush, rec, Zentriert);
 
                     rec.X = xAllerg;
-                    rec.Width = i0 - xAllerg;
+                    rec.Width = xMitte - xAllerg;
                     // Class explanations are cut at 38 characters so they fit in half the table
                     // width.
                     if (Ini.m_Erklaertext[i].Length > 38)
@@ -567,7 +567,7 @@ namespace Dalnerel
                 for (int i = 4; i < 7; i++)
                 {
                     rec.Y = pzentral.Top + (i - 3) * pzentral.Height / 5;
-                    rec.X = i0;
+                    rec.X = xMitte;
                     rec.Width = xAllergia - rec.Left;
                     pg.DrawString(string.Format("{0:D}", i), perklfont, BlackBrush, rec, Zentriert);
                     rec.X = xAllergia;
@@ -623,7 +623,7 @@ namespace Dalnerel
                 double factor = 1;
                 if (patientfreitext.Height / lines < rec.Height)
                 {
-                    factor = (double)(patientfreitext.Height / (double)lines) / rec.Height;
+                    factor = (patientfreitext.Height / (double)lines) / rec.Height;
                     rec.Height = (int)(rec.Height * factor);
                     pgrossfont = new Font(pstdfont.FontFamily, (float)(pgrossfont.Size * factor));
                 }

@@ -50,20 +50,20 @@ namespace Dalnerel
 
             // Rows 0..7 are skipped in normal mode; the test version starts at row 0 and so also
             // draws those rows.
-            int AllerCount = 8;
+            int streifenStart = 8;
             if (Ini.m_Testversion)
-                AllerCount = 0;
-            // myright is the pixel width of the bar column, from b_Test to the right edge of the
+                streifenStart = 0;
+            // skalenbreite is the pixel width of the bar column, from b_Test to the right edge of the
             // frame.
-            int myright = Rahmen_rc.Right - b_Test;
+            int skalenbreite = Rahmen_rc.Right - b_Test;
 
             bool VetDilution = myChip.TestKit == 3;					// Haben wir das EuroVet-Testkit ???
             // Scale positions are log10(v/0.15)/log10(100/0.15) of the test column width. With a
             // 600-pixel column, 0.5 lands at about 600*0.523/2.824 = 111 pixels right of b_Test.
-            int x_3i = b_Test + (int)(myright * Math.Log10(0.5 / 0.15) / Math.Log10(100 / 0.15));				// 0.5/0.15 = 3.3
-            int x_7i = b_Test + (int)(myright * Math.Log10(1.0 / 0.15) / Math.Log10(100 / 0.15));				// 1.0/0.15 = 6.6
-            int x_13i = b_Test + (int)(myright * Math.Log10(2.0 / 0.15) / Math.Log10(100 / 0.15));				// 2.0/0.15 = 13.3
-            int x_133i = b_Test + (int)(myright * Math.Log10(20 / 0.15) / Math.Log10(100 / 0.15));			// 20/0.15 = 133.3
+            int x_3i = b_Test + (int)(skalenbreite * Math.Log10(0.5 / 0.15) / Math.Log10(100 / 0.15));				// 0.5/0.15 = 3.3
+            int x_7i = b_Test + (int)(skalenbreite * Math.Log10(1.0 / 0.15) / Math.Log10(100 / 0.15));				// 1.0/0.15 = 6.6
+            int x_13i = b_Test + (int)(skalenbreite * Math.Log10(2.0 / 0.15) / Math.Log10(100 / 0.15));				// 2.0/0.15 = 13.3
+            int x_133i = b_Test + (int)(skalenbreite * Math.Log10(20 / 0.15) / Math.Log10(100 / 0.15));			// 20/0.15 = 133.3
 
 
 
@@ -143,11 +143,11 @@ namespace Dalnerel
             int _numStreifen = 33;
             if (_testkit >= 0)
                 _numStreifen = Ini.m_Kits[_testkit].Streifenzahl;
-            for (int i = AllerCount; i < _numStreifen; i++)
+            for (int i = streifenStart; i < _numStreifen; i++)
             {
                 rc.Y = rc.Bottom + Zeilenabstand;				// Aktuelle Zeile
                 rc.Height = Zeilenhoehe;
-                if (i == AllerCount)                                // Erste Zeile ???
+                if (i == streifenStart)                                // Erste Zeile ???
                     m_PosErsteZeile = rc.Top + rc.Height / 2;
                 else
                     m_PosLetzteZeile = rc.Top + rc.Height / 2;
@@ -156,7 +156,7 @@ namespace Dalnerel
                 rc.Width = b_Menge - b_Allergen;
                 gTxt = string.Empty;
                 if (_testkit >= 0)
-                    gTxt = (string)(Ini.m_Kits[_testkit].Allergen[i]);
+                    gTxt = Ini.m_Kits[_testkit].Allergen[i];
                 pg.DrawString(gTxt, fn, Ini.m_Brush, rc);
 
                 rc.X = b_Saeule;									// Säulenspalte ausgeben
@@ -220,7 +220,7 @@ namespace Dalnerel
 
                 Rectangle fl_rc = rc;
                 fl_rc.X = b_Test;
-                fl_rc.Width = (int)((myright) * dw / Math.Log10(100 / 0.15));
+                fl_rc.Width = (int)((skalenbreite) * dw / Math.Log10(100 / 0.15));
                 fl_rc.Y = rc.Top + 1;
                 fl_rc.Height = rc.Height - 2;
 
@@ -367,16 +367,16 @@ namespace Dalnerel
             }
             else
             {	// Veränderbare Grenzwerte für andere Panels
-                int myright = Rahmen_rc.Right - b_Test;
+                int skalenbreite = Rahmen_rc.Right - b_Test;
                 uw_unten = 0.3;		// unterer Zeichnungs-Grenzwert
                 uw_oben = 100.00;		// oberer Zeichnungsgrenzwert
 
                 // With uw_unten at 0.3, the 0.3 mark always falls on b_Test. The 0.8 mark, for
                 // example, sits at log10(2.67)/log10(333.3), about 17% of the column width.
-                x_03 = b_Test + (int)(myright * Math.Log10(0.3 / uw_unten) / Math.Log10(uw_oben / uw_unten));		// 0.3
-                x_08 = b_Test + (int)(myright * Math.Log10(0.8 / uw_unten) / Math.Log10(uw_oben / uw_unten));		// 0.8
-                x_45 = b_Test + (int)(myright * Math.Log10(4.5 / uw_unten) / Math.Log10(uw_oben / uw_unten));		// 4.5
-                x_10 = b_Test + (int)(myright * Math.Log10(10.0 / uw_unten) / Math.Log10(uw_oben / uw_unten));		// 10.0
+                x_03 = b_Test + (int)(skalenbreite * Math.Log10(0.3 / uw_unten) / Math.Log10(uw_oben / uw_unten));		// 0.3
+                x_08 = b_Test + (int)(skalenbreite * Math.Log10(0.8 / uw_unten) / Math.Log10(uw_oben / uw_unten));		// 0.8
+                x_45 = b_Test + (int)(skalenbreite * Math.Log10(4.5 / uw_unten) / Math.Log10(uw_oben / uw_unten));		// 4.5
+                x_10 = b_Test + (int)(skalenbreite * Math.Log10(10.0 / uw_unten) / Math.Log10(uw_oben / uw_unten));		// 10.0
             }
 
             // Headline at top of pane
@@ -438,9 +438,9 @@ namespace Dalnerel
             else
                 pg.DrawString("IgG [kU/l]", fs, Ini.m_Brush, rc, Zentriert);
 
-            int __top = tempTop + Zeilenhoehe;
+            int kopfUnten = tempTop + Zeilenhoehe;
             if (!myChip.Is_EuroBio)
-                pg.FillRectangle(br_head, b_Allergen, tempTop, b_Klasse - b_Allergen, __top - tempTop);
+                pg.FillRectangle(br_head, b_Allergen, tempTop, b_Klasse - b_Allergen, kopfUnten - tempTop);
 
             pg.DrawLine(BlackPen, b_Klasse, rc.Top, Rahmen_rc.Right, rc.Top);
 
@@ -469,10 +469,10 @@ namespace Dalnerel
             pg.DrawString(sTxt, fs, Ini.m_Brush, rc, Linksbuendig);
 
             // Horizontal line
-            pg.DrawLine(BlackPen, Rahmen_rc.Left, __top, Rahmen_rc.Right, __top);
+            pg.DrawLine(BlackPen, Rahmen_rc.Left, kopfUnten, Rahmen_rc.Right, kopfUnten);
 
             // Schleife über alle Allergene
-            rc.Y = __top;
+            rc.Y = kopfUnten;
             rc.Height = Zeilenabstand;
 
 
@@ -489,11 +489,11 @@ namespace Dalnerel
                 oTxt = string.Empty;
 
                 if (testkit >= 0)
-                    oTxt = (string)(Ini.m_Kits[testkit].Allergen[i]);
+                    oTxt = Ini.m_Kits[testkit].Allergen[i];
 
                 rc.X = b_Allergen;										// Klassenspalte
                 rc.Width = b_Klasse - b_Allergen;
-                int top = rc.Top; if (i == streifenStart) top = (__top + 1);
+                int top = rc.Top; if (i == streifenStart) top = (kopfUnten + 1);
                 if (!myChip.Is_EuroBio) pg.FillRectangle(br_head, rc.Left, top, rc.Width, rc.Bottom - top);
 
                 // qFair and qGood both compare against qualityLimitFair. Class, value and bar are
@@ -568,17 +568,17 @@ namespace Dalnerel
                         {	// Skalierung mit drei linearen Bereichen und kleinen Grenzwertabschnitten für EuroBiotest
 
                             // Each quarter is log-scaled within its own range. For example, 2.0
-                            // gives dblVar*(1 + log10(2.5)/log10(5.625)), about 1.53 quarters.
-                            double dblVar = (Rahmen_rc.Right - b_Test) / 4.0;
+                            // gives viertelbreite*(1 + log10(2.5)/log10(5.625)), about 1.53 quarters.
+                            double viertelbreite = (Rahmen_rc.Right - b_Test) / 4.0;
 
                             if (dw < 0.8)
-                                br_rc.Width = (int)(dblVar * Math.Log10(dw / uw_unten) / Math.Log10(0.8 / 0.3));
+                                br_rc.Width = (int)(viertelbreite * Math.Log10(dw / uw_unten) / Math.Log10(0.8 / 0.3));
                             else if (dw < 4.5)
-                                br_rc.Width = (int)(dblVar * (1.0 + Math.Log10(dw / 0.8) / Math.Log10(4.5 / 0.8)));
+                                br_rc.Width = (int)(viertelbreite * (1.0 + Math.Log10(dw / 0.8) / Math.Log10(4.5 / 0.8)));
                             else if (dw < 10.0)
-                                br_rc.Width = (int)(dblVar * (2.0 + Math.Log10(dw / 4.5) / Math.Log10(10.0 / 4.5)));
+                                br_rc.Width = (int)(viertelbreite * (2.0 + Math.Log10(dw / 4.5) / Math.Log10(10.0 / 4.5)));
                             else
-                                br_rc.Width = (int)(dblVar * (3.0 + Math.Log10(dw / 10.0) / Math.Log10(uw_oben / 10.0)));
+                                br_rc.Width = (int)(viertelbreite * (3.0 + Math.Log10(dw / 10.0) / Math.Log10(uw_oben / 10.0)));
                         }
 
                         br_rc.Y = rc.Top + 1;
@@ -607,23 +607,23 @@ namespace Dalnerel
             if (!myChip.Is_EuroBio)
             {
                 pg.DrawLine(BlackPen, b_Test, Rahmen_rc.Top, b_Test, tempTop);
-                pg.DrawLine(BlackPen, b_Test, __top, b_Test, Rahmen_rc.Bottom);
+                pg.DrawLine(BlackPen, b_Test, kopfUnten, b_Test, Rahmen_rc.Bottom);
             }
             pg.DrawLine(BlackPen, x_03, Rahmen_rc.Top, x_03, tempTop);
-            pg.DrawLine(BlackPen, x_03, __top, x_03, Rahmen_rc.Bottom);
+            pg.DrawLine(BlackPen, x_03, kopfUnten, x_03, Rahmen_rc.Bottom);
             pg.DrawLine(BlackPen, x_08, Rahmen_rc.Top, x_08, tempTop);
-            pg.DrawLine(BlackPen, x_08, __top, x_08, Rahmen_rc.Bottom);
+            pg.DrawLine(BlackPen, x_08, kopfUnten, x_08, Rahmen_rc.Bottom);
             pg.DrawLine(BlackPen, x_45, Rahmen_rc.Top, x_45, tempTop);
-            pg.DrawLine(BlackPen, x_45, __top, x_45, Rahmen_rc.Bottom);
+            pg.DrawLine(BlackPen, x_45, kopfUnten, x_45, Rahmen_rc.Bottom);
             pg.DrawLine(BlackPen, x_10, Rahmen_rc.Top, x_10, tempTop);
-            pg.DrawLine(BlackPen, x_10, __top, x_10, Rahmen_rc.Bottom);
+            pg.DrawLine(BlackPen, x_10, kopfUnten, x_10, Rahmen_rc.Bottom);
 
             // The bottom not broken line
             pg.DrawLine(BlackPen, Rahmen_rc.Left, Rahmen_rc.Bottom, Rahmen_rc.Right, Rahmen_rc.Bottom);
 
             if (myChip.Invalid > ((Ini.qualityLimitGood)))
             {
-                rc.Y = __top + 3 * Zeilenhoehe;
+                rc.Y = kopfUnten + 3 * Zeilenhoehe;
                 rc.X = b_Test;
                 rc.Width = (Rahmen_rc.Right - rc.Left);
                 rc.Height = (Rahmen_rc.Height / 2);

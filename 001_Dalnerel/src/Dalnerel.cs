@@ -36,31 +36,31 @@ namespace Dalnerel
             // the bitmap and text boxes stay hidden.
             if (bc.TestKit == -1 && bc.OCRNoPIDFound && Ini.m_Testversion == false)
             {
-                string casc1, cas2;
+                string message1, message2;
                 if (bc.OCRBitmap_source == "APEX48" || bc.OCRBitmap_source == "APEX")
                 {
-                    casc1 = Ini.m_Meldungen[19];
+                    message1 = Ini.m_Meldungen[19];
 
-                    cas2 = Ini.m_Meldungen[17] + System.Environment.NewLine;
+                    message2 = Ini.m_Meldungen[17] + System.Environment.NewLine;
 
-                    cas2 += Ini.m_Meldungen[18];
+                    message2 += Ini.m_Meldungen[18];
 
                 }
                 else
                 {
                     // no Biodot Bitmap to display in Top Left Corner
-                    casc1 = Ini.m_Meldungen[11];
-                    cas2 = Ini.m_Meldungen[12] + System.Environment.NewLine;
-                    cas2 += Ini.m_Meldungen[13];
+                    message1 = Ini.m_Meldungen[11];
+                    message2 = Ini.m_Meldungen[12] + System.Environment.NewLine;
+                    message2 += Ini.m_Meldungen[13];
 
                 }
                 BitmapGrafik.Visible = false;
                 tbMixTexte.Visible = false;
                 tbComment.Visible = false;
-                lblOCRPanelID.Text = casc1;
+                lblOCRPanelID.Text = message1;
                 lblOCRPanelID.Visible = true;
 
-                FormularWarnung(g, casc1, cas2);
+                FormularWarnung(g, message1, message2);
                 BitmapGrafik.Visible = false;
             }
             #endregion
@@ -113,7 +113,7 @@ namespace Dalnerel
                     pbOCR.Location = new Point(x_left, y_top - 100);
                     pbOCR.Size = new Size(100, 50);
                     pbOCR.SizeMode = PictureBoxSizeMode.StretchImage;
-                    pbOCR.Image = (Image)bc.OCRImage;
+                    pbOCR.Image = bc.OCRImage;
                     pbOCR.Visible = true;
 
                     tbOCRPanelID.Location = new Point(x_left + 110, y_top - 80);
@@ -389,7 +389,7 @@ namespace Dalnerel
                 }
                 #endregion
 
-                BitmapGrafik.Image = (Image)bc.Chip_BMP;
+                BitmapGrafik.Image = bc.Chip_BMP;
 
                 // The record's bitmap is loaded lazily from BitmapFilename the first time it is
                 // shown and kept on the record; a missing file leaves it null.
@@ -402,7 +402,7 @@ namespace Dalnerel
                         else
                             bc.Chip_BMP = null;
                     }
-                    BitmapGrafik.Image = (Image)bc.Chip_BMP;                    // noch mal, weil nun ein Bild vorhanden sein knnte
+                    BitmapGrafik.Image = bc.Chip_BMP;                    // noch mal, weil nun ein Bild vorhanden sein knnte
                     if (bContinue && Ini.m_Testversion)                      // prevent from displaying 
                         BitmapGrafik.Visible = BitmapGrafik.Image != null;
                 }
@@ -470,7 +470,7 @@ namespace Dalnerel
 
                         // Shift the bitmap up so that the centre of band ns lands on the first
                         // drawn row; the width keeps a fixed 60:1032 ratio to the height.
-                        R_BMP.Y = m_PosErsteZeile - (int)((double)dy_von * n_DrawingYFaktor * 1032.0);
+                        R_BMP.Y = m_PosErsteZeile - (int)(dy_von * n_DrawingYFaktor * 1032.0);
                         R_BMP.Height = (int)(1032.0 * n_DrawingYFaktor);
                         R_BMP.Width = (int)(60.0 * n_DrawingYFaktor);
                         R_BMP.X = r.Right + R_BMP.Width / 2;
@@ -843,11 +843,11 @@ namespace Dalnerel
             // existing longer entries are not cut when they are loaded into the box.
             int maxLength = Math.Max(20, length);
             TextBox tb = Box_Name;
-            string ok = "name";
+            string feldname = "name";
 
             if (tb.Text.Length > maxLength)
             {
-                MessageBox.Show("The number of characters in the " + ok + " entry is limited to " + maxLength.ToString() + " characters.",
+                MessageBox.Show("The number of characters in the " + feldname + " entry is limited to " + maxLength.ToString() + " characters.",
                                 "Warning", MessageBoxButtons.OK);
                 // Setting Text here raises TextChanged again; the shortened text passes the check,
                 // so the recursion stops after one pass.
@@ -878,11 +878,11 @@ namespace Dalnerel
             int length = Data_Set.GetCurRecord().Vorname.Length;
             int maxLength = Math.Max(20, length);
             TextBox tb = Box_Vorname;
-            string odk = "first name";
+            string feldname = "first name";
 
             if (tb.Text.Length > maxLength)
             {
-                MessageBox.Show("The number of characters in the " + odk + " entry is limited to " + maxLength.ToString() + " characters.",
+                MessageBox.Show("The number of characters in the " + feldname + " entry is limited to " + maxLength.ToString() + " characters.",
                                 "Warning", MessageBoxButtons.OK);
                 tb.Text = tb.Text.Substring(0, maxLength);
                 tb.SelectionStart = tb.Text.Length;
@@ -985,11 +985,11 @@ namespace Dalnerel
             int length = Data_Set.GetCurRecord().AuftragsNummer.Length;
             int maxLength = Math.Max(25, length);
             TextBox tb = Box_AuftrNr;
-            string ok = "order number";
+            string feldname = "order number";
 
             if (tb.Text.Length > maxLength)
             {
-                MessageBox.Show("The number of characters in the " + ok + " entry is limited to " + maxLength.ToString() + " characters.",
+                MessageBox.Show("The number of characters in the " + feldname + " entry is limited to " + maxLength.ToString() + " characters.",
                                 "Warning", MessageBoxButtons.OK);
                 tb.Text = tb.Text.Substring(0, maxLength);
                 tb.SelectionStart = tb.Text.Length;
@@ -1005,11 +1005,11 @@ namespace Dalnerel
             int length = Data_Set.GetCurRecord().Herkunft.Length;
             int maxLength = Math.Max(25, length);
             TextBox tb = Box_Herkunft;
-            string ok = "origin";
+            string feldname = "origin";
 
             if (tb.Text.Length > maxLength)
             {
-                MessageBox.Show("The number of characters in the " + ok + " entry is limited to " + maxLength.ToString() + " characters.",
+                MessageBox.Show("The number of characters in the " + feldname + " entry is limited to " + maxLength.ToString() + " characters.",
                                 "Warning", MessageBoxButtons.OK);
                 tb.Text = tb.Text.Substring(0, maxLength);
                 tb.SelectionStart = tb.Text.Length;
@@ -1054,7 +1054,7 @@ namespace Dalnerel
 
             // If GetNextRecord did not move (already at the last record) and Zustand is 4, a new
             // record is appended.
-            if (Data_Set.GetCurRecordNbr() == no && Data_Set.Zustand == 4)     // only during scanning
+            if (Data_Set.GetCurRecordNbr() == no && Data_Set.Zustand == Bio_DataSet.Zustand_Halbfertig)     // only during scanning
             {
                 Data_Set.AddNewRecord(); 
             }
