@@ -33,7 +33,7 @@ namespace TalmeLin
 
         }
 
-        private void Form1_Load(object sender, EventArgs e)
+        private void Dalnerel_Unistall_Form_Load(object sender, EventArgs e)
         {
 
             //Software\Microsoft\Windows\CurrentVersion\Uninstall\{288F6CC2-AB54-9F8A-32EC-FF8E0EE00A7D}
@@ -346,7 +346,7 @@ namespace TalmeLin
             this.Name = "Dalnerel_Unistall_Form";
             this.ShowInTaskbar = false;
             this.Text = "TalmeLin";
-            this.Load += new System.EventHandler(this.Form1_Load);
+            this.Load += new System.EventHandler(this.Dalnerel_Unistall_Form_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
 
