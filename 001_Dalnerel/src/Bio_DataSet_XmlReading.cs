@@ -8,7 +8,7 @@ namespace Dalnerel
 {
 	public partial class Bio_DataSet
 	{
-		// Bio_Dataset.cs 
+		// Bio_DataSet_XmlReading.cs
 		// Klasse, die Datensätze verwaltet. Datensätze können aus einer XML-Datei
 		// eingelesen und in eine XML-Datei geschrieben werden.
 
