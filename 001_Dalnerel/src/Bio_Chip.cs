@@ -1925,7 +1925,7 @@ namespace Dalnerel
                 {
                     MessStreifen[(MS_Index - 1)].von = (int)(MessStreifen[MS_Index].von - streifenAbstand);
                     MessStreifen[(MS_Index - 1)].bis = (int)(MessStreifen[MS_Index].bis - streifenAbstand);
-                    MessStreifen[(MS_Index - 1)].Grauwert = Grauber(MS_Index - 1);
+                    MessStreifen[(MS_Index - 1)].Grauwert = BerechneGrauwert(MS_Index - 1);
                 }
                 // MS_Index != 0 keeps stripe 0 from pushing stripe 1 here. Stripe 1 is placed by
                 // the main grid in LokalisiereAlleMessstreifen.
@@ -1934,7 +1934,7 @@ namespace Dalnerel
                     MessStreifen[(MS_Index + 1)].von = (int)(MessStreifen[MS_Index].von + streifenAbstand);
                     MessStreifen[(MS_Index + 1)].bis = (int)(MessStreifen[MS_Index].bis + streifenAbstand);
                     if (MessStreifen[(MS_Index + 1)].bis > 1031) MessStreifen[(MS_Index + 1)].bis = 1031;
-                    MessStreifen[(MS_Index + 1)].Grauwert = Grauber(MS_Index + 1);
+                    MessStreifen[(MS_Index + 1)].Grauwert = BerechneGrauwert(MS_Index + 1);
                 }
             }
             else
@@ -1971,7 +1971,7 @@ namespace Dalnerel
             UpSort(ref vek, 11);
             MessStreifen[MS_Index].Hintbis = (vek[0] + vek[1] + vek[2]) / 3;
 
-            MessStreifen[MS_Index].Grauwert = Grauber(MS_Index);
+            MessStreifen[MS_Index].Grauwert = BerechneGrauwert(MS_Index);
 
             // The grey value is never negative after localisation.
             if (MessStreifen[MS_Index].Grauwert < 0)
@@ -2223,7 +2223,7 @@ namespace Dalnerel
         /// excludes bis. zh must be at least 1, because zh == 0 creates an empty array and zw[-1]
         /// throws.
         /// </summary>
-        private float Grauber(int ix)
+        private float BerechneGrauwert(int ix)
         {
             int zh = MessStreifen[ix].bis - MessStreifen[ix].von;
             float[] zw = new float[zh];

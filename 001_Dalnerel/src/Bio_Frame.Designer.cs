@@ -161,7 +161,7 @@ namespace Dalnerel
             lblOCRLotNumber = new System.Windows.Forms.Label();
             tbOCRPanelID = new System.Windows.Forms.TextBox();
             btOCRUpdate = new System.Windows.Forms.Button();
-            label1 = new System.Windows.Forms.Label();
+            Label_Datumsformat = new System.Windows.Forms.Label();
             menuStrip1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)BitmapGrafik).BeginInit();
             ((System.ComponentModel.ISupportInitialize)Startgrafik).BeginInit();
@@ -1335,15 +1335,15 @@ namespace Dalnerel
             btOCRUpdate.Visible = false;
             btOCRUpdate.Click += btOCRUpdate_Click;
             // 
-            // label1
+            // Label_Datumsformat
             // 
-            label1.AutoSize = true;
-            label1.Location = new System.Drawing.Point(232, 113);
-            label1.Margin = new System.Windows.Forms.Padding(2, 0, 2, 0);
-            label1.Name = "label1";
-            label1.Size = new System.Drawing.Size(61, 13);
-            label1.TabIndex = 35;
-            label1.Text = "dd.mm.yyyy";
+            Label_Datumsformat.AutoSize = true;
+            Label_Datumsformat.Location = new System.Drawing.Point(232, 113);
+            Label_Datumsformat.Margin = new System.Windows.Forms.Padding(2, 0, 2, 0);
+            Label_Datumsformat.Name = "Label_Datumsformat";
+            Label_Datumsformat.Size = new System.Drawing.Size(61, 13);
+            Label_Datumsformat.TabIndex = 35;
+            Label_Datumsformat.Text = "dd.mm.yyyy";
             // 
             // Bio_Frame
             // 
@@ -1351,7 +1351,7 @@ namespace Dalnerel
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             AutoScroll = true;
             ClientSize = new System.Drawing.Size(1432, 862);
-            Controls.Add(label1);
+            Controls.Add(Label_Datumsformat);
             Controls.Add(btOCRUpdate);
             Controls.Add(tbOCRPanelID);
             Controls.Add(lblOCRLotNumber);

@@ -56,7 +56,7 @@ namespace Dalnerel
 		public DebugInformation debugForm;
 
 		// Funktions-Pointer
-		private MyCallback cb;
+		private KameraCallback kameraCallback;
 
 		// Zeug für Kamerasteuerung
 		public const int NUM_OF_PARAM = 3;   // Anzahl der Steuerparameter
@@ -204,7 +204,7 @@ namespace Dalnerel
 		private ToolStripMenuItem mnuEnableSimpleReport;
 		private ToolStripMenuItem mnuDisableSimpleReport;
 		private ToolStripMenuItem mnuStatusSimpleReport;
-		private Label label1;
+		private Label Label_Datumsformat;
 		private ToolStripMenuItem mnFileOpenArchive;
 		private ToolStripSeparator toolStripSeparator5;
 		private ToolStripMenuItem tsmPanels;

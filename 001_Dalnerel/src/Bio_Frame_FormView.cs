@@ -575,7 +575,7 @@ namespace Dalnerel
                 checkBoxFemale.Visible  = false;
             }
             Box_GebDatum.Visible = on;
-            label1.Visible = on;
+            Label_Datumsformat.Visible = on;
             Label_GebDatum.Visible = on;
             
             Box_Test.Visible = on;

@@ -139,7 +139,7 @@ namespace Dalnerel
             Label_AuftrDatum.Text = Ini.m_Formtext[7];
             Label_Test.Text = Ini.m_Formtext[8];
             Label_Herkunft.Text = Ini.m_Formtext[18];
-            label1.Text = GetDateFormatExample();
+            Label_Datumsformat.Text = GetDateFormatExample();
 
             SekundenTicker.Interval = 1100;  // msec
             SekundenTicker.Enabled = true;   // startet den Timer

@@ -950,7 +950,7 @@ namespace Dalnerel
 
 
 
-        private static int MyCallbackFunc(IntPtr pBuf, int lBufferSize, int pCBContext)
+        private static int KameraCallbackFunc(IntPtr pBuf, int lBufferSize, int pCBContext)
         {
             // Only one buffer is saved per request. The flag is cleared first, so later frames are
             // not written.
@@ -972,8 +972,8 @@ namespace Dalnerel
             g_iCurrentFormat = g_ModIndexCam[0];
             // The delegate is kept in a field so the garbage collector does not free it while
             // native code still holds the function pointer.
-            cb = new MyCallback(MyCallbackFunc);
-            IntPtr cbptr = Marshal.GetFunctionPointerForDelegate(cb);
+            kameraCallback = new KameraCallback(KameraCallbackFunc);
+            IntPtr cbptr = Marshal.GetFunctionPointerForDelegate(kameraCallback);
             // Each SDK call returns 0 on success. A failure shows a message, but the start
             // sequence keeps going.
             int Result = ICube.ICubeSDK_SetCallback(g_iCurrentCam, 0, cbptr, 0);

@@ -26,6 +26,6 @@ namespace Dalnerel
         private static bool bSaveRaw = false;
 
 
-        public delegate int MyCallback(IntPtr pBuf, int lBufferSize, int pCBContext);
+        public delegate int KameraCallback(IntPtr pBuf, int lBufferSize, int pCBContext);
     }
 }

@@ -93,7 +93,7 @@ namespace Dalnerel
 
         //------------------- Eingelesener Dateiinhalt -------------------
         private Bio_Ini_Sprachbloecke sprachbloecke;
-        private Bio_In_AllgemeinBlock allgemeinBlock;
+        private Bio_Ini_AllgemeinBlock allgemeinBlock;
         // Sprachunabhängige Abschnitte: Abschnitt -> Schlüssel -> Wert
         private Dictionary<string, Dictionary<string, string>> werte;
         // Texte der IgA-total-Legende: "Sprache|Kit|Index" -> Text
@@ -554,7 +554,7 @@ namespace Dalnerel
         private void LeseDatei(string datei)
         {
             sprachbloecke = new Bio_Ini_Sprachbloecke();
-            allgemeinBlock = new Bio_In_AllgemeinBlock();
+            allgemeinBlock = new Bio_Ini_AllgemeinBlock();
             werte = new Dictionary<string, Dictionary<string, string>>();
             tigaTexte = new Dictionary<string, string>();
             hinweise = new List<string>();

@@ -4,9 +4,9 @@ using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 
 namespace Dalnerel
 {
-//    Klasse Bio_In_AllgemeinBlock 
+//    Klasse Bio_Ini_AllgemeinBlock 
 //------------------------------        
-    public class Bio_In_AllgemeinBlock
+    public class Bio_Ini_AllgemeinBlock
     {
         /// <summary>
         /// Both maps are keyed by token and filled independently, so a token may appear in one map
@@ -15,7 +15,7 @@ namespace Dalnerel
         private Dictionary<String, int> kitStreifen;
         private Dictionary<String, int> kitStreifenStart;
 
-        public Bio_In_AllgemeinBlock()
+        public Bio_Ini_AllgemeinBlock()
         {
             kitStreifen = new Dictionary<string, int>();
             kitStreifenStart = new Dictionary<string, int>();
