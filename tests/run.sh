@@ -6,7 +6,7 @@ cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
 dotnet build tests/Tests.csproj -nologo -v q -clp:NoSummary || { echo "0 passed, 1 failed"; exit 1; }
 out=tests/bin/Debug/net48
-gcc -shared -fPIC -o 001_Dalnerel/bin/Debug/net48/libICubeSDK64.so stubs/icube/icube.c && cp 001_Dalnerel/bin/Debug/net48/libICubeSDK64.so $out/ || { echo "0 passed, 1 failed"; exit 1; }
+gcc -shared -fPIC -o Dalnerel/bin/Debug/net48/libICubeSDK64.so stubs/icube/icube.c && cp Dalnerel/bin/Debug/net48/libICubeSDK64.so $out/ || { echo "0 passed, 1 failed"; exit 1; }
 export PATH="$PWD/stubs/explorer:$PATH"
 # the printer: CUPS with the cups-pdf queue as the default printer (Mono's printing and print preview need one)
 if command -v lpadmin >/dev/null; then
