@@ -925,74 +925,74 @@ namespace Dalnerel
     private DateTime LeseDatum()
     {
       string s = this.LeseText();
-      DateTime result1 = DateTime.MinValue;
-      bool flag = true;
+      DateTime datum = DateTime.MinValue;
+      bool gelesen = true;
       try
       {
-        result1 = DateTime.Parse(s);
+        datum = DateTime.Parse(s);
       }
       catch
       {
-        result1 = DateTime.MinValue;
-        flag = false;
+        datum = DateTime.MinValue;
+        gelesen = false;
       }
-      if (!flag)
+      if (!gelesen)
       {
-        flag = true;
+        gelesen = true;
         CultureInfo cultureInfo = new CultureInfo("pl-PL");
         try
         {
-          result1 = DateTime.Parse(s, (IFormatProvider) cultureInfo.DateTimeFormat);
+          datum = DateTime.Parse(s, cultureInfo.DateTimeFormat);
         }
         catch
         {
-          result1 = DateTime.MinValue;
-          flag = false;
+          datum = DateTime.MinValue;
+          gelesen = false;
         }
       }
-      if (!flag)
+      if (!gelesen)
       {
-        flag = true;
+        gelesen = true;
         CultureInfo cultureInfo = new CultureInfo("ko-KR");
         try
         {
-          result1 = DateTime.Parse(s, (IFormatProvider) cultureInfo.DateTimeFormat);
+          datum = DateTime.Parse(s, cultureInfo.DateTimeFormat);
         }
         catch
         {
-          result1 = DateTime.MinValue;
-          flag = false;
+          datum = DateTime.MinValue;
+          gelesen = false;
         }
       }
-      if (!flag)
+      if (!gelesen)
       {
-        flag = true;
+        gelesen = true;
         CultureInfo cultureInfo = new CultureInfo("uk-UA");
         try
         {
-          result1 = DateTime.Parse(s, (IFormatProvider) cultureInfo.DateTimeFormat);
+          datum = DateTime.Parse(s, cultureInfo.DateTimeFormat);
         }
         catch
         {
-          result1 = DateTime.MinValue;
-          flag = false;
+          datum = DateTime.MinValue;
+          gelesen = false;
         }
       }
-      if (!flag)
+      if (!gelesen)
       {
-        flag = true;
+        gelesen = true;
         CultureInfo cultureInfo = new CultureInfo("bg-BG");
         try
         {
-          result1 = DateTime.Parse(s, (IFormatProvider) cultureInfo.DateTimeFormat);
+          datum = DateTime.Parse(s, cultureInfo.DateTimeFormat);
         }
         catch
         {
-          result1 = DateTime.MinValue;
-          flag = false;
+          datum = DateTime.MinValue;
+          gelesen = false;
         }
       }
-      return result1;
+      return datum;
     }
 
     /// <summary>
@@ -1015,7 +1015,7 @@ namespace Dalnerel
         this.m_Version = feld.Substring(posV + 1);
         feld = feld.Substring(0, posV);
       }
-      bool flag = true;
+      bool gelesen = true;
       DateTime result;
       try
       {
@@ -1024,62 +1024,62 @@ namespace Dalnerel
       catch
       {
         result = DateTime.MinValue;
-        flag = false;
+        gelesen = false;
       }
-      if (!flag)
+      if (!gelesen)
       {
-        flag = true;
+        gelesen = true;
         CultureInfo cultureInfo = new CultureInfo("pl-PL");
         try
         {
-          result = DateTime.Parse(feld, (IFormatProvider) cultureInfo.DateTimeFormat);
+          result = DateTime.Parse(feld, cultureInfo.DateTimeFormat);
         }
         catch
         {
           result = DateTime.MinValue;
-          flag = false;
+          gelesen = false;
         }
       }
-      if (!flag)
+      if (!gelesen)
       {
-        flag = true;
+        gelesen = true;
         CultureInfo cultureInfo = new CultureInfo("ko-KR");
         try
         {
-          result = DateTime.Parse(feld, (IFormatProvider) cultureInfo.DateTimeFormat);
+          result = DateTime.Parse(feld, cultureInfo.DateTimeFormat);
         }
         catch
         {
           result = DateTime.MinValue;
-          flag = false;
+          gelesen = false;
         }
       }
-      if (!flag)
+      if (!gelesen)
       {
-        flag = true;
+        gelesen = true;
         CultureInfo cultureInfo = new CultureInfo("uk-UA");
         try
         {
-          result = DateTime.Parse(feld, (IFormatProvider) cultureInfo.DateTimeFormat);
+          result = DateTime.Parse(feld, cultureInfo.DateTimeFormat);
         }
         catch
         {
           result = DateTime.MinValue;
-          flag = false;
+          gelesen = false;
         }
       }
-      if (!flag)
+      if (!gelesen)
       {
-        flag = true;
+        gelesen = true;
         CultureInfo cultureInfo = new CultureInfo("bg-BG");
         try
         {
-          result = DateTime.Parse(feld, (IFormatProvider) cultureInfo.DateTimeFormat);
+          result = DateTime.Parse(feld, cultureInfo.DateTimeFormat);
         }
         catch
         {
           result = DateTime.MinValue;
-          flag = false;
+          gelesen = false;
         }
       }
       return result;
